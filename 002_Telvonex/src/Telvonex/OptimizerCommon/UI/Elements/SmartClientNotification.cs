@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using VideoOS.Platform;
+using VideoOS.Platform.Messaging;
+
+namespace Telvonex.OptimizerCommon.UI.Elements
+{
+    /// <summary>
+    /// Wraps one client notice identified by messageId; both receivers are unregistered in Dispose.
+    /// </summary>
+    class SmartClientNotification : IDisposable
+    {
+        private readonly object messageId;
+
+        private List<object> messageRegistrationObjects = new List<object>();
+
+        public event EventHandler OnClose;
+        public event EventHandler OnButtonClicked;
+
+        public SmartClientNotification(object messageId)
+        {
+            this.messageId = messageId;
+            messageRegistrationObjects.Add(EnvironmentManager.Instance.RegisterReceiver(
+                SmartClientMessageButtonClickedIndicationReceiver,
+                new MessageIdFilter("SmartClient.SmartClientMessageButtonClickedIndication")));
+            messageRegistrationObjects.Add(EnvironmentManager.Instance.RegisterReceiver(
+                SmartClientMessageRemovedIndicationReceiver,
+                new MessageIdFilter("SmartClient.SmartClientMessageRemovedIndication")));
+        }
+
+        public void Dispose()
+        {
+            // Hides the notice first, while the receivers are still registered.
+            Hide();
+            foreach (var msg in messageRegistrationObjects)
+            {
+                EnvironmentManager.Instance.UnRegisterReceiver(msg);
+            }
+            messageRegistrationObjects.Clear();
+        }
+
+        public void Show(string text, SmartClientMessageDataType type = SmartClientMessageDataType.Information, string button = null)
+        {
+            var data = new SmartClientMessageData
+            {
+                MessageId = this.messageId,
+                MessageType = type,
+                Priority = SmartClientMessageDataPriority.Normal,
+                Message = text
+            };
+            if (!string.IsNullOrEmpty(button))
+            {
+                data.ButtonText = button;
+            }
+            // Older clients lack IsClosable; the separate method keeps the failure inside this
+            // try.
+            try
+            {
+                SetClosableProperty(data);
+            }
+            catch (Exception)
+            {
+                // Not supported by client
+            }
+            EnvironmentManager.Instance.SendMessage(
+                new Message("SmartClient.SmartClientMessageCommand", data));
+        }
+
+        public void Hide()
+        {
+            var data = new SmartClientMessageData
+            {
+                MessageId = this.messageId
+            };
+            // A command carrying only the id removes the notice.
+            EnvironmentManager.Instance.SendMessage(
+                new Message("SmartClient.SmartClientMessageCommand", data));
+        }
+
+        void SetClosableProperty(SmartClientMessageData data)
+        {
+            // This will throw if IsClosable is not a member of SmartClientMessageData
+            data.IsClosable = true;
+        }
+
+        private object SmartClientMessageButtonClickedIndicationReceiver(Message message, FQID sender, FQID related)
+        {
+            // Reference comparison, so the indication must carry the very object passed to the
+            // constructor.
+            if (message.Data == this.messageId)
+            {
+                OnButtonClicked?.Invoke(this, EventArgs.Empty);
+            }
+            return null;
+        }
+
+        private object SmartClientMessageRemovedIndicationReceiver(Message message, FQID sender, FQID related)
+        {
+            if (message.Data == this.messageId)
+            {
+                OnClose?.Invoke(this, EventArgs.Empty);
+            }
+            return null;
+        }
+    }
+}

@@ -1,0 +1,21 @@
+namespace Telvonex.DeviceBrowser.CameraAssistant
+{
+    /// <summary>
+    /// Kind of camera assistant browser to view.
+    /// </summary>
+    public enum CameraAssistantBrowserView
+    {
+        /// <summary>
+        /// Start with settings, and when a supported ACAP is installed, switch to applications.
+        /// </summary>
+        Auto,
+        /// <summary>
+        /// Force settings view.
+        /// </summary>
+        Settings,
+        /// <summary>
+        /// Force apps view.
+        /// </summary>
+        Applications
+    }
+}
