@@ -11,7 +11,7 @@ namespace Telvonex.SearchAgents
     {
         public TextSearchFilter() : base()
         {
-            MultipleValuesAllowed = false;
+            AllowMultipleValues = false;
             UseInlineEdit = true;
         }
 

@@ -185,7 +185,7 @@ namespace PelreTro
         public override void Init()
         {
             // Logging is set up first so that later failures in Init can be logged.
-            Log.Init(new Telvonex.OptimizerCommon.Util.OptimizerLogger(useSeparateThread: false));
+            Log.Init(new Telvonex.OptimizerCommon.Util.OptimizerLogger(false));
 
             var version = Assembly.GetExecutingAssembly().GetName().Version;
             Log.Info("Dewarp plugin version: {0}", version);

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.ServiceModel;
 using System.Windows.Forms;
+using Telvonex.ApplicationTracking;
 using Telvonex.LoggerRegistryConfig;
 using Telvonex.OptimizerCommon;
 using Telvonex.OptimizerCommon.Administration;

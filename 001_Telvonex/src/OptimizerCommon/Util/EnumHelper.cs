@@ -12,7 +12,7 @@ namespace Telvonex.OptimizerCommon.Util
     /// For the tricks that does the work please see
     /// https://stackoverflow.com/questions/58743/databinding-an-enum-property-to-a-combobox-in-wpf
     /// </summary>
-    public class EnumHelper
+    public static class EnumHelper
     {
 
         /// <summary>
@@ -20,7 +20,7 @@ namespace Telvonex.OptimizerCommon.Util
         /// </summary>
         /// <param name="value">The enum value that should have a Description attribute</param>
         /// <returns>The value of the Description attribute. Will return the original value if it is missing.</returns>
-        public static string GetDescription(Enum value)
+        public static string GetDescription(this Enum value)
         {
             // GetMember can return nothing for values not declared in the enum, such as combined
             // flags, hence the null-conditional call and the fallback to the name.

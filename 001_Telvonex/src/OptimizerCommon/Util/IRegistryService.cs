@@ -14,7 +14,7 @@ namespace Telvonex.OptimizerCommon.Util
     /// <param name="name">The name of the key.</param>
     /// <param name="defaultValue">The value to be returned if registry doesn't exist.</param>
     /// <returns>The value of the registry or default value if registry doesn't exist.</returns>
-    string ReadString(string name, string defaultValue, bool isUserSpecific = false);
+    string ReadString(string name, string defaultValue = null, bool isUserSpecific = false);
 
     /// <summary>
     /// Writes a string value to the specified registry name.

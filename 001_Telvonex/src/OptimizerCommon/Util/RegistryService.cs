@@ -27,7 +27,7 @@ namespace Telvonex.OptimizerCommon.Util
         /// <param name="defaultValue">A default value to be return in case the key is not present or an error occurs</param>
         /// <param name="isUserSpecific">Specifies if the setting is stored in user specific registry</param>
         /// <returns>The value on associated with the supplied key, if the key exist and there is no exceptions thrown</returns>
-        public string ReadString(string name, string defaultValue, bool isUserSpecific = false)
+        public string ReadString(string name, string defaultValue = null, bool isUserSpecific = false)
         {
             // The default is kept whenever the key is missing, the value is absent, or the read
             // throws.

@@ -7,7 +7,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Telvonex.ApplicationTracking;
 using Telvonex.LoggerRegistryConfig;
-using Telvonex.OptimizerCommon.FeatureCenter.Common;
 using Telvonex.OptimizerCommon.Metadata;
 using Telvonex.OptimizerCommon.Tracking;
 using Telvonex.OptimizerCommon.UI.Elements;
@@ -109,7 +108,7 @@ namespace Telvonex.SearchAgents.Container
                 // Blocks until the metadata search finishes so the search info and configuration
                 // check below see final counts.
                 metadataSearcher.StartAsync(DeviceItem.GetMetadataDevices(items),
-                                            new SearchParameters(from, to, backward: false, sessionId),
+                                            new SearchParameters(from, to, ascendingOrder: true, sessionId),
                                             cancellationToken).Wait();
 
                 Log.Info($"Container search complete. {metadataSearcher.GetSearchInfo()}");

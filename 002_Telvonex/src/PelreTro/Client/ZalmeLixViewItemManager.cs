@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using PelreTro.Client;
 using VideoOS.Platform;
 using VideoOS.Platform.Client;
+using VideoOS.Platform.Messaging;
 using PelreTro.Utility;
 
 namespace PelreTro.Client

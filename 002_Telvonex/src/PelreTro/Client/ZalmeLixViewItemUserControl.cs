@@ -38,6 +38,7 @@ using Telvonex.LoggerRegistryConfig;
 using Telvonex.OptimizerCommon.UI.Elements;
 using Telvonex.ApplicationTracking;
 using Message = VideoOS.Platform.Messaging.Message;
+using BitmapData = VideoOS.Platform.Data.BitmapData;
 
 namespace PelreTro.Client
 {
@@ -862,7 +863,7 @@ namespace PelreTro.Client
             {
                 if (cameraService.Resolution.Height > 0)
                 {
-                    text += string.Format(PelreTro.Properties.Resources.SourceStream, cameraService.Resolution.Width, cameraService.Resolution.Height);
+                    text += string.Format(" {0}x{1}", cameraService.Resolution.Width, cameraService.Resolution.Height);
                 }
             }
 
@@ -3592,11 +3593,11 @@ namespace PelreTro.Client
                 _transform.GetPitchRoll(ref pitch, ref roll);
                 if (settings.CustomTransformRollPitch.ContainsKey(_viewItemManager.SelectedCamera.FQID.ObjectId))
                 {
-                    settings.CustomTransformRollPitch[_viewItemManager.SelectedCamera.FQID.ObjectId] = new System.Windows.Point((double)pitch, (double)roll);
+                    settings.CustomTransformRollPitch[_viewItemManager.SelectedCamera.FQID.ObjectId] = new System.Windows.Point((double)roll, (double)pitch);
                 }
                 else
                 {
-                    settings.CustomTransformRollPitch.Add(_viewItemManager.SelectedCamera.FQID.ObjectId, new System.Windows.Point((double)pitch, (double)roll));
+                    settings.CustomTransformRollPitch.Add(_viewItemManager.SelectedCamera.FQID.ObjectId, new System.Windows.Point((double)roll, (double)pitch));
                 }
                 followServerSettingsService.Save(settings);
             }
@@ -3843,7 +3844,7 @@ namespace PelreTro.Client
         }
 
         #region HandleResponse
-        public void HandleResponse(Response response)
+        public void HandleResponse(Telvonex.OptimizerCommon.DriverCommands.Response response)
         {
             string errorMessage;
             if (response.IsError == true)

@@ -127,13 +127,13 @@ namespace PelreTro.Utility
 
             if (selectedCamera != null && configurationClient != null)
             {
-                Item hardware = configurationClient.GetItem(string.Format("Camera[{0}]", selectedCamera.FQID.ObjectId.ToString()));
+                ConfigurationItem hardware = configurationClient.GetItem(string.Format("Camera[{0}]", selectedCamera.FQID.ObjectId.ToString()));
                 // ParentPath is expected to look like "Hardware[id]". Splitting on both brackets
                 // puts the id at index 1.
                 string[] subsr = hardware.ParentPath.Split(new char[] { '[', ']' });
 
-                Item hw = configurationClient.GetItem(string.Format("Hardware[{0}]", subsr[1]));
-                Item driverSettings = configurationClient.GetItem(string.Format("HardwareDriverSettings[{0}]", subsr[1]));
+                ConfigurationItem hw = configurationClient.GetItem(string.Format("Hardware[{0}]", subsr[1]));
+                ConfigurationItem driverSettings = configurationClient.GetItem(string.Format("HardwareDriverSettings[{0}]", subsr[1]));
                 foreach (Property drivProp in driverSettings.Children[0].Properties)
                 {
                     if (drivProp.DisplayName == "Model name")
@@ -167,7 +167,7 @@ namespace PelreTro.Utility
             }
             try
             {
-                Item driverSettings = configurationClient.GetItem(string.Format("DeviceDriverSettings[{0}]", selectedCamera.FQID.ObjectId.ToString()));
+                ConfigurationItem driverSettings = configurationClient.GetItem(string.Format("DeviceDriverSettings[{0}]", selectedCamera.FQID.ObjectId.ToString()));
                 // Stream settings are read from the third child of the device driver settings.
                 // Properties are matched by display name, so a renamed label is silently skipped.
                 foreach (Property devProp in driverSettings.Children[2].Properties)
@@ -220,7 +220,7 @@ namespace PelreTro.Utility
             }
             try
             {
-                Item driverSettings = configurationClient.GetItem(string.Format("DeviceDriverSettings[{0}]", selectedCamera.FQID.ObjectId.ToString()));
+                ConfigurationItem driverSettings = configurationClient.GetItem(string.Format("DeviceDriverSettings[{0}]", selectedCamera.FQID.ObjectId.ToString()));
                 foreach (Property devProp in driverSettings.Children[2].Properties)
                 {
                     if (devProp.DisplayName == "Resolution")

@@ -6,6 +6,10 @@ namespace Telvonex.DeviceBrowser.CameraAssistant
     public enum CameraAssistantBrowserView
     {
         /// <summary>
+        /// No view chosen: the settings view is shown, and tab clicks are not stored back.
+        /// </summary>
+        Undefined,
+        /// <summary>
         /// Start with settings, and when a supported ACAP is installed, switch to applications.
         /// </summary>
         Auto,

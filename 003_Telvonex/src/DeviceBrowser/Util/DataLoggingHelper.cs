@@ -5,7 +5,6 @@ using System.Text;
 using System.Security.Cryptography;
 using Telvonex.OptimizerCommon.Util;
 using Telvonex.OptimizerCommon.Network;
-using Telvonex.OptimizerCommon.Error;
 
 namespace Telvonex.DeviceBrowser.Util
 {

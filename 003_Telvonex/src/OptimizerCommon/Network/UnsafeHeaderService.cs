@@ -20,12 +20,14 @@ namespace Telvonex.OptimizerCommon.Network
             if (assembly == null)
             {
                 Log.Error("Could not get assembly for SettingsSection - could not enable unsafe headers");
+                return;
             }
             // Use the assembly in order to get the internal type for the internal class
             Type type = assembly.GetType("System.Net.Configuration.SettingsSectionInternal");
             if (type == null)
             {
                 Log.Error("Could not get SettingsSectionInternal type - could not enable unsafe headers");
+                return;
             }
 
             // Use the internal static property to get an instance of the internal settings class.
@@ -35,6 +37,7 @@ namespace Telvonex.OptimizerCommon.Network
             if (obj == null)
             {
                 Log.Error("Could not get instance of Section - could not enable unsafe headers");
+                return;
             }
             
             // Locate the private field that controls the unsafe header parsing in the internal class
@@ -42,6 +45,7 @@ namespace Telvonex.OptimizerCommon.Network
             if (fieldInfo == null)
             {
                 Log.Error("Could not get field info - could not enable unsafe headers");
+                return;
             }
 
             // Set the value so that unsafe header parsing is enabled

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using VideoOS.Platform;
 using VideoOS.Platform.Client;
 
 namespace GarlaLio.CamDry

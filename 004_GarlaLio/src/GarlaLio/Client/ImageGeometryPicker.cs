@@ -4,6 +4,7 @@ using Telvonex.OptimizerCommon.Network;
 using Telvonex.OptimizerCommon.UI;
 using Telvonex.OptimizerCommon.UI.Util;
 using Telvonex.Osc.Api;
+using IDeviceDriver = Telvonex.Osc.Api.IDeviceDriver;
 using System;
 using System.ComponentModel;
 using System.Drawing;

@@ -35,6 +35,7 @@ namespace GarlaLio.Client
     using VideoOS.Platform;
     using VideoOS.Platform.Client;
     using VideoOS.Platform.Messaging;
+    using Message = VideoOS.Platform.Messaging.Message;
 
     [Localizable(false)]
     internal class OSCToolbarPluginInstance : ViewItemToolbarPluginInstance, IDisposable
@@ -418,7 +419,7 @@ namespace GarlaLio.Client
         private async Task SetupOrientationAidPTZAsync(PackageInfo compassPackage, CancellationToken ct)
         {
             // The compass menu is only offered when the compass package is running on the camera.
-            if (compassPackage.State == State.RUNNING)
+            if (compassPackage.State == State.Active)
             {
                 this.compassSupport = true;
 

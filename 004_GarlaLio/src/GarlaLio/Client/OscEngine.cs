@@ -128,7 +128,7 @@ namespace GarlaLio.Client
             this.featureDescription = null;
             try
             {
-                this.featureDescription = await this.apiService.RequestFeaturesAsync(this.oscDeviceDriver, "en-us", false, true, ct);
+                this.featureDescription = await this.apiService.RequestFeaturesAsync(this.oscDeviceDriver, "en-us", false, ct);
             }
             catch (DriverCommandException commandException)
             {
@@ -151,7 +151,7 @@ namespace GarlaLio.Client
             catch (RequestFeaturesException requestFeaturesException)
             {
                 // Configuration failures on the device are not tracked as events.
-                if (requestFeaturesException.ErrorCode != ApiErrorCode.DeviceConfigurationFailed)
+                if (requestFeaturesException.ErrorCode != ErrorCode.DeviceConfigurationFailed)
                 {
                     this.tracker.TrackEvent("OSC Error Code", "ErrorCode", requestFeaturesException.ErrorCode.ToString());
                 }
@@ -423,7 +423,7 @@ namespace GarlaLio.Client
         {
             // While the picker is open, coordinate prompts are answered at once with the last
             // picked point, with no need to wait for a new click.
-            if (this.ParseParameterType(e.UserInputInfo.Parameter.Type) == ParameterType.ImageCoordinate)
+            if (this.ParseParameterType(e.UserInputInfo.Parameter.Type) == ParameterType.Coordinate)
             {
                 if (this.imageGeometryPicker != null)
                 {

@@ -124,7 +124,7 @@ namespace GarlaLio.CompatibilityTest
                         {
                             permissionVerified = VerifyState.VerifiedOK;
                         }
-                        else if (SystemInfoHelper.GetServerType() == VideoOS.ConfigurationAPI.SystemInfoService.ServerType.SingleComputer)
+                        else if (VideoOS.ConfigurationAPI.SystemInfoService.GetServerType() == VideoOS.ConfigurationAPI.SystemInfoService.ServerType.SingleComputer)
                         { 
                             permissionVerified = VerifyState.VerifiedNotOK;
                         }

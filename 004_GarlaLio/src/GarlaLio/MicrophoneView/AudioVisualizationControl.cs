@@ -67,7 +67,7 @@ namespace GarlaLio.MicrophoneView
 					UpdateThresholdAsync().Track(Tracker.Instance, "Update Microphone Alarm Level Threshold.");
 					// The sample settings must be set before Init, and FindMaxValue assumes 8-bit
 					// samples.
-					pcmLiveSource.PcmSourceSettings.BitsPerSample = PcmSourceSettings.BitsPerSampleType._8_bits;
+					pcmLiveSource.PcmSourceSettings.BitsPerSample = PcmSourceSettings.BitsPerSampleType.BITS_8;
 					pcmLiveSource.PcmSourceSettings.SamplingRate = 48000;
 					pcmLiveSource.Init();
 					pcmLiveSource.LiveContentEvent += PcmLiveSource_LiveContentEvent;

@@ -7,6 +7,7 @@ using Telvonex.OptimizerCommon.UI.Util;
 using VideoOS.Platform;
 using VideoOS.Platform.Client;
 using VideoOS.Platform.Messaging;
+using Message = VideoOS.Platform.Messaging.Message;
 using GarlaLio.MicrophoneView.Timeline;
 using GarlaLio.MicrophoneView.Visualization;
 
@@ -337,7 +338,7 @@ namespace GarlaLio.MicrophoneView
                 // Reassigning the current selection reruns the setter so the header picks up the
                 // new theme colors. It also resets userMuteState exactly as a real selection
                 // change would.
-                Selected = _selected;
+                Selected = base.Selected;
             }
             catch (Exception e)
             {

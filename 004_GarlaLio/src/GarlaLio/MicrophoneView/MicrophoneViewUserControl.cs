@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using VideoOS.Platform;
 using VideoOS.Platform.Client;
 using VideoOS.Platform.Messaging;
+using Message = VideoOS.Platform.Messaging.Message;
 using GarlaLio.Properties;
 using GarlaLio.MicrophoneView.Timeline;
 using GarlaLio.MicrophoneView.Visualization;
@@ -69,7 +70,7 @@ namespace GarlaLio.MicrophoneView
                     selected = value;
                     // A selection change discards any manual mute choice: selecting unmutes,
                     // deselecting returns to Auto, which mutes while not selected.
-                    userMuteState = value ? MuteState.Unmuted : MuteState.Auto;
+                    userMuteState = value ? MuteState.Unmuted : MuteState.Default;
 
                     UpdateAudioPlayerMuteState();
                     UpdateUI();
@@ -189,7 +190,7 @@ namespace GarlaLio.MicrophoneView
                     return true;
                 case MuteState.Unmuted:
                     return false;
-                case MuteState.Auto:
+                case MuteState.Default:
                 default:
                     // Auto mode plays audio only while this view item is selected.
                     return !Selected;

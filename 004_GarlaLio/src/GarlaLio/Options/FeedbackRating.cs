@@ -1,4 +1,3 @@
-using GarlaLio.MIPPlugin;
 using GarlaLio.UpdateNotification;
 using Telvonex.ApplicationTracking;
 using System;

@@ -1,5 +1,3 @@
-using GarlaLio.Helpers;
-using GarlaLio.MIPPlugin;
 using GarlaLio.UpdateNotification;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using GarlaLio;
-using GarlaLio.Telvonex.Optimizer;
 using System;
 
 namespace GarlaLio.Options

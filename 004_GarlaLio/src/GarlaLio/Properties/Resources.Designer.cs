@@ -1105,5 +1105,478 @@ namespace GarlaLio.Properties {
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Browse....
+        /// </summary>
+        public static string Browse {
+            get {
+                return ResourceManager.GetString("Browse", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Compatibility footnotes ccode.
+        /// </summary>
+        public static string CompatibilityFootnotesCCode {
+            get {
+                return ResourceManager.GetString("CompatibilityFootnotesCCode", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Compatibility header ccode.
+        /// </summary>
+        public static string CompatibilityHeaderCCode {
+            get {
+                return ResourceManager.GetString("CompatibilityHeaderCCode", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Compatibility header comment.
+        /// </summary>
+        public static string CompatibilityHeaderComment {
+            get {
+                return ResourceManager.GetString("CompatibilityHeaderComment", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Compatibility header feature.
+        /// </summary>
+        public static string CompatibilityHeaderFeature {
+            get {
+                return ResourceManager.GetString("CompatibilityHeaderFeature", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Compatibility header requirements.
+        /// </summary>
+        public static string CompatibilityHeaderRequirements {
+            get {
+                return ResourceManager.GetString("CompatibilityHeaderRequirements", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Compatibility header server.
+        /// </summary>
+        public static string CompatibilityHeaderServer {
+            get {
+                return ResourceManager.GetString("CompatibilityHeaderServer", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Compatibility header smart client.
+        /// </summary>
+        public static string CompatibilityHeaderSmartClient {
+            get {
+                return ResourceManager.GetString("CompatibilityHeaderSmartClient", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Compatibility report title.
+        /// </summary>
+        public static string CompatibilityReportTitle {
+            get {
+                return ResourceManager.GetString("CompatibilityReportTitle", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Member of role {0}.
+        /// </summary>
+        public static string CompatibilityRole {
+            get {
+                return ResourceManager.GetString("CompatibilityRole", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Compatibility verify client version.
+        /// </summary>
+        public static string CompatibilityVerifyClientVersion {
+            get {
+                return ResourceManager.GetString("CompatibilityVerifyClientVersion", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Device data collection.
+        /// </summary>
+        public static string DeviceDataCollection {
+            get {
+                return ResourceManager.GetString("DeviceDataCollection", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        public static System.Drawing.Bitmap Devices_32x32 {
+            get {
+                object obj = ResourceManager.GetObject("Devices_32x32", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        public static System.Drawing.Bitmap Done_64x64 {
+            get {
+                object obj = ResourceManager.GetObject("Done_64x64", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Enable debug logging.
+        /// </summary>
+        public static string EnableDebugLogging {
+            get {
+                return ResourceManager.GetString("EnableDebugLogging", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Give feedback.
+        /// </summary>
+        public static string GiveFeedback {
+            get {
+                return ResourceManager.GetString("GiveFeedback", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Import site design.
+        /// </summary>
+        public static string ImportSiteDesign {
+            get {
+                return ResourceManager.GetString("ImportSiteDesign", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        public static System.Drawing.Bitmap NoImage_32x32 {
+            get {
+                object obj = ResourceManager.GetObject("NoImage_32x32", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Notification preference title.
+        /// </summary>
+        public static string NotificationPreferenceTitle {
+            get {
+                return ResourceManager.GetString("NotificationPreferenceTitle", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Open log folder.
+        /// </summary>
+        public static string OpenLogFolder {
+            get {
+                return ResourceManager.GetString("OpenLogFolder", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Version {0}.
+        /// </summary>
+        public static string OptimizerVersion {
+            get {
+                return ResourceManager.GetString("OptimizerVersion", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Show compatibility report.
+        /// </summary>
+        public static string ShowCompatibilityReport {
+            get {
+                return ResourceManager.GetString("ShowCompatibilityReport", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The site design was applied to the system. {0} devices were paired..
+        /// </summary>
+        public static string SiteDesignImportDone {
+            get {
+                return ResourceManager.GetString("SiteDesignImportDone", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The site design was not applied..
+        /// </summary>
+        public static string SiteDesignImportNotDone {
+            get {
+                return ResourceManager.GetString("SiteDesignImportNotDone", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Site designer access code.
+        /// </summary>
+        public static string SiteDesignerAccessCode {
+            get {
+                return ResourceManager.GetString("SiteDesignerAccessCode", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Site designer add telvonex devices to vms error message.
+        /// </summary>
+        public static string SiteDesignerAddTelvonexDevicesToVmsErrorMessage {
+            get {
+                return ResourceManager.GetString("SiteDesignerAddTelvonexDevicesToVmsErrorMessage", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Site designer could not find settings error message.
+        /// </summary>
+        public static string SiteDesignerCouldNotFindSettingsErrorMessage {
+            get {
+                return ResourceManager.GetString("SiteDesignerCouldNotFindSettingsErrorMessage", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Site designer device group not paired.
+        /// </summary>
+        public static string SiteDesignerDeviceGroupNotPaired {
+            get {
+                return ResourceManager.GetString("SiteDesignerDeviceGroupNotPaired", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Site designer device group paired.
+        /// </summary>
+        public static string SiteDesignerDeviceGroupPaired {
+            get {
+                return ResourceManager.GetString("SiteDesignerDeviceGroupPaired", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Found {0} matching models.
+        /// </summary>
+        public static string SiteDesignerFoundMatchingModels {
+            get {
+                return ResourceManager.GetString("SiteDesignerFoundMatchingModels", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Site designer found no matching models.
+        /// </summary>
+        public static string SiteDesignerFoundNoMatchingModels {
+            get {
+                return ResourceManager.GetString("SiteDesignerFoundNoMatchingModels", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Site designer get settings from cloud error message.
+        /// </summary>
+        public static string SiteDesignerGetSettingsFromCloudErrorMessage {
+            get {
+                return ResourceManager.GetString("SiteDesignerGetSettingsFromCloudErrorMessage", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Site designer no matching models found.
+        /// </summary>
+        public static string SiteDesignerNoMatchingModelsFound {
+            get {
+                return ResourceManager.GetString("SiteDesignerNoMatchingModelsFound", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Paired devices: {0} of {1}.
+        /// </summary>
+        public static string SiteDesignerPairedDevicesLabel {
+            get {
+                return ResourceManager.GetString("SiteDesignerPairedDevicesLabel", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Site designer progress creating storages.
+        /// </summary>
+        public static string SiteDesignerProgressCreatingStorages {
+            get {
+                return ResourceManager.GetString("SiteDesignerProgressCreatingStorages", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Site designer progress creating time profiles.
+        /// </summary>
+        public static string SiteDesignerProgressCreatingTimeProfiles {
+            get {
+                return ResourceManager.GetString("SiteDesignerProgressCreatingTimeProfiles", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Site designer progress defining recording rules.
+        /// </summary>
+        public static string SiteDesignerProgressDefiningRecordingRules {
+            get {
+                return ResourceManager.GetString("SiteDesignerProgressDefiningRecordingRules", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Site designer progress design applied.
+        /// </summary>
+        public static string SiteDesignerProgressDesignApplied {
+            get {
+                return ResourceManager.GetString("SiteDesignerProgressDesignApplied", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Site designer progress setting names.
+        /// </summary>
+        public static string SiteDesignerProgressSettingNames {
+            get {
+                return ResourceManager.GetString("SiteDesignerProgressSettingNames", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Site designer progress stream settings.
+        /// </summary>
+        public static string SiteDesignerProgressStreamSettings {
+            get {
+                return ResourceManager.GetString("SiteDesignerProgressStreamSettings", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Site designer project file.
+        /// </summary>
+        public static string SiteDesignerProjectFile {
+            get {
+                return ResourceManager.GetString("SiteDesignerProjectFile", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Site designer rule description.
+        /// </summary>
+        public static string SiteDesignerRuleDescription {
+            get {
+                return ResourceManager.GetString("SiteDesignerRuleDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Site designer select device to pair.
+        /// </summary>
+        public static string SiteDesignerSelectDeviceToPair {
+            get {
+                return ResourceManager.GetString("SiteDesignerSelectDeviceToPair", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Site designer show all models.
+        /// </summary>
+        public static string SiteDesignerShowAllModels {
+            get {
+                return ResourceManager.GetString("SiteDesignerShowAllModels", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Site designer show same model.
+        /// </summary>
+        public static string SiteDesignerShowSameModel {
+            get {
+                return ResourceManager.GetString("SiteDesignerShowSameModel", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Site designer site designer generic error message.
+        /// </summary>
+        public static string SiteDesignerSiteDesignerGenericErrorMessage {
+            get {
+                return ResourceManager.GetString("SiteDesignerSiteDesignerGenericErrorMessage", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Site designer storage description.
+        /// </summary>
+        public static string SiteDesignerStorageDescription {
+            get {
+                return ResourceManager.GetString("SiteDesignerStorageDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Site designer time profile description.
+        /// </summary>
+        public static string SiteDesignerTimeProfileDescription {
+            get {
+                return ResourceManager.GetString("SiteDesignerTimeProfileDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Site designer user guide.
+        /// </summary>
+        public static string SiteDesignerUserGuide {
+            get {
+                return ResourceManager.GetString("SiteDesignerUserGuide", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        public static System.Drawing.Bitmap Speaker_32x32 {
+            get {
+                object obj = ResourceManager.GetObject("Speaker_32x32", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Usage data collection.
+        /// </summary>
+        public static string UsageDataCollection {
+            get {
+                return ResourceManager.GetString("UsageDataCollection", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        public static System.Drawing.Bitmap Warning_24x24 {
+            get {
+                object obj = ResourceManager.GetObject("Warning_24x24", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
     }
 }

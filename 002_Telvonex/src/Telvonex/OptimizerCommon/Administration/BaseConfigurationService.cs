@@ -29,9 +29,22 @@ namespace Telvonex.OptimizerCommon.Administration
             configApiClient = new MipSdk.ConfigApiClient();
         }
 
+        /// <summary>
+        /// A service for the given site's management server (null: the master site).
+        /// </summary>
+        protected BaseConfigurationService(ServerId serverId) : this()
+        {
+            ServiceSiteId = serverId;
+        }
+
         #endregion
 
         #region Properties
+
+        /// <summary>
+        /// The site this service talks to; null for the master site.
+        /// </summary>
+        protected ServerId ServiceSiteId { get; }
 
         /// <summary>
         /// Gets the current ConfigurationService for the master site
@@ -45,7 +58,7 @@ namespace Telvonex.OptimizerCommon.Administration
                 // first access is not picked up.
                 if (configurationService == null)
                 {
-                    var serverId = EnvironmentManager.Instance.MasterSite?.ServerId;
+                    var serverId = ServiceSiteId ?? EnvironmentManager.Instance.MasterSite?.ServerId;
                     if (serverId == null)
                         throw new Exception("No master site found"); 
                     
@@ -159,6 +172,35 @@ namespace Telvonex.OptimizerCommon.Administration
             }
 
             return result;
+        }
+
+        /// <summary>
+        /// Invoke a method on the configuration API of a site: the first step (getInfo) gives the
+        /// method's form, the next steps pass the filled form and check the result state.
+        /// </summary>
+        /// <param name="siteId">Site to invoke on: this service's site</param>
+        /// <param name="timeout">Longest wait for the answer; none when null</param>
+        protected ConfigurationItem InvokeMethod(ServerId siteId, ConfigurationItem item, string methodId, bool getInfo = true, TimeSpan? timeout = null)
+        {
+            if (siteId != ServiceSiteId)
+                throw new ArgumentException("The site is not the site of this service", nameof(siteId));
+
+            if (timeout == null)
+                return InvokeMethod(item, methodId, getInfo);
+
+            var task = System.Threading.Tasks.Task.Run(() => InvokeMethod(item, methodId, getInfo));
+            if (!((IAsyncResult)task).AsyncWaitHandle.WaitOne(timeout.Value))
+                throw new TimeoutException($"Method {methodId} did not answer within {timeout.Value}");
+
+            return task.GetAwaiter().GetResult();
+        }
+
+        /// <summary>
+        /// The value of the item's property with that key, or null when the item has no such property.
+        /// </summary>
+        protected string GetStringValueFromKey(ConfigurationItem item, string key)
+        {
+            return item.Properties.FirstOrDefault((p) => p.Key == key)?.Value;
         }
 
         #endregion

@@ -36,6 +36,11 @@ namespace Telvonex.OptimizerCommon.Administration
     {
         Unknown = 0,
 
+        /// <summary>
+        /// A mobile server (no product tier of its own).
+        /// </summary>
+        Mobile = 1,
+
         Express = 250,
 
         Professional = 300,

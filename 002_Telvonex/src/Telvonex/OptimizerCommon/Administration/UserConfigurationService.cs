@@ -27,6 +27,21 @@ namespace Telvonex.OptimizerCommon.Administration
 
         #endregion
 
+        #region constructors
+
+        public UserConfigurationService()
+        {
+        }
+
+        /// <summary>
+        /// A service for the given site's management server.
+        /// </summary>
+        public UserConfigurationService(ServerId serverId) : base(serverId)
+        {
+        }
+
+        #endregion
+
         #region properties
 
         public bool IsSupported

@@ -4,28 +4,6 @@ using VideoOS.Platform;
 namespace Telvonex.OptimizerCommon.DriverCommands
 {
     /// <summary>
-    /// Success must stay 0; the other values have no explicit numbers, so reordering changes their
-    /// serialised values.
-    /// </summary>
-    public enum ResponseStatus
-    {
-        Success = 0,
-        Error,
-        Empty,
-        Timeout,
-        NotConnected,
-        NotAllowed,
-        NotSupportedByDevice,
-        NotSupportedByServer,
-        UnsupportedMethod,
-        ServiceUnavailable,
-        MessageProcessingError,
-        HttpsError,
-        RemoteServerUnavailable,
-        ConnectionClosed,
-    }
-
-    /// <summary>
     /// Combines the decoded reply with the context of the command that produced it.
     /// </summary>
     class Response

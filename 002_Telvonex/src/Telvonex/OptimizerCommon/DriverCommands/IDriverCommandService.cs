@@ -67,6 +67,15 @@ namespace Telvonex.OptimizerCommon.DriverCommands
 
         /// <summary>Error with Https/Certificate</summary>
         HttpsError,
+
+        /// <summary>The device is not a valid target for the command</summary>
+        InvalidDevice,
+
+        /// <summary>The request was malformed</summary>
+        RequestError,
+
+        /// <summary>The device refused the credentials</summary>
+        Unauthorized,
     }
 
     internal enum Verb

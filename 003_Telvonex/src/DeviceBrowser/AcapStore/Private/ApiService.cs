@@ -22,6 +22,22 @@ namespace Telvonex.DeviceBrowser.AcapStore.Private
         /// </summary>
         private readonly string apiKey = "YOUR_API_KEY";
 
+        /// <summary>
+        /// Base address of the store's compatibility API, ending in '/'. Taken from the environment
+        /// variable TELVONEX_STORE_URL when it is set, so runs can point at another server.
+        /// </summary>
+        public static string StoreUrl { get; set; } = GetStoreUrl();
+
+        private static string GetStoreUrl()
+        {
+            var url = System.Environment.GetEnvironmentVariable("TELVONEX_STORE_URL");
+            if (string.IsNullOrWhiteSpace(url))
+            {
+                return "https://gateway.api.devicestore.example/info-ext/acap/admin/compatibility/";
+            }
+            return url.EndsWith("/") ? url : url + "/";
+        }
+
         public async Task<IList<Product>> GetProductsAsync()
         {
             var httpContent = await SendRequestAsync(ApiKind.Product);
@@ -239,7 +255,7 @@ namespace Telvonex.DeviceBrowser.AcapStore.Private
 
        // Every kind of request shares this base path, so for example a Binary call with id 42
        // becomes ".../compatibility/42/download?type=BIN".
-       return new System.Uri("https://gateway.api.devicestore.example/info-ext/acap/admin/compatibility/" + url);
+       return new System.Uri(StoreUrl + url);
         }
 
 

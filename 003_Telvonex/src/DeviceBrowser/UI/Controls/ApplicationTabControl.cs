@@ -274,7 +274,7 @@ namespace Telvonex.DeviceBrowser.UI.Controls
                     Name = packageInfo.Id,
                     Version = packageInfo.VersionName,
                     ConfigurationPage = packageInfo.MainPage,
-                    IsStopped = packageInfo.State != ApplicationState.Running,
+                    IsStopped = packageInfo.State != State.Active,
                     Generation = packageInfo.Generation
                 });
             }

@@ -208,6 +208,7 @@ namespace Telvonex.DeviceBrowser.UI.Controls
                     name += " [Connected]";
                     statusIcon.Image = ImageManipulator.Colorize(Resources.StatusIcon, DraraDex.Green); // Onboarded
                     break;
+                case DeviceStatus.IpDiscovered:
                 case DeviceStatus.Online:
                     // While the row is selected, the online dot takes the same color as the
                     // selected name text.

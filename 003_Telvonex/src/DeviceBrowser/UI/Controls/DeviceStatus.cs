@@ -28,6 +28,11 @@ namespace Telvonex.DeviceBrowser.UI.Controls
         /// <summary>
         /// Device is offline
         /// </summary>
-        Offline
+        Offline,
+
+        /// <summary>
+        /// Device answers on its IP address.
+        /// </summary>
+        IpDiscovered
     }
 }

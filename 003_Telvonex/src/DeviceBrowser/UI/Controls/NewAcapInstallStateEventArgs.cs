@@ -1,5 +1,3 @@
-using Telvonex.OptimizerCommon.UI.DeviceDetailsControl;
-
 namespace Telvonex.DeviceBrowser.UI.Controls
 {
     /// <summary>

@@ -1,5 +1,3 @@
-using CefSharp;
-
 namespace Telvonex.OptimizerCommon.UI.Chromium
 {
     /// <summary>

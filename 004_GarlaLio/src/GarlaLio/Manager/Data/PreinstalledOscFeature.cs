@@ -10,7 +10,7 @@ namespace GarlaLio.Manager.Data
             Type = OscFeatureType.PreInstalled;
             // Every package status other than Enabled becomes Disabled, so Undetermined is never
             // set here.
-            Status = FeatureGroup.Status == Telvonex.Osc.Data.Status.Enabled ? OscFeatureStatus.Enabled : OscFeatureStatus.Disabled;
+            Status = FeatureGroup.Status == Telvonex.Osc.Data.FeatureStatus.Enabled ? OscFeatureStatus.Enabled : OscFeatureStatus.Disabled;
         }
 
         public FeatureGroup FeatureGroup { get; }

@@ -23,7 +23,7 @@ namespace GarlaLio.Manager.Services
         public async Task<List<BaseOscFeature>> GetInstalledFeaturesAsync(Device device)
         {
             IDeviceDriver driver = GetDeviceDriver(device);
-            FeatureGroup featureGroupRoot = await apiService.RequestFeaturesAsync(driver, "en-us", CancellationToken.None);
+            FeatureGroup featureGroupRoot = await apiService.RequestFeaturesAsync(driver, "en-us", true, CancellationToken.None);
             return GetAllOscFeatures(featureGroupRoot);
         }
 
@@ -77,6 +77,46 @@ namespace GarlaLio.Manager.Services
                     tempInstance.Status = GetGroupStatus(f.ToList(), cameraCount);
                     return tempInstance;
                 }).ToList();
+        }
+
+        /// <summary>
+        /// Adds a user feature to the camera as a feature group of its own, named after the
+        /// feature, so it can later be removed by that name.
+        /// </summary>
+        public async Task InstallCustomFeatureAsync(Device device, PostinstalledOscFeature feature)
+        {
+            var featureGroup = new FeatureGroup { Name = feature.Name, NiceName = feature.NiceName };
+            featureGroup.Features.Add(feature.Feature);
+            await apiService.AddFeatureGroupAsync(GetDeviceDriver(device), featureGroup, CancellationToken.None);
+        }
+
+        /// <summary>
+        /// Removes the feature group that InstallCustomFeatureAsync added for the feature.
+        /// </summary>
+        public async Task UninstallCustomFeatureAsync(Device device, PostinstalledOscFeature feature)
+        {
+            var featureGroup = new FeatureGroup { Name = feature.Name };
+            await apiService.RemoveFeatureGroupAsync(GetDeviceDriver(device), featureGroup, CancellationToken.None);
+        }
+
+        /// <summary>
+        /// Enables or disables the feature's group on the camera and, when the camera accepts it,
+        /// records the new status on the feature.
+        /// </summary>
+        public async Task ToggleFeatureAsync(Device device, BaseOscFeature feature, bool enable)
+        {
+            FeatureGroup featureGroup = (feature as PreinstalledOscFeature)?.FeatureGroup ?? new FeatureGroup { Name = feature.Name };
+            IDeviceDriver driver = GetDeviceDriver(device);
+            if (enable)
+            {
+                await apiService.EnableFeatureGroupAsync(driver, featureGroup, CancellationToken.None);
+            }
+            else
+            {
+                await apiService.DisableFeatureGroupAsync(driver, featureGroup, CancellationToken.None);
+            }
+
+            feature.Status = enable ? OscFeatureStatus.Enabled : OscFeatureStatus.Disabled;
         }
 
         private List<BaseOscFeature> GetAllOscFeatures(FeatureGroup rootGroup)        

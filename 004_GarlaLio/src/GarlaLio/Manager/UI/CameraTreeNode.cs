@@ -52,9 +52,9 @@ namespace GarlaLio.Manager.UI
 
         private void UpdateIcon()
         {
-            // Only WebServices nodes show connection state; all other node types always use icon
+            // Only camera nodes show connection state; all other node types always use icon
             // 0.
-            if (NodeType != CameraTreeViewNodeTypes.WebServices)
+            if (NodeType != CameraTreeViewNodeTypes.Camera)
             {
                 ImageIndex = 0;
                 ToolTipText = Name;

@@ -5,7 +5,7 @@ namespace GarlaLio.MicrophoneView.AudioChart
     /// </summary>
     internal class AudioDataPoint
     {
-        public AudioDataPoint(double val, int sequenceIndex, bool thresholdMet = false)
+        public AudioDataPoint(double val, int sequenceIndex = 0, bool thresholdMet = false)
         {
             AudioLevel = val;
             ThresholdMet = thresholdMet;

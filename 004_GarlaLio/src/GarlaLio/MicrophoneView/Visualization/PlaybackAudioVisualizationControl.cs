@@ -7,6 +7,7 @@ using Telvonex.OptimizerCommon.UI.Util;
 using GarlaLio.MicrophoneView.Timeline;
 using VideoOS.Platform;
 using VideoOS.Platform.Messaging;
+using Message = VideoOS.Platform.Messaging.Message;
 
 namespace GarlaLio.MicrophoneView.Visualization
 {

@@ -1,4 +1,4 @@
-using Telvonex.OptimizerCommon.Joystick;
+using Client.Application.Hotkey.Private;
 using Client.Application.Hotkey;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,7 @@ using System.Linq;
 using VideoOS.ConfigurationAPI;
 using VideoOS.Platform;
 using static System.String;
-using static Telvonex.OptimizerCommon.Administration.MipSdk;
+using Telvonex.OptimizerCommon.Administration.MipSdk;
 using Log = Telvonex.LoggerRegistryConfig.Log;
 using System.ServiceModel;
 

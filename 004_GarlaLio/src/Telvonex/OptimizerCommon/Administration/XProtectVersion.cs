@@ -76,7 +76,7 @@ namespace Telvonex.OptimizerCommon.Administration
         /// </summary>
         internal static bool IsSameOrNewerServerVersion(XProtectVersion requiredVersion)
         {
-            if (EnvironmentManager.Instance.EnvironmentType == EnvironmentType.Administration)
+            if (EnvironmentManager.Instance.EnvironmentType == EnvironmentType.Administrator)
             {
                 return IsSameOrNewerClientVersion(requiredVersion);
             }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Threading.Tasks;
+using Telvonex.OptimizerCommon.Network;
 
 namespace Telvonex.OptimizerCommon.Util
 {

@@ -6,6 +6,7 @@ using System.ServiceModel;
 using Telvonex.LoggerRegistryConfig;
 using Telvonex.OptimizerCommon.Administration;
 using Telvonex.OptimizerCommon.Administration.MipSdk;
+using Telvonex.OptimizerCommon.Network;
 using Telvonex.OptimizerCommon.Tracking;
 using VideoOS.ConfigurationAPI;
 using VideoOS.Platform;

@@ -416,7 +416,7 @@ namespace Telvonex.Osc.Api
         {
             // Only the first ToggleState parameter is followed. Features without a current-state
             // description are skipped.
-            Parameter parameter = feature.Parameters.FirstOrDefault(p => EnumHelper.IsEqual<ParameterType>(p.Type, ParameterType.ToggleState));
+            Parameter parameter = feature.Parameters.FirstOrDefault(p => EnumHelper.IsEqual(p.Type, ParameterType.ToggleState));
             if (parameter?.CurrentState == null)
             {
                 return;
@@ -425,9 +425,9 @@ namespace Telvonex.Osc.Api
             try
             {
                 currentState.ErrorInfo = string.Empty;
-                // After a good state it shows ChangingState, and otherwise Checking. The UI is
+                // After a good state it shows Updating, and otherwise Loading. The UI is
                 // told before the slow device call.
-                currentState.LoadingStatus = currentState.LoadingStatus == LoadingStatus.Ok ? LoadingStatus.ChangingState : LoadingStatus.Checking;
+                currentState.LoadingStatus = currentState.LoadingStatus == LoadingStatus.Ok ? LoadingStatus.Updating : LoadingStatus.Loading;
                 OnFeatureChanged(this, new FeatureChangedEventArgs(feature));
 
                 currentState.LastKnownState = await GetCurrentStateAsync(deviceDriver, currentState);

@@ -42,6 +42,11 @@ namespace Telvonex.Osc.Data
         UnsupportedApiVersion = 2004,
 
         /// <summary>
+        /// Raised when the device could not read or apply its own feature configuration.
+        /// </summary>
+        DeviceConfigurationFailed = 2005,
+
+        /// <summary>
         /// Unspecific internal error, raised when an unidentified or unexpected error occurs.
         /// </summary>
         InternalError = 9999,

@@ -59,5 +59,11 @@ namespace Telvonex.Osc.Data
         /// </summary>
         [EnumMember(Value = "object")]
         Object,
+
+        /// <summary>
+        /// Object kept as a string
+        /// </summary>
+        [EnumMember(Value = "objectString")]
+        ObjectString,
     }
 }

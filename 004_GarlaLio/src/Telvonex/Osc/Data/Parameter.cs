@@ -20,7 +20,7 @@ namespace Telvonex.Osc.Data
         /// </summary>
         public Parameter(ParameterType type)
         {
-            this.Type = type.GetDescription();
+            this.Type = EnumHelper.GetDescription(type);
         }
 
         /// <summary>

@@ -39,7 +39,7 @@ namespace Telvonex.OptimizerCommon.UI.Util
         /// Unlike AdjustBrightness this recolours the given bitmap in place and returns the same
         /// object; the input must be a Bitmap.
         /// </summary>
-        public static Image Colorize(Image image, Color color)
+        public static Image Colorize(this Image image, Color color)
         {
             var tmp = (Bitmap)image;
             for (int x = 0; x < tmp.Width; x++)
@@ -63,7 +63,7 @@ namespace Telvonex.OptimizerCommon.UI.Util
         /// over 765, so 0 is identical and 1 is black against white; e.g. a difference of 30+0+0
         /// gives about 0.04.
         /// </summary>
-        public static Image Colorize(Image image, Color srcColor, Color destColor, float treshold)
+        public static Image Colorize(this Image image, Color srcColor, Color destColor, float treshold)
         {
             var tmp = (Bitmap)image;
             for (int x = 0; x < tmp.Width; x++)

@@ -207,7 +207,7 @@ namespace Client.Application.Hotkey.Private
 
                 foreach (var deviceObject in allDeviceObjects)
                 {
-                    if (HasPropertyOf(deviceObject, DeviceObjectTypeFlags.Telvonex))
+                    if (HasPropertyOf(deviceObject, DeviceObjectTypeFlags.Axis))
                     {
                         var devivceProperties = com.GetObjectPropertiesById(deviceObject.ObjectId);
                         // Setting Range writes the property to the device; without it values keep

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using VideoOS.ConfigurationAPI;
 
 namespace GarlaLio.Options.SiteDesigner.Services.Private
@@ -5,8 +6,12 @@ namespace GarlaLio.Options.SiteDesigner.Services.Private
     internal interface IRulesConfigurationService
     {
         /// <summary>
-        /// Adds a rule with only a name and description under the given rules folder.
+        /// Adds a rule under the given rules folder that is active in the given time interval and
+        /// runs the start and stop actions.
         /// </summary>
-        void AddRule(ConfigurationItem rulesFolder, string name, string description);
+        void AddIntervalRule(ConfigurationItem ruleFolder, string name, string description,
+            string always, string useWithinTimeProfile, string withinTimeProfilePath, string useOutsideTimeProfile, string outsideTimeProfilePath,
+            string useTimeOfDay, string timeOfDayStartTime, string timeOfDayEndTime, string useDaysOfWeek, string daysOfWeekList,
+            List<RuleStartAction> startActions, List<RuleEndAction> stopActions);
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using Telvonex.OptimizerCommon.Administration;
-using Telvonex.OptimizerCommon.DataContracts;
 using VideoOS.ConfigurationAPI;
 using VideoOS.Platform;
 

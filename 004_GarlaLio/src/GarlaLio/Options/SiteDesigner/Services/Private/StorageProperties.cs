@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using Telvonex.OptimizerCommon.Administration;
-using Telvonex.OptimizerCommon.DataContracts;
 using VideoOS.Platform;
 using VideoOS.ConfigurationAPI;
 
