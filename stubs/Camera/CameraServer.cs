@@ -125,6 +125,8 @@ namespace Stubs.Camera
         private static readonly Action[] Areas =
         {
             DeviceBrowserHandlers.Register,
+            DewarpHandlers.Register,
+            OscHandlers.Register,
         };
 
         private static readonly object Sync = new object();

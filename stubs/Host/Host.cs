@@ -4,7 +4,8 @@
 // definitions hand back: view items (with their toolbar buttons), options pages, settings panels, admin
 // nodes, search agents. Close on exit. Options: --env SmartClient|Administrator, --site <site.json>,
 // --product <dll>, --theme Dark|Light, --open "<view item>" --item "<camera/microphone>", --admin "<node>",
-// --options "<page>", --screenshot <file.png> --after <seconds>.
+// --options "<page>", --updates <folder>, --screenshot <file.png> --after <seconds>, --control "<type>" (with --open: show the view item's hosted Windows Forms control).
+// --joystick "<name>" [--joystick-x|-y|-z <0..65535>]: a joystick stand-in attached with that deflection.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -52,6 +53,14 @@ namespace Stubs.Host
             if (Arg("site") != null) { StubSite.Current = StubSite.Load(Arg("site")); Configuration.Instance.Reload(); }
             EnvironmentManager.Instance.EnvironmentType = (EnvironmentType)Enum.Parse(typeof(EnvironmentType), Arg("env", "SmartClient"), true);
             Try("Camera stand-ins", () => Stubs.Camera.CameraServer.StartAll(StubSite.Current));
+            // A joystick stand-in, deflected as given: --joystick "<name>" [--joystick-x/-y/-z 0..65535, centre 32767].
+            if (Arg("joystick") != null)
+                SharpDX.DirectInput.StubJoystickDevice.Attach(Arg("joystick")).State = new SharpDX.DirectInput.JoystickState
+                    { X = int.Parse(Arg("joystick-x", "32767")), Y = int.Parse(Arg("joystick-y", "32767")), Z = int.Parse(Arg("joystick-z", "32767")) };
+            // --updates <folder>: the release files (ver.txt, relnote.txt) served by the update stand-in, for the update check.
+            if (Arg("updates") != null) Try("Update server", () => Environment.SetEnvironmentVariable("TELVONEX_UPDATE_URL", Stubs.Updates.UpdateServer.Start(Arg("updates"))));
+            // The client's message bar: the last notice shown in the status line.
+            EnvironmentManager.Instance.RegisterReceiver((m, d, s) => { if (m.Data is SmartClientMessageData n) { Action a = () => Status(n.Message == null ? "" : "Notice: " + n.Message + (n.ButtonText == null ? "" : " [" + n.ButtonText + "]")); if (InvokeRequired) BeginInvoke(a); else a(); } return null; }, new MessageIdFilter(MessageId.SmartClient.SmartClientMessageCommand));
             ClientControl.Instance.SetTheme((ThemeType)Enum.Parse(typeof(ThemeType), Arg("theme", "Dark"), true));
             ClientControl.Instance.ShownWorkSpace = WorkSpace(false);
             ClientControl.Instance.WorkSpaceState = WorkSpaceState.Normal;
@@ -179,6 +188,9 @@ namespace Stubs.Host
                     SaveButton(() => n.ItemManager.ValidateAndSaveUserControl() ? "Saved." : "Not saved.");
                     _leave = () => Try("Release", n.ItemManager.ReleaseUserControl);
                     break;
+                case VideoOS.Platform.Search.SearchAgentPlugin p: // the search form (Search.cs)
+                    var sp = new SearchPanel(p, _tree.Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>()).SelectMany(g => g.Nodes.Cast<TreeNode>()).Select(t => t.Tag).OfType<VideoOS.Platform.Search.SearchUserControlsPlugin>()); Put(sp); _leave = sp.CloseAll;
+                    break;
                 case PluginDefinition d:
                     var uc = Try(d.Name, d.GenerateUserControl);
                     if (uc != null) Put(uc);
@@ -220,7 +232,8 @@ namespace Stubs.Host
             var wi = new WindowInformation { Window = window, ViewAndLayoutItem = view };
             var closers = new List<Action>();
 
-            if (plugin != null)
+            if (plugin != null && Arg("control") != null) Try(Arg("control"), () => closers.Add(HostedControl(Arg("control"), device, window)));
+            else if (plugin != null)
             {
                 var manager = Try(plugin.Name, plugin.GenerateViewItemManager);
                 if (manager == null) return;
@@ -260,6 +273,15 @@ namespace Stubs.Host
             _leave = () => { foreach (var c in closers) Try("Close view", c); };
         }
 
+        /// <summary>--control "type": the product's Windows Forms control that a WPF view item hosts, made on (device, window) and selected, as its WPF wrapper does.</summary>
+        private Action HostedControl(string type, Item device, Item window)
+        {
+            var t = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(type)).First(x => x != null);
+            var c = (Control)Activator.CreateInstance(t, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { device, window }, null);
+            t.GetProperty("Selected")?.SetValue(c, true); Put(c);
+            return () => { t.GetMethod("KillUserControl")?.Invoke(c, null); c.Dispose(); };
+        }
+
         private static System.Windows.UIElement WpfViewItem(ViewItemManager manager, WindowInformation wi, List<Action> closers)
         {
             var wuc = manager.GenerateViewItemWpfUserControl();
@@ -280,7 +302,7 @@ namespace Stubs.Host
                 var content = (e as VideoOS.Platform.Live.LiveContentEventArgs)?.LiveContent;
                 if (content?.Content == null || box.IsDisposed) return;
                 var img = Image.FromStream(new MemoryStream(content.Content));
-                box.BeginInvoke((Action)(() => { var old = box.Image; box.Image = img; old?.Dispose(); addOn.ImageSize = img.Size; }));
+                box.BeginInvoke((Action)(() => { var old = box.Image; box.Image = img; old?.Dispose(); var first = old == null; addOn.ImageSize = img.Size; if (first) addOn.OnLiveStreamInformation(new LiveStreamInformationEventArgs { LiveStreamActive = true, ImageSize = img.Size }); }));
             };
             box.Resize += (s, e) => { addOn.Size = addOn.PaintSize = box.Size; };
             box.MouseClick += (s, e) => addOn.OnMouseClick(e);
@@ -307,7 +329,7 @@ namespace Stubs.Host
             var wanted = Arg("open") ?? Arg("admin") ?? Arg("options");
             if (wanted != null)
             {
-                var node = Find(n => n.Tag != null && n.Text == wanted && (Arg("open") == null ? n.Tag is ItemNode || n.Tag is OptionsDialogPlugin || n.Tag is SettingsPanelPlugin : n.Tag is ViewItemPlugin || n.Tag is Guid));
+                var node = Find(n => n.Tag != null && n.Text == wanted && (Arg("open") == null ? n.Tag is ItemNode || n.Tag is OptionsDialogPlugin || n.Tag is SettingsPanelPlugin : n.Tag is ViewItemPlugin || n.Tag is Guid || n.Tag is VideoOS.Platform.Search.SearchAgentPlugin));
                 if (node != null) _tree.SelectedNode = node; else Status("Not found: " + wanted);
             }
             if (Arg("screenshot") == null) return;

@@ -1,6 +1,6 @@
 # Generates the small data files of stubs/data (frames, audio, metadata). Run once; output is committed.
 import zlib, struct, math, os, json, html
-D = '/work/main/stubs/data'
+D = os.path.dirname(os.path.abspath(__file__))
 def png(path, w, h, pix):
     raw = b''.join(b'\x00' + bytes(sum((pix(x, y) for x in range(w)), ())) for y in range(h))
     def chunk(t, d): return struct.pack('>I', len(d)) + t + d + struct.pack('>I', zlib.crc32(t + d) & 0xffffffff)
@@ -31,14 +31,19 @@ frames('panoramic', 240, 80, 4, panoramic)
 frames('normal', 160, 120, 4, normal)
 frames('ptz', 160, 120, 4, ptz)
 
-def wav(path, seconds, rate, f):
+def wav(path, seconds, rate, f, bits=16):
     n = int(seconds * rate)
-    data = b''.join(struct.pack('<h', max(-32767, min(32767, int(f(i / rate) * 32767)))) for i in range(n))
-    hdr = b'RIFF' + struct.pack('<I', 36 + len(data)) + b'WAVEfmt ' + struct.pack('<IHHIIHH', 16, 1, 1, rate, rate * 2, 2, 16) + b'data' + struct.pack('<I', len(data))
+    if bits == 16:
+        data = b''.join(struct.pack('<h', max(-32767, min(32767, int(f(i / rate) * 32767)))) for i in range(n))
+    else:
+        data = bytes(128 + int(round(f(i / rate) * 127)) for i in range(n))
+    size = bits // 8
+    hdr = b'RIFF' + struct.pack('<I', 36 + len(data)) + b'WAVEfmt ' + struct.pack('<IHHIIHH', 16, 1, 1, rate, rate * size, size, bits) + b'data' + struct.pack('<I', len(data))
     open(path, 'wb').write(hdr + data)
-# 10 s: a 440 Hz tone for 3 s, then quiet; 10 s: "speech" bursts (modulated noise-like tone) twice.
+# 10 s: a 440 Hz tone for 3 s, then quiet; 75 s: loud 5-8 s, soft 10-14 s, silent the rest; 2 s of silence.
 wav(f'{D}/tone.wav', 10, 8000, lambda t: 0.5 * math.sin(2 * math.pi * 440 * t) if t < 3 else 0.001 * math.sin(2 * math.pi * 50 * t))
-wav(f'{D}/speech.wav', 10, 8000, lambda t: (0.4 * math.sin(2 * math.pi * 220 * t) * math.sin(2 * math.pi * 3 * t) if (1 <= t < 3 or 6 <= t < 7.5) else 0.0005))
+wav(f'{D}/stretches.wav', 75, 1000, lambda t: (0.8 if 5 <= t < 8 else 0.1 if 10 <= t < 14 else 0) * math.sin(2 * math.pi * 125 * t), 8)
+wav(f'{D}/silence.wav', 2, 8000, lambda t: 0, 8)
 
 NS = 'xmlns:tt="http://www.onvif.org/ver10/schema" xmlns:wsnt="http://docs.oasis-open.org/wsn/b-2" xmlns:tns1="http://www.onvif.org/ver10/topics" xmlns:tnsaxis="http://www.example.com/event/topics"'
 def event(topic, items, t='2020-01-01T00:00:00Z', source=True):
@@ -49,15 +54,16 @@ def event(topic, items, t='2020-01-01T00:00:00Z', source=True):
 def packets(path, period, lst):
     body = ''.join(f'\n  <packet offset="{o}"><![CDATA[{x}]]></packet>' for o, x in lst)
     open(path, 'w').write(f'<?xml version="1.0" encoding="utf-8"?>\n<!-- Metadata packets played in a loop every {period} s; offset in seconds. -->\n<packets period="{period}">{body}\n</packets>\n')
-plates = [('ABC123', 'SWE', 'Red', 'Volvo', 'V70', 'Car', '1'), ('XYZ789', 'NOR', 'Blue', 'Saab', '9-3', 'Car', '-1'), ('KLM456', 'DNK', 'White', 'Scania', 'R450', 'Truck', '1')]
-lst = []
-for n, (p, c, col, br, mo, ty, di) in enumerate(plates):
-    lst.append((n * 20 + 2, event('tnsaxis:CameraApplicationPlatform/VMMCR', [('text', p), ('country', c), ('car_color', col), ('car_brand', br), ('car_model', mo), ('car_type', ty), ('carMoveDirection', di)])))
-    lst.append((n * 20 + 3, event('tnsaxis:CameraApplicationPlatform/Analysis/ALPRv2', [('plate', p), ('country', c), ('direction', di)])))
-packets(f'{D}/plates.xml', 60, lst)
+# Gate: a Cammra-type reader (VMMCR) reads ABC123 twice as one vehicle (carID groups the reads); Yard: container
+# codes and a Vaxtor-type reader (ALPRv2) that reads XYZ789. Times in UtcTime are stamped by the playback source.
+cam = 'tnsaxis:CameraApplicationPlatform/VMMCR'
+plates = [(2, event(cam, [('carID', 1), ('text', 'ABC123'), ('country', 'SWE'), ('car_color', 'Red'), ('car_brand', 'Volvo'), ('car_model', 'V70'), ('car_type', 'Car'), ('carMoveDirection', 'in')])),
+          (3, event(cam, [('carID', 1), ('text', 'ABC123'), ('country', 'SWE'), ('car_color', 'red'), ('car_brand', 'VOLVO'), ('car_model', 'V70'), ('car_type', 'Car'), ('carMoveDirection', 'in')]))]
+packets(f'{D}/plates.xml', 60, plates)
 conts = [('MSCU1234565', 'MSC', 'MSCU', '40ft', '42G1', 'Geneva', '3'), ('MAEU7654321', 'Maersk', 'MAEU', '20ft', '22G1', 'Copenhagen', '2')]
 packets(f'{D}/containers.xml', 60, [(n * 30 + 5, event('tnsaxis:CameraApplicationPlatform/Analysis/Container',
-    [('ContainerCode', c), ('Owner', o), ('OwnerCode', oc), ('Size', s), ('SizeCode', sc), ('CityCountry', cc), ('Validation', v)])) for n, (c, o, oc, s, sc, cc, v) in enumerate(conts)])
+    [('ContainerCode', c), ('Owner', o), ('OwnerCode', oc), ('Size', s), ('SizeCode', sc), ('CityCountry', cc), ('Validation', v)])) for n, (c, o, oc, s, sc, cc, v) in enumerate(conts)]
+    + [(20, event('tnsaxis:CameraApplicationPlatform/Analysis/ALPRv2', [('plate', 'XYZ789'), ('country', 'Norway'), ('direction', '-1')]))])
 track = []
 for k in range(10):
     obj = {'objects': [{'id': 1, 'x': 0.2 + 0.06 * k, 'y': 0.4, 'width': 0.08, 'height': 0.2, 'tracking': k >= 3}],

@@ -38,7 +38,15 @@ namespace Telvonex.SearchAgents
             Log.Info("Search agents plugin started");
 
             searchAgentPlugins = SearchAgentFactory.Create().ToList();
-            searchUserControlsPlugins = SearchUserControlFactory.Create().ToList();
+            // The edit controls are WPF; where WPF cannot load, the agents still work with the host's own editors.
+            try
+            {
+                searchUserControlsPlugins = SearchUserControlFactory.Create().ToList();
+            }
+            catch (Exception e)
+            {
+                Log.Error("Search filter edit controls not available", e);
+            }
         }
 
         public override void Close()

@@ -163,7 +163,17 @@ namespace GarlaLio
         {
             try
             {
-                settingsPanelPlugins.Add(new OptimizerSettingsPanelPlugin());
+                try
+                {
+                    AddSettingsPanelPlugin();
+                }
+                catch (TypeLoadException e)
+                {
+                    // The settings panel is WPF: where WPF cannot load, the other plug-ins are
+                    // still added.
+                    Log.Error("Settings panel not available", e);
+                }
+
                 // CamDry is added only when the role permission allows operator PTZ control
                 // features.
                 if (new RolePermissionService().IsFeatureEnabled(Features.OperatorControlsPtzCtrlFeatures))
@@ -194,6 +204,11 @@ namespace GarlaLio
             {
                 Tracker.Instance.TrackException(e, "Failed to init SmartClient plugins");
             }
+        }
+
+        private void AddSettingsPanelPlugin()
+        {
+            settingsPanelPlugins.Add(new OptimizerSettingsPanelPlugin());
         }
 
         /// <summary>

@@ -3,7 +3,7 @@
 // item tree built from the site file (stubs/site.json, VideoOS.Platform.StubSite) with item reads, validation,
 // saves and the methods the product invokes (AddRole, role permissions, AddStorage, storage use, AddTimeProfile,
 // AddRecurringAppointment, RemoveTimeProfile, AddRule, AddStream, RemoveStream, ReadPasswordHardware), which
-// change the tree for later reads. ConfigurationServiceHost.Open(url) gives the service bound to the site.
+// change the tree for later reads. ConfigurationServiceHost.Open(url) gives the service of the current site.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -49,7 +49,8 @@ namespace VideoOS.Platform.Proxy.ConfigApi
         /// <summary>
         /// The service of the management server at url ("host", "host:port" or "http://host:port/..."). The host
         /// must be the site's management server (127.0.0.1 and localhost are the same); a port, when given, its
-        /// port. Every service opened on a site shares one tree.
+        /// port. Every service opened on a site shares one tree; a service serves the current site (StubSite.Current),
+        /// so a client the product keeps for the whole process follows a switch to another site.
         /// </summary>
         public static IConfigurationService Open(string url)
         {
@@ -62,11 +63,21 @@ namespace VideoOS.Platform.Proxy.ConfigApi
             bool explicitPort = url.Contains("://") ? !uri.IsDefaultPort || url.Contains(":" + uri.Port) : url.Contains(":");
             if (!SameHost(uri.Host, ms.HostName) || (explicitPort && uri.Port != ms.Port && uri.Port != 80))
                 throw new InvalidOperationException($"No management server at {url}");
-            lock (sync)
+            return new ConfigurationService();
+        }
+
+        /// <summary>The tree of the current site, built on first use.</summary>
+        internal static ConfigurationTree CurrentTree
+        {
+            get
             {
-                if (tree == null || tree.Site != site)
-                    tree = new ConfigurationTree(site);
-                return new ConfigurationService(tree);
+                lock (sync)
+                {
+                    var site = StubSite.Current;
+                    if (tree == null || tree.Site != site)
+                        tree = new ConfigurationTree(site);
+                    return tree;
+                }
             }
         }
 
@@ -80,8 +91,7 @@ namespace VideoOS.Platform.Proxy.ConfigApi
     /// <summary>A client's view of the shared tree; every call is served under the tree's lock.</summary>
     internal class ConfigurationService : IConfigurationService
     {
-        private readonly ConfigurationTree tree;
-        public ConfigurationService(ConfigurationTree tree) { this.tree = tree; }
+        private ConfigurationTree tree => ConfigurationServiceHost.CurrentTree;
 
         public ConfigurationItem GetItem(string path) { lock (tree) return tree.Find(path).ToItem(); }
         public ConfigurationItem[] GetChildItems(string path) { lock (tree) return tree.Find(path).Children.Select(c => c.ToItem()).ToArray(); }
@@ -246,8 +256,9 @@ namespace VideoOS.Platform.Proxy.ConfigApi
         /// <summary>Null when the value fits the stored property's type and bounds, else the error text.</summary>
         private static string CheckValue(Property stored, string value)
         {
+            // A read-only value sent back (e.g. from an item read before a method changed it) is ignored, as Apply does.
             if (!stored.IsSettable)
-                return value == stored.Value ? null : $"{stored.DisplayName} cannot be changed";
+                return null;
             var bounds = stored.ValueTypeInfos ?? new ValueTypeInfo[0];
             string min = bounds.FirstOrDefault(b => b.Name == "MinValue")?.Value, max = bounds.FirstOrDefault(b => b.Name == "MaxValue")?.Value;
             switch (stored.ValueType)

@@ -73,7 +73,9 @@ namespace VideoOS.Platform.Proxy.ConfigApi
                 rsNode.Properties.Add(Fixed("PortNumber", rs.Port.ToString(CultureInfo.InvariantCulture)));
                 var hwFolder = Folder(rsNode, "HardwareFolder", "Hardware");
                 var storageFolder = Folder(rsNode, "StorageFolder", "Storages");
-                var storage = AddStorageNode(storageFolder, "Local default", "Default storage", @"C:\MediaDatabase", "10080", "500000", "False");
+                // The recording server keeps its default storage on this computer's disk (the site's servers run here).
+                var diskPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "MediaDatabase");
+                var storage = AddStorageNode(storageFolder, "Local default", "Default storage", diskPath, "10080", "500000", "False");
                 storage["IsDefault"] = "True";
 
                 foreach (var hw in Site.Hardware.Where(h => h.RecordingServerId == rs.Id))
@@ -166,13 +168,11 @@ namespace VideoOS.Platform.Proxy.ConfigApi
             d.Properties.Add(Fixed("Channel", device.Channel.ToString(CultureInfo.InvariantCulture)));
             d.Properties.Add(P("RecordingEnabled", "True", "Boolean", "Recording enabled"));
             d.Properties.Add(Fixed("RecordingStorage", storagePath));
-            if (itemType == "Camera")
-            {
-                d.Properties.Add(Range(P("CoverageDirection", "0", "Double", "Direction"), "0", "1"));
-                d.Properties.Add(Range(P("CoverageDepth", "0", "Double", "Depth"), "0", "100000"));
-                d.Properties.Add(Range(P("CoverageFieldOfView", "0", "Double", "Field of view"), "0", "1"));
-                d.Properties.Add(P("GisPoint", "POINT EMPTY", "String", "Position"));
-            }
+            // Every device has a map position and coverage (camera, microphone, speaker, metadata, input).
+            d.Properties.Add(Range(P("CoverageDirection", "0", "Double", "Direction"), "0", "1"));
+            d.Properties.Add(Range(P("CoverageDepth", "0", "Double", "Depth"), "0", "100000"));
+            d.Properties.Add(Range(P("CoverageFieldOfView", "0", "Double", "Field of view"), "0", "1"));
+            d.Properties.Add(P("GisPoint", "POINT EMPTY", "String", "Position"));
             return d;
         }
 
@@ -312,8 +312,8 @@ namespace VideoOS.Platform.Proxy.ConfigApi
         private Node RecordingServerOf(Node device)
         {
             var hw = index.TryGetValue(device.ParentPath ?? "", out var h) ? h : null;
-            var hwFolderPath = hw?.ParentPath;
-            return hwFolderPath != null && index.TryGetValue(hwFolderPath, out var rs) ? rs : null;
+            var hwFolder = hw?.ParentPath != null && index.TryGetValue(hw.ParentPath, out var f) ? f : null;
+            return hwFolder?.ParentPath != null && index.TryGetValue(hwFolder.ParentPath, out var rs) ? rs : null;
         }
 
         private IEnumerable<Node> AllDevices() => index.Values.Where(n => DeviceTypes.Contains(n.ItemType)).Distinct();

@@ -100,8 +100,9 @@ namespace VideoOS.Platform.Client
 
         public virtual void PropertiesLoaded() { }
         public virtual ViewItemUserControl GenerateViewItemUserControl() => null;
-        public virtual ViewItemWpfUserControl GenerateViewItemWpfUserControl() => null;
         public virtual IEnumerable<TimelineSequenceSource> TimelineSequenceSources => Enumerable.Empty<TimelineSequenceSource>();
+        // Last: Mono reads the signatures of the virtuals before an overridden one, and this one's does not load without WPF.
+        public virtual ViewItemWpfUserControl GenerateViewItemWpfUserControl() => null;
     }
 
     /// <summary>The Windows Forms control of a view item.</summary>
@@ -304,10 +305,11 @@ namespace VideoOS.Platform.Client
             return Tuple.Create(Clamp((point.X - offX) / paint.Width), Clamp((point.Y - offY) / paint.Height));
         }
 
-        private readonly Dictionary<Guid, System.Windows.UIElement> _overlays = new Dictionary<Guid, System.Windows.UIElement>();
+        // Typed object so that the class loads under Mono (no WPF); the values are WPF UIElements.
+        private readonly Dictionary<Guid, object> _overlays = new Dictionary<Guid, object>();
 
         /// <summary>The WPF elements laid over the image, by overlay id (the host program draws them).</summary>
-        public IReadOnlyDictionary<Guid, System.Windows.UIElement> Overlays => _overlays;
+        public IReadOnlyDictionary<Guid, object> Overlays => _overlays;
 
         /// <summary>Lays a WPF element over the image on a layer; returns the id to remove it with.</summary>
         public Guid SetOverlay(System.Windows.UIElement overlay, int layer, bool visible, bool scaleToImage, bool hitTestVisible,

@@ -141,7 +141,9 @@ namespace VideoOS.Platform.Data
         {
             if (p == null || p.Value.Time < Recordings.Start || p.Value.Time > Recordings.End) return null;
             _cursor = p.Value.Time;
-            return new MetadataPlaybackData { DateTime = p.Value.Time.ToLocalTime(), Content = new MetadataContent(p.Value.Xml) };
+            // The recorded events carry the time they were recorded at (the file holds a placeholder).
+            var xml = System.Text.RegularExpressions.Regex.Replace(p.Value.Xml, "UtcTime=\"[^\"]*\"", "UtcTime=\"" + p.Value.Time.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'", System.Globalization.CultureInfo.InvariantCulture) + "\"");
+            return new MetadataPlaybackData { DateTime = p.Value.Time.ToLocalTime(), Content = new MetadataContent(xml) };
         }
 
         public MetadataPlaybackData GetNext(DateTime time) => Make(_file.Next(time.ToUniversalTime() < Recordings.Start ? Recordings.Start : time.ToUniversalTime(), true));

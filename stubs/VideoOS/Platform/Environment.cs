@@ -161,7 +161,7 @@ namespace VideoOS.Platform
                     using (var wc = new WebClient())
                     {
                         wc.Credentials = new NetworkCredential(hw.UserName, hw.Password);
-                        var url = new Uri(new Uri(hw.Address), path);
+                        var url = new Uri(new Uri(hw.Address), path + (verb == "GET" && !string.IsNullOrEmpty(command.Parameter) ? "?" + command.Parameter : ""));
                         response.Response = verb == "POST" ? wc.UploadString(url, command.Parameter ?? "") : wc.DownloadString(url);
                     }
                     response.Success = true;

@@ -278,6 +278,7 @@ namespace VideoOS.Platform
         public void SaveOptionsConfiguration(Guid id, bool userPrivate, XmlNode node)
         {
             var doc = new XmlDocument();
+            if (node is XmlDocument whole) node = whole.DocumentElement; // a whole document is stored as its root element
             if (node != null) doc.AppendChild(doc.ImportNode(node, true));
             else doc.AppendChild(doc.CreateElement("empty"));
             doc.Save(OptionsFile(id, userPrivate));

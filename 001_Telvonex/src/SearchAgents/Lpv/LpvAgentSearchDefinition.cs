@@ -141,8 +141,9 @@ namespace Telvonex.SearchAgents.Lpv
 
                         // A filter type with no values adds no condition, so an empty multi-select
                         // does not exclude every event.
+                        // Direction is never matched partially: "1" (in) is part of "-1" (out).
                         if (valueList.Any())
-                            conditions.Add(new Condition(metadataKey, valueList, true, true));
+                            conditions.Add(new Condition(metadataKey, valueList, input.Key != SearchFilterType.Direction, true));
                     }
                 }
                 eventRules.Add(new EventRule("LPR", acap.EventTopic, null, conditions));

@@ -88,15 +88,15 @@ namespace CustomTransform.TransformTable
         }
 
         /// <summary>
-        /// Non-success HTTP status codes throw WebException from GetResponse. The response and
-        /// reader are never disposed.
+        /// Non-success HTTP status codes throw WebException from GetResponse. The response is
+        /// disposed, so its connection goes back to the pool.
         /// </summary>
         public string CallGetMethod(string path, string query)
         {
             var request = CreateHttpWebRequest(path, query);
-            var response = (HttpWebResponse)request.GetResponse();
-            var respStream = new StreamReader(response.GetResponseStream());
-            return respStream.ReadToEnd();
+            using (var response = (HttpWebResponse)request.GetResponse())
+            using (var respStream = new StreamReader(response.GetResponseStream()))
+                return respStream.ReadToEnd();
         }
 
         /// <summary>
@@ -114,9 +114,9 @@ namespace CustomTransform.TransformTable
             // The request stream must be closed before GetResponse, or the request is never
             // completed.
             requestStream.Close();
-            var response = (HttpWebResponse)request.GetResponse();
-            var respStream = new StreamReader(response.GetResponseStream());
-            return respStream.ReadToEnd();
+            using (var response = (HttpWebResponse)request.GetResponse())
+            using (var respStream = new StreamReader(response.GetResponseStream()))
+                return respStream.ReadToEnd();
         }
 
         /// <summary>

@@ -33,7 +33,8 @@ using PelreTro.Client.Forms;
 using Telvonex.OptimizerCommon.DriverCommands;
 using System.Text.RegularExpressions;
 using System.Diagnostics;
-using Client.Application.Hotkeys;
+using Client.Application.Hotkey;
+using Client.Application.Hotkey.Private;
 using Telvonex.LoggerRegistryConfig;
 using Telvonex.OptimizerCommon.UI.Elements;
 using Telvonex.ApplicationTracking;
@@ -594,7 +595,7 @@ namespace PelreTro.Client
 
             _fetchThread.Start();
             myWindow = pictureBox.Handle;
-            WelviTor.JoystickStart(System.Windows.Application.Current.MainWindow);
+            WelviTor.JoystickStart(JoystickWindow());
             WelviTor.JoystickMove += OnJoystickMove;
             if (WelviTor.IsDeviceAttached())
             {
@@ -622,6 +623,25 @@ namespace PelreTro.Client
             }
 
         }
+
+        /// <summary>
+        /// The client's main window for the joystick; where WPF is not there (Mono), the handle of
+        /// this view's own window.
+        /// </summary>
+        private object JoystickWindow()
+        {
+            try
+            {
+                return WpfMainWindow();
+            }
+            catch (Exception)
+            {
+                return myWindow;
+            }
+        }
+
+        /// <summary>In its own method: under Mono WPF does not load.</summary>
+        private static object WpfMainWindow() => System.Windows.Application.Current.MainWindow;
 
         void ReadFPSAndResolution()
         {
@@ -3846,6 +3866,12 @@ namespace PelreTro.Client
         #region HandleResponse
         public void HandleResponse(Telvonex.OptimizerCommon.DriverCommands.Response response)
         {
+            // The response comes on a message thread: the renderer, menu and timer are set up on the UI thread.
+            if (InvokeRequired)
+            {
+                BeginInvoke(new Action(() => HandleResponse(response)));
+                return;
+            }
             string errorMessage;
             if (response.IsError == true)
             {

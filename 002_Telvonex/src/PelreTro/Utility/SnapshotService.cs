@@ -40,7 +40,7 @@ namespace PelreTro.Utility
             // A copy is kept for GetBitmap before the caller's bitmap is disposed. The caller must
             // not use bm after this call.
             this.bitmap = new Bitmap(bm);
-            this.bitmap.Save(path + @"\" + fileName, ImageFormat.Png);
+            this.bitmap.Save(Path.Combine(path, fileName), ImageFormat.Png);
             bm.Dispose();
             return true;
         }

@@ -739,7 +739,8 @@ namespace GarlaLio.Client
                 await this.LoadPtzPresetsAsync(ct);
             }
 
-            if (isMechanicalPtz)
+            // Autotracking is offered behind its feature flag.
+            if (isMechanicalPtz && FeatureFlags.PtzAutotracking)
             {
                 var apiDiscoveryService = new ApiDiscoveryService(this.deviceDriver);
                 var autotrackingConfiguration = new AutotrackingConfiguration(apiDiscoveryService);

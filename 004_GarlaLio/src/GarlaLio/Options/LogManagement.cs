@@ -59,7 +59,7 @@ namespace GarlaLio.Options
                 // or other escaped characters resolve to a real path.
                 string executingAssemblyLocation = new UriBuilder(Assembly.GetExecutingAssembly().CodeBase).Path;
                 string directoryName = Path.GetDirectoryName(Uri.UnescapeDataString(executingAssemblyLocation));
-                string adminTasksPath = directoryName + @"\" + AdminTasksFileName;
+                string adminTasksPath = Path.Combine(directoryName, AdminTasksFileName);
                 return new FileInfo(adminTasksPath);
             }
         }
@@ -93,7 +93,7 @@ namespace GarlaLio.Options
                 {
                     // Each entry has the form "key"|1 or 0|"folder\file"; entries for components
                     // that are not user controlled are left out.
-                    args += string.Format(" \"{0}\"|{1}|\"{2}\"", configuration.Key, enable ? "1" : "0", ComponentsLogDirectory + @"\" + configuration.DefaultLogFilename);
+                    args += string.Format(" \"{0}\"|{1}|\"{2}\"", configuration.Key, enable ? "1" : "0", Path.Combine(ComponentsLogDirectory.FullName, configuration.DefaultLogFilename));
                 }
 
                 Log.Debug(AdminTasksExecutable.FullName + " " + args);

@@ -33,12 +33,12 @@ namespace GarlaLio.PtzAutotracking
         private readonly Item metadata;
         private readonly Item window;
         private readonly IAutotrackingService autotrackingService;
-        private readonly ShapeManager shapeManager = new ShapeManager();
+        private readonly ShapeManager shapeManager = CreateShapeManager();
         private readonly DockingData statusDocking = new DockingData { Horizontal = DockStyle.Right, Vertical = DockStyle.Top };
 
         private MetadataListener metadataListener;
         private ImageViewerAddOn imageViewerAddOn;
-        private AutotrackingStatusUserControl statusUserControl;
+        private dynamic statusUserControl; // an AutotrackingStatusUserControl (WPF): typed dynamic so this class loads without WPF
         private JoystickController joystickController;
         private Guid shapesOverlayId = Guid.Empty;
         private Guid statusOverlayId = Guid.Empty;
@@ -76,6 +76,34 @@ namespace GarlaLio.PtzAutotracking
         /// Lays the shapes and the status panel over the viewer. A later viewer replaces the
         /// earlier one.
         /// </summary>
+        /// <summary>
+        /// Makes the shape manager; null where WPF is missing (the overlay is then not drawn, while starting
+        /// and stopping tracking still works).
+        /// </summary>
+        private static ShapeManager CreateShapeManager()
+        {
+            try
+            {
+                return NewShapeManager();
+            }
+            catch (Exception e) when (e is TypeLoadException || e is System.IO.FileNotFoundException)
+            {
+                Log.Debug("PTZ autotracking: no overlay shapes: " + e.Message);
+                return null;
+            }
+        }
+
+        private static ShapeManager NewShapeManager() => new ShapeManager();
+
+        /// <summary>Runs a step on the overlay's WPF elements; skipped when they could not be made.</summary>
+        private void OnOverlay(Action step)
+        {
+            if (this.shapeManager != null)
+            {
+                step();
+            }
+        }
+
         public void SetImageViewer(ImageViewerAddOn viewerAddOn)
         {
             if (viewerAddOn == this.imageViewerAddOn)
@@ -85,21 +113,20 @@ namespace GarlaLio.PtzAutotracking
 
             this.RemoveOverlays();
             this.imageViewerAddOn = viewerAddOn;
-            this.shapeManager.SetImageViewer(viewerAddOn);
+            this.shapeManager?.SetImageViewer(viewerAddOn);
             if (viewerAddOn == null)
             {
                 return;
             }
 
-            this.imageViewerAddOn.MouseClickEvent += this.ImageViewerAddOn_MouseClickEvent;
-
-            this.shapeManager.Canvas.Dispatcher.Invoke(() =>
+            this.OnOverlay(() => this.shapeManager.Canvas.Dispatcher.Invoke(() =>
             {
+                this.imageViewerAddOn.MouseClickEvent += this.ImageViewerAddOn_MouseClickEvent;
                 this.statusUserControl = this.statusUserControl ?? new AutotrackingStatusUserControl();
                 this.statusUserControl.VM.IsAutotrackingEnabled = this.autotrackingEnabled;
                 this.shapesOverlayId = this.imageViewerAddOn.SetOverlay(this.shapeManager.Canvas, ShapesOverlayLayer, this.autotrackingEnabled, true, true, 1.0, DockStyle.None, DockStyle.None, 0, 0);
                 this.statusOverlayId = this.imageViewerAddOn.SetOverlay(this.statusUserControl, StatusOverlayLayer, true, false, false, 1.0, this.statusDocking.Horizontal, this.statusDocking.Vertical, 8, 8);
-            });
+            }));
 
             try
             {
@@ -149,7 +176,7 @@ namespace GarlaLio.PtzAutotracking
             this.tracker.TrackEvent("PTZ Autotracking " + (this.autotrackingEnabled ? "On" : "Off"));
 
             this.metadataListener?.ActivateMetadataLiveContent(this.autotrackingEnabled);
-            this.shapeManager.Canvas.Dispatcher.Invoke(() =>
+            this.OnOverlay(() => this.shapeManager.Canvas.Dispatcher.Invoke(() =>
             {
                 if (!this.autotrackingEnabled)
                 {
@@ -162,7 +189,7 @@ namespace GarlaLio.PtzAutotracking
                     this.statusUserControl.VM.IsAutotrackingEnabled = this.autotrackingEnabled;
                     this.statusUserControl.VM.IsTracking = false;
                 }
-            });
+            }));
         }
 
         private void RemoveOverlays()
@@ -181,7 +208,7 @@ namespace GarlaLio.PtzAutotracking
             }
 
             var viewer = this.imageViewerAddOn;
-            this.shapeManager.Canvas.Dispatcher.Invoke(() =>
+            this.OnOverlay(() => this.shapeManager.Canvas.Dispatcher.Invoke(() =>
             {
                 if (this.shapesOverlayId != Guid.Empty)
                 {
@@ -192,7 +219,7 @@ namespace GarlaLio.PtzAutotracking
                 {
                     viewer.RemoveOverlay(this.statusOverlayId);
                 }
-            });
+            }));
             this.shapesOverlayId = Guid.Empty;
             this.statusOverlayId = Guid.Empty;
             this.imageViewerAddOn = null;
@@ -200,7 +227,7 @@ namespace GarlaLio.PtzAutotracking
 
         private void MetadataListener_OnSendMetadataCommand(object sender, SendMetadataArgs args)
         {
-            this.shapeManager.Canvas.Dispatcher.BeginInvoke((Action)(() =>
+            this.OnOverlay(() => this.shapeManager.Canvas.Dispatcher.BeginInvoke((Action)(() =>
             {
                 this.shapeManager.Update(args.Metadata);
                 if (this.statusUserControl != null)
@@ -208,19 +235,19 @@ namespace GarlaLio.PtzAutotracking
                     this.statusUserControl.VM.HasConnectionError = false;
                     this.statusUserControl.VM.IsTracking = args.Metadata.Tracking;
                 }
-            }));
+            })));
         }
 
         private void MetadataListener_OnNoLiveContentReceived(object sender, EventArgs e)
         {
-            this.shapeManager.Canvas.Dispatcher.BeginInvoke((Action)(() =>
+            this.OnOverlay(() => this.shapeManager.Canvas.Dispatcher.BeginInvoke((Action)(() =>
             {
                 this.shapeManager.Clear();
                 if (this.statusUserControl != null)
                 {
                     this.statusUserControl.VM.HasConnectionError = true;
                 }
-            }));
+            })));
         }
 
         /// <summary>

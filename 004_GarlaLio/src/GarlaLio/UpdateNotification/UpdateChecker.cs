@@ -1,13 +1,17 @@
 namespace GarlaLio.UpdateNotification
 {
     using System;
+    using System.Collections.Generic;
     using System.ComponentModel;
+    using System.Threading;
     using System.Threading.Tasks;
     using Telvonex.ApplicationTracking;
     using Telvonex.LoggerRegistryConfig;
     using Telvonex.OptimizerCommon;
+    using Telvonex.OptimizerCommon.UI.Elements;
     using Telvonex.OptimizerCommon.Util;
     using GarlaLio.UpdateNotification.Private;
+    using VideoOS.Platform.Messaging;
 
     /// <summary>
     /// Looks for a newer release shortly after start and then once a day. A newer version is
@@ -27,6 +31,10 @@ namespace GarlaLio.UpdateNotification
         private static readonly RegistryService registryService = new RegistryService(@"SOFTWARE\Telvonex Communications\TELVONEX Optimizer for Milestone XProtect");
 
         private readonly ActionScheduler scheduler = new ActionScheduler();
+        // The notification and the window are shown on the thread that made the checker (the
+        // client's UI thread); the check itself runs on a pool thread.
+        private readonly SynchronizationContext uiContext = SynchronizationContext.Current;
+        private SmartClientNotification notification;
         private bool disposed;
 
         public UpdateChecker()
@@ -57,6 +65,7 @@ namespace GarlaLio.UpdateNotification
         {
             disposed = true;
             scheduler.CancelSchedule(ScheduleId);
+            notification?.Dispose();
         }
 
         /// <summary>
@@ -92,7 +101,7 @@ namespace GarlaLio.UpdateNotification
             scheduler.Schedule(ScheduleId, Check, DateTime.Now + CheckInterval);
         }
 
-        private async Task CheckAsync()
+        internal async Task CheckAsync()
         {
             IUpgradeService upgradeService = await CreateUpgradeServiceAsync();
             if (upgradeService == null)
@@ -122,6 +131,31 @@ namespace GarlaLio.UpdateNotification
 
             registryService.WriteString(NotifiedVersionName, latest.ToString(), true);
             Tracker.Instance.TrackEvent("Update Notification Shown", "Version", latest.ToString());
+            if (uiContext != null)
+            {
+                uiContext.Post(_ => ShowNotification(latest, changes), null);
+            }
+            else
+            {
+                ShowNotification(latest, changes);
+            }
+        }
+
+        /// <summary>
+        /// The client's notice of the new version, whose button opens the release notes again,
+        /// and the window with the release notes.
+        /// </summary>
+        private void ShowNotification(Version latest, List<ReleaseNoteChange> changes)
+        {
+            if (disposed)
+            {
+                return;
+            }
+
+            notification?.Dispose();
+            notification = new SmartClientNotification(this);
+            notification.OnButtonClicked += (sender, e) => new FullReleaseWindow(changes).Show();
+            notification.Show(string.Format(Properties.Resources.NotificationUpdate, latest), SmartClientMessageDataType.Information, Properties.Resources.NotificationButtonView);
             new FullReleaseWindow(changes).Show();
         }
 

@@ -10,7 +10,10 @@ namespace Telvonex.OptimizerCommon
     [Localizable(false)]
     internal class Settings
     {
-        static IRegistryService registryService = new RegistryService("SOFTWARE\\Telvonex Communications\\TELVONEX Optimizer for Milestone XProtect");
+        /// <summary>The settings' key; AdminTasks.exe writes the usage data values under it.</summary>
+        internal const string RegistryPath = "SOFTWARE\\Telvonex Communications\\TELVONEX Optimizer for Milestone XProtect";
+
+        static IRegistryService registryService = new RegistryService(RegistryPath);
 
         /// <summary>
         /// Reads the registry directly, but writes go through AdminTasksHelper, so a set value may

@@ -24,7 +24,7 @@ namespace Telvonex.OptimizerCommon.Util
         /// "%20" back into spaces so paths with spaces still match the file on disk.
         /// </summary>
         public static FileInfo AdminTasksExecutable =>
-            new FileInfo(Path.GetDirectoryName(Uri.UnescapeDataString(new UriBuilder(Assembly.GetExecutingAssembly().CodeBase).Path)) + "\\AdminTasks.exe");
+            new FileInfo(Path.Combine(Path.GetDirectoryName(Uri.UnescapeDataString(new UriBuilder(Assembly.GetExecutingAssembly().CodeBase).Path)), "AdminTasks.exe"));
 
         /// <summary>
         /// Lives in the folder read from the registry; if that value is missing the path collapses
@@ -37,7 +37,7 @@ namespace Telvonex.OptimizerCommon.Util
         /// The elevated process writes its error text here so the non-elevated caller can read it
         /// back after a non-zero exit code.
         /// </summary>
-        private static FileInfo RemoteLogFile => new FileInfo($"{Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData)}\\Telvonex Communications\\TELVONEX Optimizer\\AdminTask.log");
+        private static FileInfo RemoteLogFile => new FileInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Telvonex Communications", "TELVONEX Optimizer", "AdminTask.log"));
 
         public static bool UpdateUsageDataSetting(string type, bool enable)
         {

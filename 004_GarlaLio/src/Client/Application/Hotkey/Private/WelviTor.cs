@@ -45,7 +45,7 @@ namespace Client.Application.Hotkey.Private
         private const int PublicOverlap = 50;   // external: allow some amount of jump
         private static readonly ConcurrentDictionary<int, WelviTorDevice> JoystickDevices = new ConcurrentDictionary<int, WelviTorDevice>();
 
-        private static Window mainWindow;
+        private static object mainWindow; // a WPF Window, or a window handle (IntPtr) where WPF is not there
         private static BackgroundWorker joystickPollWorker;
         private enum TelvonexIndex
         {
@@ -68,9 +68,15 @@ namespace Client.Application.Hotkey.Private
         /// Start method for handling joystick
         /// </summary>
         /// <param name="parentWindow">Parent window</param>
-        public static void JoystickStart(Window parentWindow)
+        public static void JoystickStart(object parentWindow)
         {
             Log.Info("JoystickStart");
+
+            // Both joystick users (dewarp view, autotracking) start it: only one worker runs.
+            if (joystickPollWorker != null)
+            {
+                return;
+            }
 
             if (parentWindow != null)
             {
@@ -132,7 +138,7 @@ namespace Client.Application.Hotkey.Private
         /// Main method for searching for joysticks
         /// </summary>
         /// <param name="parentWindow">Parent window</param>
-        private static void InitiateJoystick(Window parentWindow)
+        private static void InitiateJoystick(object parentWindow)
         {
             Log.Info("InitiateJoystick");
             try
@@ -149,7 +155,7 @@ namespace Client.Application.Hotkey.Private
         /// Scans for any attached joystick devices
         /// </summary>
         /// <param name="parentWindow">Parent window</param>
-        private static void JoystickSearch(Window parentWindow)
+        private static void JoystickSearch(object parentWindow)
         {
             Log.Info("JoystickSearch");
 
@@ -185,7 +191,7 @@ namespace Client.Application.Hotkey.Private
 
             Log.Info("Devices found");
 
-            var hwndHandle = new WindowInteropHelper(parentWindow).Handle;
+            var hwndHandle = parentWindow is IntPtr windowHandle ? windowHandle : WpfWindowHandle(parentWindow);
 
             foreach (var deviceInstance in deviceInstances)
             {
@@ -226,6 +232,9 @@ namespace Client.Application.Hotkey.Private
                 JoystickDevices.TryAdd(welviTorDevice.GetHashCode(), welviTorDevice);
             }
         }
+
+        /// <summary>In its own method: under Mono WPF does not load.</summary>
+        private static IntPtr WpfWindowHandle(object window) => new WindowInteropHelper((Window)window).Handle;
 
         private static bool HasPropertyOf(DeviceObjectInstance deviceObject, DeviceObjectTypeFlags flags)
         {
@@ -285,6 +294,9 @@ namespace Client.Application.Hotkey.Private
                     JoystickDevices.TryRemove(keyToRemove.Key, out removedDevice);
                 }
             }
+
+            // Cleared so that JoystickStart can start a new worker once this loop has ended.
+            joystickPollWorker = null;
         }
 
         /// <summary>

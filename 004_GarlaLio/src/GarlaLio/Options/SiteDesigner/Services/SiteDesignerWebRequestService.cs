@@ -8,9 +8,10 @@ namespace GarlaLio.Options.SiteDesigner.Services
     internal class SiteDesignerWebRequestService : ISiteDesignerWebRequestService
     {
         /// <summary>
-        /// The access code is appended unencoded as the token query value.
+        /// The access code is appended unencoded as the token query value. Taken from the environment
+        /// variable TELVONEX_SITEDESIGNER_URL when it is set, so runs can point at another server.
         /// </summary>
-        private const string Url = "https://sitedesigner.example/external-api/project/settings/v1?token=";
+        private static string Url => System.Environment.GetEnvironmentVariable("TELVONEX_SITEDESIGNER_URL") ?? "https://sitedesigner.example/external-api/project/settings/v1?token=";
 
         public async Task<string> RequestProjectDataAsync(string accessCode, CancellationToken ct = default(CancellationToken))
         {

@@ -135,9 +135,9 @@ namespace GarlaLio.Options.SiteDesigner.UI
             catch (Exception e)
             {
                 Log.Error("Error when fetching and processing Site designer settings file", e);
-                errorToolTip.SetToolTip(designStatusPicBox, Resources.SiteDesignerSiteDesignerGenericErrorMessage);
-                // Rethrown so the tracked task faults. ShowDesignImportResult is skipped on this
-                // path, which leaves the tooltip set but the mark hidden.
+                // The warning mark is shown with the message (it stayed hidden before), then the
+                // exception is rethrown so the tracked task faults.
+                ShowDesignImportResult(Resources.SiteDesignerSiteDesignerGenericErrorMessage);
                 throw;
             }
 

@@ -1,0 +1,303 @@
+// Tests of the microphone view item (part 004, issue 8) through its own code: the plug-in's manager picks and keeps
+// a microphone; MicrophoneViewUserControl (the Windows Forms control that the WPF wrapper hosts) shows the live level,
+// drives the client's audio player and, in playback, the indicator; the timeline source marks the sound.
+// Sound from the site's WAV files (stubs/data): Lobby tone.wav (tone 0-3 s of 10 s), Parking stretches.wav (sound
+// 5-8 s loud and 10-14 s softer, of 75 s), Yard silence.wav. Controls live on one UI thread; run under `xvfb-run -a`.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using GarlaLio.MicrophoneView;
+using GarlaLio.MicrophoneView.AudioChart;
+using GarlaLio.MicrophoneView.Timeline;
+using GarlaLio.MicrophoneView.Visualization;
+using VideoOS.Platform;
+using VideoOS.Platform.Client;
+using VideoOS.Platform.Messaging;
+using VideoOS.Platform.Proxy.Alarm;
+using VideoOS.Platform.UI;
+using Xunit;
+
+namespace Telvonex.Tests
+{
+    public class MicrophoneTests : IDisposable
+    {
+        private static readonly Guid Lobby = new Guid("50000000-0000-0000-0000-000000000001");
+        private static readonly Guid Parking = new Guid("50000000-0000-0000-0000-000000000002");
+        private static readonly Guid Yard = new Guid("50000000-0000-0000-0000-000000000003");
+        private const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+        // A whole past hour; the files loop from 2020-01-01 00:00 UTC and 75 s divides an hour, so each hour starts a loop.
+        private static readonly DateTime Hour = new DateTime(DateTime.UtcNow.Year, DateTime.UtcNow.Month, DateTime.UtcNow.Day, DateTime.UtcNow.Hour, 0, 0, DateTimeKind.Utc).AddHours(-2);
+        private Form form;
+        private MicrophoneViewUserControl control;
+
+        public MicrophoneTests() => ClientControl.Instance.SetTheme(ThemeType.Dark);
+
+        public void Dispose()
+        {
+            if (form != null) Ui.Run(() => { control.KillUserControl(); form.Dispose(); });
+            ClientControl.Instance.ShownWorkSpace = WorkSpace(false);
+        }
+
+        private static Item Mic(Guid id) => Configuration.Instance.GetItem(id, Kind.Microphone);
+
+        private static Item WorkSpace(bool playback) => new Item(new FQID(EnvironmentManager.Instance.MasterSite.ServerId,
+            playback ? ClientControl.PlaybackBuildInWorkSpaceId : ClientControl.LiveBuildInWorkSpaceId, Kind.View), playback ? "Playback" : "Live");
+
+        private static T Field<T>(object o, string name) => (T)(o as Type ?? o.GetType()).GetField(name, Any).GetValue(o is Type ? null : o);
+
+        /// <summary>
+        /// The view item's manager as the client makes it (view item id, stored properties). Under Mono its WPF part,
+        /// MicrophoneViewItemManager (which the plug-in makes), does not load: its microphone part is made instead.
+        /// </summary>
+        private static MicrophoneViewItemManagerBase Manager(Guid viewItemId)
+        {
+            var manager = new MicrophoneViewItemManagerBase();
+            manager.FQID = new FQID(EnvironmentManager.Instance.MasterSite.ServerId, viewItemId, Kind.View);
+            manager.LoadProperties();
+            manager.PropertiesLoaded();
+            return manager;
+        }
+
+        /// <summary>The control as the WPF wrapper's Init makes it: on the microphone and the window, then selected.</summary>
+        private void Show(Guid mic, bool playback)
+        {
+            Ui.Run(() =>
+            {
+                ClientControl.Instance.ShownWorkSpace = WorkSpace(playback);
+                var window = new Item(new FQID(EnvironmentManager.Instance.MasterSite.ServerId, Guid.NewGuid(), Kind.Window), "Main window");
+                control = new MicrophoneViewUserControl(Mic(mic), window) { Dock = DockStyle.Fill };
+                form = new Form { Width = 400, Height = 300 };
+                form.Controls.Add(control);
+                form.Show();
+                control.Selected = true;
+            });
+        }
+
+        /// <summary>What the client's timeline gets from the view item's source for the given hours.</summary>
+        private static List<TimelineSourceQueryResult> Timeline(TimelineSequenceSource source, params DateTime[] hours)
+        {
+            var results = new List<TimelineSourceQueryResult>();
+            var done = new CountdownEvent(hours.Length);
+            EventHandler<TimelineSequenceSourceEventArgs> got = (s, e) => { lock (results) results.AddRange(e.Results); foreach (var r in e.Results) done.Signal(); };
+            source.SequencesRetrieved += got;
+            source.StartGetSequences(hours.Select(h => new TimeInterval(h, h.AddHours(1))));
+            Assert.True(done.Wait(20000));
+            source.SequencesRetrieved -= got;
+            return results;
+        }
+
+        /// <summary>The manager's microphone choice, with the user answering the item picker if it opens: the named item, or cancel (null).</summary>
+        private static (bool selected, bool asked) Select(MicrophoneViewItemManagerBase manager, string pick) => Ui.Get(() =>
+        {
+            var asked = false;
+            using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    var picker = Application.OpenForms.OfType<ItemPickerForm>().FirstOrDefault(f => f.Visible);
+                    if (picker == null) return;
+                    asked = true; timer.Stop();
+                    var tree = Ui.All<TreeView>(picker).Single();
+                    tree.SelectedNode = Ui.Nodes(tree.Nodes).FirstOrDefault(n => n.Text == pick);
+                    Ui.All<Button>(picker).Single(b => b.Text == (pick == null ? "Cancel" : "OK")).PerformClick();
+                };
+                timer.Start();
+                return (manager.SelectMicrophone(), asked);
+            }
+        });
+
+        private IEnumerable<AudioDataPoint> LivePoints() => Ui.Get(() =>
+            Field<Queue<AudioDataPoint>>(Ui.All<LiveAudioVisualizationControl>(control).Single(), "datapoints")
+                .Where(p => p.SequenceIndex >= 300 && !double.IsNaN(p.AudioLevel)).ToList());
+
+        [Fact]
+        public void Manager_picks_a_microphone_and_keeps_it_as_its_property()
+        {
+            var viewItem = Guid.NewGuid();
+            var manager = Manager(viewItem);
+            Assert.Equal((true, true), Select(manager, "Parking microphone"));
+            Assert.Equal(Parking, new FQID(manager.GetProperty("Microphone")).ObjectId);
+            var source = manager.TimelineSequenceSources.Single();
+            // The stored property brings the same microphone back, without asking again.
+            var again = Manager(viewItem);
+            Assert.Equal((true, false), Select(again, null));
+            Assert.Same(source, again.TimelineSequenceSources.Single());
+        }
+
+        [Fact]
+        public void Manager_without_a_microphone_asks_once_and_then_reports_none()
+        {
+            var cancelled = Manager(Guid.NewGuid());
+            Assert.Equal((false, true), Select(cancelled, null));
+            Assert.Empty(cancelled.TimelineSequenceSources);
+
+            // A stored microphone that is gone from the site is not asked for again.
+            var gone = new MicrophoneViewItemManagerBase();
+            gone.SetProperty("Microphone", new FQID(EnvironmentManager.Instance.MasterSite.ServerId, Guid.NewGuid(), Kind.Microphone).ToXmlNode().OuterXml);
+            gone.PropertiesLoaded();
+            Assert.Equal((false, false), Select(gone, null));
+        }
+
+        [Fact]
+        public void Live_level_moves_with_the_loudness_of_the_file()
+        {
+            Show(Lobby, playback: false);
+            // tone.wav: 3 s at -6 dBFS (level 94, above the -30 dBFS alarm level: red bars), 7 s at -60 dBFS (level 37).
+            Ui.WaitUntil(() => LivePoints().Any(p => p.AudioLevel > 90 && p.ThresholdMet) && LivePoints().Any(p => p.AudioLevel > 30 && p.AudioLevel < 40 && !p.ThresholdMet), 16000);
+        }
+
+        [Fact]
+        public void Live_level_stays_silent_on_a_silent_file()
+        {
+            Show(Yard, playback: false);
+            Ui.WaitUntil(() => LivePoints().Count() >= 6);
+            Assert.All(LivePoints(), p => { Assert.Equal(0.0, p.AudioLevel); Assert.False(p.ThresholdMet); });
+        }
+
+        [Fact]
+        public void Listen_and_mute_change_the_player()
+        {
+            Show(Parking, playback: false);
+            var player = Ui.Get(() => Ui.All<AudioPlayerControl>(control).Single());
+            var muteIcon = Ui.Get(() => Field<PictureBox>(control, "pBoxMuteStateIcon"));
+            void ClickMute() => Ui.Run(() => typeof(Control).GetMethod("OnClick", Any).Invoke(muteIcon, new object[] { EventArgs.Empty }));
+
+            Assert.Equal(Mic(Parking).FQID.ObjectId, player.MicrophoneFQID.ObjectId);
+            Assert.True(player.Connected);
+            Assert.False(player.Mute); // selected: listening
+            ClickMute();
+            Assert.True(player.Mute);
+            ClickMute();
+            Assert.False(player.Mute);
+            // Not selected: muted again; a click unmutes it while it stays unselected.
+            Ui.Run(() => control.Selected = false);
+            Assert.True(player.Mute);
+            ClickMute();
+            Assert.False(player.Mute);
+            Ui.Run(() => control.KillUserControl());
+            Assert.True(player.Mute);
+            Assert.False(player.Connected);
+        }
+
+        [Fact]
+        public void Playback_indicator_follows_the_playback_time()
+        {
+            // The client's timeline asks the view item's source for the hour first.
+            Timeline(TimelineNonSilenceSourceManager.Instance.GetTimelineSource(Mic(Parking)), Hour);
+            EnvironmentManager.Instance.CurrentPlaybackTime = Hour.AddSeconds(75 * 3 + 6);
+            Show(Parking, playback: true);
+            var indicator = Ui.Get(() => Ui.All<PlaybackAudioVisualizationControl>(control).Single());
+            var sound = Field<System.Drawing.Image>(typeof(PlaybackAudioVisualizationControl), "AudioStateIconLight");
+            var silence = Field<System.Drawing.Image>(typeof(PlaybackAudioVisualizationControl), "AudioStateIconDark");
+            System.Drawing.Image ShownAt(double seconds, DateTime? hour = null)
+            {
+                return Ui.Get(() =>
+                {
+                    EnvironmentManager.Instance.SendMessage(new VideoOS.Platform.Messaging.Message(MessageId.SmartClient.PlaybackCurrentTimeIndication, (hour ?? Hour).AddSeconds(seconds)));
+                    return Field<PictureBox>(indicator, "pBoxMic").Image;
+                });
+            }
+
+            Assert.Same(sound, Ui.Get(() => Field<PictureBox>(indicator, "pBoxMic").Image));
+            Assert.Same(silence, ShownAt(75 * 3 + 40));
+            Assert.Same(sound, ShownAt(75 * 10 + 12));
+            Assert.Same(silence, ShownAt(75 * 10 + 20));
+            // An hour the timeline has not asked for is shown as silent.
+            Assert.Same(silence, ShownAt(75 * 3 + 6, Hour.AddHours(-3)));
+        }
+
+        [Fact]
+        public void Timeline_marks_the_stretches_with_sound_only()
+        {
+            var viewItem = Guid.NewGuid();
+            var manager = Manager(viewItem);
+            manager.SetProperty("Microphone", Mic(Parking).FQID.ToXmlNode().OuterXml);
+            manager.PropertiesLoaded();
+            var areas = Timeline(manager.TimelineSequenceSources.Single(), Hour).Single().Sequences.Select(a => a.Interval).ToList();
+
+            // stretches.wav: sound 5-8 s and 10-14 s (the 2 s gap is bridged), silence 14-75 s; 48 loops an hour.
+            Assert.Equal(48, areas.Count);
+            for (var k = 0; k < areas.Count; k++)
+            {
+                Assert.InRange((areas[k].StartTime - Hour.AddSeconds(75 * k + 5)).TotalMilliseconds, -1, 1);
+                Assert.InRange((areas[k].EndTime - Hour.AddSeconds(75 * k + 14)).TotalMilliseconds, -1, 1);
+            }
+
+            manager.SetProperty("Microphone", Mic(Yard).FQID.ToXmlNode().OuterXml);
+            manager.PropertiesLoaded();
+            Assert.Empty(Timeline(manager.TimelineSequenceSources.Single(), Hour).Single().Sequences);
+        }
+
+        [Fact]
+        public void Sound_stretches_merge_short_gaps_and_split_long_ones()
+        {
+            var source = TimelineNonSilenceSourceManager.Instance.GetTimelineSource(Mic(Lobby));
+            var t0 = Hour;
+            List<(double, double)> Intervals(params (double at, string message)[] events) =>
+                ((List<TimeInterval>)source.GetType().GetMethod("CalculateIntervals", Any).Invoke(source, new object[]
+                {
+                    events.Select(e => new EventLine { Timestamp = t0.AddSeconds(e.at), Message = e.message }).ToList(),
+                    new[] { new TimeInterval(t0, t0.AddSeconds(600)) }
+                })).Select(i => ((i.StartTime - t0).TotalSeconds, (i.EndTime - t0).TotalSeconds)).ToList();
+
+            // Rising again within 60 s of the last rise joins the bursts; a longer silence ends the stretch at its fall.
+            Assert.Equal(new[] { (10.0, 40.0) }, Intervals((10, "AudioRising"), (15, "AudioFalling"), (30, "AudioRising"), (40, "AudioFalling")));
+            Assert.Equal(new[] { (10.0, 15.0), (200.0, 210.0) }, Intervals((10, "AudioRising"), (15, "AudioFalling"), (200, "AudioRising"), (210, "AudioFalling")));
+            // A fall first: sound since the recording began. Events outside the recording do not count.
+            Assert.Equal(new[] { (0.0, 20.0) }, Intervals((-50, "AudioRising"), (20, "AudioFalling"), (700, "AudioRising")));
+        }
+
+        [Fact]
+        public void Live_level_maps_dbfs_to_the_bar_height()
+        {
+            double Level(short sample) => Ui.Get(() =>
+            {
+                using (var live = new LiveAudioVisualizationControl())
+                    return (double)live.GetType().GetMethod("FindDBFSValue", Any).Invoke(live, new object[] { new byte[] { 0, 0, (byte)(sample & 0xff), (byte)(sample >> 8) } });
+            });
+
+            Assert.Equal(0.0, Level(0));
+            Assert.Equal(100, Level(short.MinValue), 3);
+            Assert.Equal(79.2, Level(-3277), 1); // -20 dBFS
+        }
+
+        private static class Ui
+        {
+            private static readonly Control Marshal = Start();
+
+            private static Control Start()
+            {
+                Control control = null;
+                var ready = new ManualResetEventSlim();
+                var thread = new Thread(() => { control = new Control(); control.CreateControl(); var h = control.Handle; ready.Set(); Application.Run(); }) { IsBackground = true };
+                thread.SetApartmentState(ApartmentState.STA);
+                thread.Start();
+                ready.Wait();
+                return control;
+            }
+
+            public static void Run(Action action) => Marshal.Invoke(action);
+
+            public static T Get<T>(Func<T> func) => (T)Marshal.Invoke(func);
+
+            public static IEnumerable<T> All<T>(Control root) where T : Control =>
+                (root is T t ? new[] { t } : new T[0]).Concat(root.Controls.Cast<Control>().SelectMany(All<T>));
+
+            public static IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes) => nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Nodes(n.Nodes)));
+
+            public static void WaitUntil(Func<bool> condition, int timeoutMs = 15000, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
+            {
+                var end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
+                while (DateTime.UtcNow < end)
+                {
+                    if (Get(() => { try { return condition(); } catch (Exception) { return false; } })) return;
+                    Thread.Sleep(200);
+                }
+                Assert.True(false, "Condition at line " + line + " not met within " + timeoutMs + " ms");
+            }
+        }
+    }
+}

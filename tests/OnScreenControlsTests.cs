@@ -1,0 +1,349 @@
+// Tests of the on-screen controls, CamDry and PTZ autotracking (part 004, issue 7) through the plug-in's own code:
+// OSCToolbarPluginDefinition.Init hands the host its toolbar plug-ins; each test puts one instance on a one-pane
+// camera view as the client does (Init, image viewer add-on, live stream start) against the camera stand-ins
+// (stubs/Camera/OscHandlers.cs) and clicks the menus. Run under `xvfb-run -a`.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using GarlaLio;
+using GarlaLio.CamDry;
+using GarlaLio.Client;
+using Microsoft.Win32;
+using Stubs.Camera;
+using VideoOS.Platform;
+using VideoOS.Platform.Client;
+using Xunit;
+
+namespace Telvonex.Tests
+{
+    public class OnScreenControlsTests : IDisposable
+    {
+        private const string FlagsKey = @"SOFTWARE\Telvonex Communications\TELVONEX Optimizer for Milestone XProtect\Features";
+        private static readonly List<ViewItemToolbarPlugin> Plugins = StartPlugins();
+        private readonly List<Action> cleanup = new List<Action>();
+        private ViewItemToolbarPluginInstance instance;
+
+        private static List<ViewItemToolbarPlugin> StartPlugins()
+        {
+            CameraServer.StartAll(StubSite.Current);
+            EnvironmentManager.Instance.EnvironmentType = EnvironmentType.SmartClient;
+            ClientControl.Instance.ShownWorkSpace = new Item(new FQID(EnvironmentManager.Instance.MasterSite.ServerId, ClientControl.LiveBuildInWorkSpaceId, Kind.View), "Live");
+            var definition = new OSCToolbarPluginDefinition();
+            definition.Init();
+            definition.ViewItemToolbarPlugins.ForEach(p => p.Init());
+            return definition.ViewItemToolbarPlugins;
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                Ui.Run(() =>
+                {
+                    instance?.Close();
+                    (instance as IDisposable)?.Dispose();
+                    foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.Name != "host").ToList()) form.Dispose();
+                });
+            }
+            finally
+            {
+                cleanup.ForEach(c => c());
+            }
+        }
+
+        /// <summary>Sets a feature flag for this test and puts the old value back afterwards.</summary>
+        private void Flag(string name, bool on = true)
+        {
+            using (var key = Registry.LocalMachine.CreateSubKey(FlagsKey))
+            {
+                var old = key.GetValue(name);
+                key.SetValue(name, on ? 1 : 0, RegistryValueKind.DWord);
+                cleanup.Add(() =>
+                {
+                    using (var k = Registry.LocalMachine.CreateSubKey(FlagsKey))
+                    {
+                        if (old == null) k.DeleteValue(name, false); else k.SetValue(name, old, RegistryValueKind.DWord);
+                    }
+                });
+            }
+        }
+
+        /// <summary>A camera of the site by a part of its name, with a fresh stand-in state.</summary>
+        private static (Item Camera, CameraState State) Camera(string name)
+        {
+            var camera = Configuration.Instance.GetItemsByKind(Kind.Camera).First(c => c.Name.Contains(name));
+            var state = CameraServer.GetState(StubSite.Current.Cameras.First(c => c.Id == camera.FQID.ObjectId).HardwareId);
+            lock (state)
+            {
+                var fresh = new CameraState(state.Hardware);
+                state.Items.Remove(OscHandlers.Key);
+                typeof(OscHandlers).GetMethod("Seed", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { fresh });
+                state.Items[OscHandlers.Key] = fresh.Items[OscHandlers.Key];
+                state.RequestLog.Clear();
+            }
+            return (camera, state);
+        }
+
+        /// <summary>The client's part: a one-pane live view of the camera with the plug-in's button, an image viewer and live video.</summary>
+        private ViewItemToolbarPluginInstance Open<TPlugin>(Item camera) where TPlugin : ViewItemToolbarPlugin
+        {
+            // The client's plug-in folder holds no other .json: the engine reads every *.json beside the plug-in as a
+            // local feature description. The test folder's (site.json, xunit.runner.json) are set aside meanwhile.
+            var folder = System.IO.Path.GetDirectoryName(typeof(OSCToolbarPluginDefinition).Assembly.Location);
+            foreach (var file in System.IO.Directory.GetFiles(folder, "*.json"))
+            {
+                System.IO.File.Move(file, file + ".aside");
+                cleanup.Add(() => System.IO.File.Move(file + ".aside", file));
+            }
+            Ui.Run(() =>
+            {
+                var serverId = EnvironmentManager.Instance.MasterSite.ServerId;
+                var window = new Item(new FQID(serverId, Guid.NewGuid(), Kind.Window), "Main window");
+                window.Properties["Location.X"] = "0";
+                window.Properties["Location.Y"] = "0";
+                var view = new ViewAndLayoutItem(new FQID(serverId, window.FQID.ObjectId, Guid.NewGuid(), FolderType.No, Kind.View), "View", new[] { new Rectangle(0, 0, 1000, 1000) });
+                window.AddChild(view);
+                var viewItem = view.AddViewItem(ViewAndLayoutItem.CameraBuiltinId, new Dictionary<string, string>
+                {
+                    ["CurrentCameraId"] = camera.FQID.ObjectId.ToString(),
+                    [ClientControl.EmbeddedCameraFQIDProperty] = camera.FQID.ToXmlNode().OuterXml,
+                });
+                instance = Plugins.OfType<TPlugin>().Single().GenerateViewItemToolbarPluginInstance();
+                instance.Init(viewItem, window);
+                var addOn = new ImageViewerAddOn
+                {
+                    CameraFQID = camera.FQID, WindowInformation = new WindowInformation { Window = window, ViewAndLayoutItem = view },
+                    Location = new Point(100, 100), Size = new Size(400, 300), PaintSize = new Size(400, 300), ImageSize = new Size(800, 600),
+                };
+                ClientControl.Instance.OnNewImageViewerControl(addOn);
+                ThreadPool.QueueUserWorkItem(_ => { Thread.Sleep(300); Ui.Run(() => addOn.OnLiveStreamInformation(new LiveStreamInformationEventArgs { LiveStreamActive = true, ImageSize = addOn.ImageSize })); });
+                cleanup.Insert(0, () => Ui.Run(addOn.OnClose));
+            });
+            return instance;
+        }
+
+        private ContextMenuStrip Menu => (ContextMenuStrip)Field(instance, "contextMenu");
+
+        private static object Field(object target, string name) =>
+            target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
+
+        /// <summary>The menu item with the text, in the button's menu or its submenus.</summary>
+        private ToolStripMenuItem Item(string text)
+        {
+            IEnumerable<ToolStripMenuItem> All(ToolStripItemCollection items) =>
+                items.OfType<ToolStripMenuItem>().SelectMany(i => new[] { i }.Concat(All(i.DropDownItems)));
+            return All(Menu.Items).FirstOrDefault(i => i.Text == text);
+        }
+
+        private void Click(string text)
+        {
+            Ui.WaitUntil(() => Item(text) != null && Item(text).Enabled);
+            Ui.Post(() => Item(text).PerformClick()); // posted: a click may open a modal dialog
+        }
+
+        private static T OpenForm<T>() where T : Form
+        {
+            Ui.WaitUntil(() => Application.OpenForms.OfType<T>().Any(f => f.Visible));
+            return Ui.Get(() => Application.OpenForms.OfType<T>().First(f => f.Visible));
+        }
+
+        /// <summary>OK as the user presses it: the input is validated when the focus leaves it.</summary>
+        private static void Ok(Form dialog)
+        {
+            dialog.ValidateChildren(ValidationConstraints.None);
+            Ui.All<Button>(dialog).First(b => b.DialogResult == DialogResult.OK).PerformClick();
+        }
+
+        private static OscState Osc(CameraState state) => OscHandlers.Get(state);
+
+        [Fact]
+        public void PresetMenu_GoesToPresetAndMovesCamera()
+        {
+            var (camera, state) = Camera("Q6155");
+            Open<GarlaLio.Client.OSCToolbarPlugin>(camera);
+            Ui.WaitUntil(() => instance.Visible && Item("Home") != null && Item("Parking lot") != null);
+            Click("Entrance");
+            Ui.WaitUntil(() => Osc(state).Pan == 45.5 && Osc(state).Tilt == -10 && Osc(state).Zoom == 3);
+        }
+
+        [Fact]
+        public void CameraFeatures_RunWithParameterAndShowNewState()
+        {
+            var (camera, state) = Camera("M3058");
+            Open<GarlaLio.Client.OSCToolbarPlugin>(camera);
+            Ui.WaitUntil(() => Item("Image") != null && Item("PTZ") != null);
+            Ui.Run(instance.Activate);
+            Click("Turn IR illumination on");
+            Ui.WaitUntil(() => Osc(state).FeatureValues["irIllumination"] == "on");
+            Ui.Run(instance.Activate); // the menu shows the camera's new state when opened again
+            Ui.WaitUntil(() => Item("Turn IR illumination off") != null);
+
+            Click("Zoom speed");
+            var dialog = OpenForm<Telvonex.Osc.UI.Components.ParameterDialog>();
+            Ui.Run(() => { Ui.All<NumericUpDown>(dialog).Single().Value = 75; Ok(dialog); });
+            Ui.WaitUntil(() => Osc(state).FeatureValues["zoomSpeed"] == "75");
+        }
+
+        [Fact]
+        public void CameraFeatures_WrongValueShowsTheCameraError()
+        {
+            var (camera, state) = Camera("M3058");
+            Open<GarlaLio.Client.OSCToolbarPlugin>(camera);
+            Click("Text overlay");
+            var dialog = OpenForm<Telvonex.Osc.UI.Components.ParameterDialog>();
+            Ui.Run(() => { Ui.All<TextBox>(dialog).Single().Text = "Gate #1!"; Ok(dialog); });
+            var error = OpenForm<Telvonex.OptimizerCommon.UI.Elements.InfoDisplay>();
+            var text = Ui.Get(() => string.Join(" ", Ui.All<Control>(error).Select(c => c.Text)));
+            Assert.Contains(GarlaLio.Properties.Resources.CameraResponseError, text);
+            Assert.Contains("Invalid value 'Gate #1!'", text);
+            Assert.Equal(string.Empty, Osc(state).FeatureValues["overlayText"]);
+        }
+
+        [Fact]
+        public void PtzCamera_CompassFocusAndWasherReachTheCamera()
+        {
+            var (camera, state) = Camera("Q6155");
+            Open<GarlaLio.Client.OSCToolbarPlugin>(camera);
+            Click(GarlaLio.Properties.Resources.ShowCompass);
+            Ui.WaitUntil(() => Osc(state).CompassEnabled && Item(GarlaLio.Properties.Resources.HideCompass) != null);
+            Click(GarlaLio.Properties.Resources.StartWasher);
+            Ui.WaitUntil(() => Osc(state).Auxiliary["tt:WashingProcedure"] >= 1); // driver commands running at once are sent once per running command (see report)
+            Click(GarlaLio.Properties.Resources.SetFocus);
+            var focus = OpenForm<GarlaLio.Forms.FocusControl>();
+            Ui.Run(() => { Ui.All<Button>(focus).First(b => b.Name == "autoFocusButton").PerformClick(); Ui.All<Button>(focus).First(b => b.Name == "far1Button").PerformClick(); });
+            Ui.WaitUntil(() => Osc(state).AutofocusCount >= 1 && Osc(state).Focus > 5000);
+        }
+
+        [Fact]
+        public void ThermalCamera_AutofocusAndSpotTemperature()
+        {
+            var (camera, state) = Camera("P3807");
+            Open<GarlaLio.Client.OSCToolbarPlugin>(camera);
+            Click(GarlaLio.Properties.Resources.AutoFocus);
+            Ui.WaitUntil(() => Osc(state).AutofocusCount == 1 && state.RequestLog.Any(r => r.Contains("opticscontrol.cgi")));
+            Click(GarlaLio.Properties.Resources.MeasureSpotTemperature);
+            var display = OpenForm<GarlaLio.Forms.TemperatureDisplay>();
+            var addOn = (ImageViewerAddOn)Field(instance, "associatedImageViewerAddOn");
+            Ui.Run(() => { Cursor.Position = new Point(300, 250); addOn.OnMouseClick(new MouseEventArgs(MouseButtons.Left, 1, 200, 150, 0)); });
+            Ui.WaitUntil(() => ((Label)Field(display, "tempratureLabel")).Text == "64 °C");
+        }
+
+        [Fact]
+        public void DirectDeviceConnection_SendsOverHttp()
+        {
+            Flag("DirectDeviceConnection");
+            var (camera, state) = Camera("M3058");
+            Open<GarlaLio.Client.OSCToolbarPlugin>(camera);
+            Click(GarlaLio.Properties.Resources.AutoFocus);
+            Ui.WaitUntil(() => Osc(state).AutofocusCount == 1 && state.RequestLog.Contains("GET telvonex-cgi/opticssetup.cgi?autofocus=perform&source=1"));
+            Assert.IsNotType<Telvonex.OptimizerCommon.DriverCommands.DriverCommandSender>(Field(instance, "deviceDriver"));
+        }
+
+        [Fact]
+        public void OtherBrand_ButtonStaysHiddenAndCameraIsNotAsked()
+        {
+            var (camera, state) = Camera("Brandon");
+            Open<GarlaLio.Client.OSCToolbarPlugin>(camera);
+            Thread.Sleep(2000);
+            Assert.False(instance.Visible);
+            Assert.Empty(state.RequestLog);
+        }
+
+        [Fact]
+        public void CamDry_MatchingModelSendsItsAuxiliaryCommand()
+        {
+            var (camera, state) = Camera("Q6155");
+            Open<CamDryPlugin>(camera);
+            Ui.WaitUntil(() => instance.Visible);
+            Ui.Run(instance.Activate);
+            Ui.WaitUntil(() => Osc(state).Auxiliary["speeddry"] >= 1);
+        }
+
+        [Fact]
+        public void CamDry_OtherModelsStayHidden()
+        {
+            foreach (var name in new[] { "M3058", "Brandon" })
+            {
+                Open<CamDryPlugin>(Camera(name).Camera);
+                Thread.Sleep(1500);
+                Assert.False(instance.Visible, name);
+                Ui.Run(instance.Close);
+            }
+        }
+
+        [Fact]
+        public void Autotracking_MenuStartsAndStopsTracking()
+        {
+            Flag("PtzAutotracking");
+            var (camera, state) = Camera("Q6155");
+            Open<GarlaLio.Client.OSCToolbarPlugin>(camera);
+            Click(GarlaLio.Properties.Resources.TurnOnAutotracking);
+            var manager = Field(instance, "ptzAutotrackingOverlayManager");
+            Ui.WaitUntil(() => Osc(state).AutotrackingEnabled && (bool)Field(manager, "autotrackingEnabled")); // read back from the camera
+            // The item toggles the camera's state; its text follows when the menu is next rebuilt.
+            Click(Ui.Get(() => Item(GarlaLio.Properties.Resources.TurnOffAutotracking) != null) ? GarlaLio.Properties.Resources.TurnOffAutotracking : GarlaLio.Properties.Resources.TurnOnAutotracking);
+            Ui.WaitUntil(() => !Osc(state).AutotrackingEnabled && !(bool)Field(manager, "autotrackingEnabled"));
+        }
+
+        [Fact]
+        public void Autotracking_WithoutFlagIsNotOffered()
+        {
+            Flag("PtzAutotracking", false);
+            var (camera, state) = Camera("Q6155");
+            Open<GarlaLio.Client.OSCToolbarPlugin>(camera);
+            Ui.WaitUntil(() => Item(GarlaLio.Properties.Resources.StartWasher) != null && state.RequestLog.Any(r => r.Contains("ptzcompass.cgi")));
+            Assert.Null(Item(GarlaLio.Properties.Resources.TurnOnAutotracking));
+            Assert.DoesNotContain(state.RequestLog, r => r.Contains("apidiscovery.cgi"));
+        }
+
+        /// <summary>One UI thread with a message loop and an open form (the plug-in marshals menu changes to it).</summary>
+        private static class Ui
+        {
+            /// <summary>Exceptions that reached the UI thread's message loop (shown when a wait fails).</summary>
+            public static readonly List<string> Errors = new List<string>();
+            private static readonly Form Host = Start();
+
+            private static Form Start()
+            {
+                Form form = null;
+                var ready = new ManualResetEventSlim();
+                var thread = new Thread(() =>
+                {
+                    Application.ThreadException += (s, e) => Errors.Add(e.Exception.ToString());
+                    form = new Form { Name = "host", ShowInTaskbar = false, Size = new Size(200, 100) };
+                    form.Shown += (s, e) => ready.Set();
+                    Application.Run(form);
+                }) { IsBackground = true };
+                thread.SetApartmentState(ApartmentState.STA);
+                thread.Start();
+                ready.Wait();
+                return form;
+            }
+
+            public static void Run(Action action) => Host.Invoke(action);
+
+            public static void Post(Action action) => Host.BeginInvoke(action);
+
+            public static T Get<T>(Func<T> func) => (T)Host.Invoke(func);
+
+            public static IEnumerable<T> All<T>(Control root) where T : Control =>
+                root.Controls.Cast<Control>().SelectMany(c => (c is T t ? new[] { t } : new T[0]).Concat(All<T>(c)));
+
+            /// <summary>Polls the condition on the UI thread until it holds, or fails after the timeout.</summary>
+            public static void WaitUntil(Func<bool> condition, int timeoutMs = 15000, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
+            {
+                var end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
+                while (DateTime.UtcNow < end)
+                {
+                    if (Get(() => { try { return condition(); } catch (Exception) { return false; } })) return;
+                    Thread.Sleep(100);
+                }
+                Assert.True(false, "Condition at line " + line + " not met within " + timeoutMs + " ms " + string.Join("\n", Errors));
+            }
+        }
+    }
+}
