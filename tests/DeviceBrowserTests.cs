@@ -23,7 +23,7 @@ namespace Telvonex.Tests
     public class DeviceBrowserTests : IDisposable
     {
         // The runner may shadow-copy the assemblies, so the site file is taken from the test folder itself.
-        private static readonly StubSite SharedSite = StubSite.Current = StubSite.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "site.json"));
+        private static readonly StubSite SharedSite = StubSite.Current = StubSite.Load(StubSite.DefaultPath());
         private readonly StubSite site = SharedSite;
         private readonly string cachePath = Path.Combine(Path.GetTempPath(), "DeviceBrowserTests", Guid.NewGuid().ToString("N"));
         private readonly List<Telvonex.DeviceBrowser.Device> devices;
@@ -219,57 +219,5 @@ namespace Telvonex.Tests
 
         private static object Field(object target, string name) =>
             target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
-
-        /// <summary>One UI thread with a message loop for all the tests' controls.</summary>
-        private static class Ui
-        {
-            private static readonly Control Marshal = Start();
-
-            private static Control Start()
-            {
-                Control control = null;
-                var ready = new ManualResetEventSlim();
-                var thread = new Thread(() =>
-                {
-                    control = new Control();
-                    control.CreateControl();
-                    var handle = control.Handle;
-                    ready.Set();
-                    Application.Run();
-                }) { IsBackground = true };
-                thread.SetApartmentState(ApartmentState.STA);
-                thread.Start();
-                ready.Wait();
-                return control;
-            }
-
-            public static void Run(Action action) => Marshal.Invoke(action);
-
-            public static T Get<T>(Func<T> func) => (T)Marshal.Invoke(func);
-
-            public static IEnumerable<T> All<T>(Control root) where T : Control
-            {
-                var found = new List<T>();
-                void Walk(Control c)
-                {
-                    if (c is T t) found.Add(t);
-                    foreach (Control child in c.Controls) Walk(child);
-                }
-                Walk(root);
-                return found;
-            }
-
-            /// <summary>Polls the condition on the UI thread until it holds, or fails after the timeout.</summary>
-            public static void WaitUntil(Func<bool> condition, int timeoutMs = 15000, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
-            {
-                var end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
-                while (DateTime.UtcNow < end)
-                {
-                    if (Get(() => { try { return condition(); } catch (Exception) { return false; } })) return;
-                    Thread.Sleep(100);
-                }
-                Assert.True(false, "Condition at line " + line + " not met within " + timeoutMs + " ms");
-            }
-        }
     }
 }

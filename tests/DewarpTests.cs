@@ -319,56 +319,5 @@ namespace Telvonex.Tests
         /// <summary>Raises a control's input event the way Windows Forms does (its protected On... method).</summary>
         private static void Raise(object control, string method, EventArgs args) =>
             typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { args });
-
-        /// <summary>One UI thread with a message loop for all the tests' controls.</summary>
-        private static class Ui
-        {
-            private static readonly Control Marshal = Start();
-
-            private static Control Start()
-            {
-                Control control = null;
-                var ready = new ManualResetEventSlim();
-                var thread = new Thread(() =>
-                {
-                    control = new Control();
-                    control.CreateControl();
-                    var handle = control.Handle;
-                    ready.Set();
-                    Application.Run();
-                }) { IsBackground = true };
-                thread.SetApartmentState(ApartmentState.STA);
-                thread.Start();
-                ready.Wait();
-                return control;
-            }
-
-            public static void Run(Action action) => Marshal.Invoke(action);
-
-            public static T Get<T>(Func<T> func) => (T)Marshal.Invoke(func);
-
-            /// <summary>Runs without waiting (an action that opens a modal dialog).</summary>
-            public static void Post(Action action) => Marshal.BeginInvoke(action);
-
-            /// <summary>The open form of a type (e.g. a modal dialog), once it is shown.</summary>
-            public static T WaitFor<T>() where T : Form
-            {
-                T found = null;
-                WaitUntil(() => (found = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible)) != null);
-                return found;
-            }
-
-            /// <summary>Polls the condition on the UI thread until it holds, or fails after the timeout.</summary>
-            public static void WaitUntil(Func<bool> condition, int timeoutMs = 15000, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
-            {
-                var end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
-                while (DateTime.UtcNow < end)
-                {
-                    if (Get(() => { try { return condition(); } catch (Exception) { return false; } })) return;
-                    Thread.Sleep(100);
-                }
-                Assert.True(false, "Condition at line " + line + " not met within " + timeoutMs + " ms");
-            }
-        }
     }
 }

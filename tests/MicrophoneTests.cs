@@ -263,41 +263,5 @@ namespace Telvonex.Tests
             Assert.Equal(100, Level(short.MinValue), 3);
             Assert.Equal(79.2, Level(-3277), 1); // -20 dBFS
         }
-
-        private static class Ui
-        {
-            private static readonly Control Marshal = Start();
-
-            private static Control Start()
-            {
-                Control control = null;
-                var ready = new ManualResetEventSlim();
-                var thread = new Thread(() => { control = new Control(); control.CreateControl(); var h = control.Handle; ready.Set(); Application.Run(); }) { IsBackground = true };
-                thread.SetApartmentState(ApartmentState.STA);
-                thread.Start();
-                ready.Wait();
-                return control;
-            }
-
-            public static void Run(Action action) => Marshal.Invoke(action);
-
-            public static T Get<T>(Func<T> func) => (T)Marshal.Invoke(func);
-
-            public static IEnumerable<T> All<T>(Control root) where T : Control =>
-                (root is T t ? new[] { t } : new T[0]).Concat(root.Controls.Cast<Control>().SelectMany(All<T>));
-
-            public static IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes) => nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Nodes(n.Nodes)));
-
-            public static void WaitUntil(Func<bool> condition, int timeoutMs = 15000, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
-            {
-                var end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
-                while (DateTime.UtcNow < end)
-                {
-                    if (Get(() => { try { return condition(); } catch (Exception) { return false; } })) return;
-                    Thread.Sleep(200);
-                }
-                Assert.True(false, "Condition at line " + line + " not met within " + timeoutMs + " ms");
-            }
-        }
     }
 }

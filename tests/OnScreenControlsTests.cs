@@ -91,14 +91,6 @@ namespace Telvonex.Tests
         /// <summary>The client's part: a one-pane live view of the camera with the plug-in's button, an image viewer and live video.</summary>
         private ViewItemToolbarPluginInstance Open<TPlugin>(Item camera) where TPlugin : ViewItemToolbarPlugin
         {
-            // The client's plug-in folder holds no other .json: the engine reads every *.json beside the plug-in as a
-            // local feature description. The test folder's (site.json, xunit.runner.json) are set aside meanwhile.
-            var folder = System.IO.Path.GetDirectoryName(typeof(OSCToolbarPluginDefinition).Assembly.Location);
-            foreach (var file in System.IO.Directory.GetFiles(folder, "*.json"))
-            {
-                System.IO.File.Move(file, file + ".aside");
-                cleanup.Add(() => System.IO.File.Move(file + ".aside", file));
-            }
             Ui.Run(() =>
             {
                 var serverId = EnvironmentManager.Instance.MasterSite.ServerId;
@@ -298,52 +290,6 @@ namespace Telvonex.Tests
             Ui.WaitUntil(() => Item(GarlaLio.Properties.Resources.StartWasher) != null && state.RequestLog.Any(r => r.Contains("ptzcompass.cgi")));
             Assert.Null(Item(GarlaLio.Properties.Resources.TurnOnAutotracking));
             Assert.DoesNotContain(state.RequestLog, r => r.Contains("apidiscovery.cgi"));
-        }
-
-        /// <summary>One UI thread with a message loop and an open form (the plug-in marshals menu changes to it).</summary>
-        private static class Ui
-        {
-            /// <summary>Exceptions that reached the UI thread's message loop (shown when a wait fails).</summary>
-            public static readonly List<string> Errors = new List<string>();
-            private static readonly Form Host = Start();
-
-            private static Form Start()
-            {
-                Form form = null;
-                var ready = new ManualResetEventSlim();
-                var thread = new Thread(() =>
-                {
-                    Application.ThreadException += (s, e) => Errors.Add(e.Exception.ToString());
-                    form = new Form { Name = "host", ShowInTaskbar = false, Size = new Size(200, 100) };
-                    form.Shown += (s, e) => ready.Set();
-                    Application.Run(form);
-                }) { IsBackground = true };
-                thread.SetApartmentState(ApartmentState.STA);
-                thread.Start();
-                ready.Wait();
-                return form;
-            }
-
-            public static void Run(Action action) => Host.Invoke(action);
-
-            public static void Post(Action action) => Host.BeginInvoke(action);
-
-            public static T Get<T>(Func<T> func) => (T)Host.Invoke(func);
-
-            public static IEnumerable<T> All<T>(Control root) where T : Control =>
-                root.Controls.Cast<Control>().SelectMany(c => (c is T t ? new[] { t } : new T[0]).Concat(All<T>(c)));
-
-            /// <summary>Polls the condition on the UI thread until it holds, or fails after the timeout.</summary>
-            public static void WaitUntil(Func<bool> condition, int timeoutMs = 15000, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
-            {
-                var end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
-                while (DateTime.UtcNow < end)
-                {
-                    if (Get(() => { try { return condition(); } catch (Exception) { return false; } })) return;
-                    Thread.Sleep(100);
-                }
-                Assert.True(false, "Condition at line " + line + " not met within " + timeoutMs + " ms " + string.Join("\n", Errors));
-            }
         }
     }
 }

@@ -231,39 +231,5 @@ namespace Telvonex.Tests
                 foreach (var v in values) key.SetValue(v.Key, v.Value);
             }
         }
-
-        /// <summary>One UI thread with a message loop for the controls of these tests.</summary>
-        private static class Ui
-        {
-            private static readonly Control Marshal = Start();
-
-            private static Control Start()
-            {
-                Control control = null;
-                var ready = new ManualResetEventSlim();
-                var thread = new Thread(() => { control = new Control(); control.CreateControl(); var h = control.Handle; ready.Set(); Application.Run(); }) { IsBackground = true };
-                thread.SetApartmentState(ApartmentState.STA);
-                thread.Start();
-                ready.Wait();
-                return control;
-            }
-
-            public static void Run(Action action) => Marshal.Invoke(action);
-
-            public static T Get<T>(Func<T> func) => (T)Marshal.Invoke(func);
-
-            public static IEnumerable<T> All<T>(Control root) where T : Control =>
-                root.Controls.Cast<Control>().SelectMany(c => (c is T t ? new[] { t } : new T[0]).Concat(All<T>(c)));
-
-            public static void WaitUntil(Func<bool> condition, int timeoutMs = 15000)
-            {
-                var end = DateTime.Now.AddMilliseconds(timeoutMs);
-                while (!condition())
-                {
-                    if (DateTime.Now > end) throw new TimeoutException("Condition not met");
-                    Thread.Sleep(50);
-                }
-            }
-        }
     }
 }

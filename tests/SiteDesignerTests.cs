@@ -1,7 +1,7 @@
 // Tests of part 004's site design import (O8), compatibility report (O9) and OSC manager (O10), issue 9, through
 // the product's own classes as the options control and the admin node join them, against the stand-ins: the
 // configuration API (stubs/VideoOS/ConfigurationAPI), the site designer web API (stubs/SiteDesigner) and the
-// cameras (stubs/Camera). Each test works on its own copy of the site (STUB_SITE or stubs/site.json), so the
+// cameras (stubs/Camera). Each test works on its own copy of the process's site file (StubSite.Current), so the
 // changes it makes stay in its own configuration tree. WPF wizard steps cannot load under Mono: step 2 (Windows
 // Forms) runs, the pairing and applying of steps 3 and 4 are followed through the classes those steps call.
 using System;
@@ -33,7 +33,7 @@ namespace Telvonex.Tests
     {
         private readonly StubSite previousSite = StubSite.Current;
         private readonly EnvironmentType previousEnvironment = EnvironmentManager.Instance.EnvironmentType;
-        private readonly StubSite site = UseSite(StubSite.Load(StubSite.DefaultPath()));
+        private readonly StubSite site = UseSite(StubSite.Load(StubSite.Current.FilePath));
         private readonly List<Control> controls = new List<Control>();
 
         private static string DataFile(string name, [CallerFilePath] string source = "") => Path.Combine(Path.GetDirectoryName(source), "data", name);
@@ -200,48 +200,6 @@ namespace Telvonex.Tests
             {
                 Ui.Run(() => list.SetItemChecked(0, next));
                 Ui.WaitUntil(() => telvonex.All(camera => Status(camera) == State(next)) && list.Enabled);
-            }
-        }
-
-        private static class Ui
-        {
-            private static readonly Control Marshal = Start();
-
-            private static Control Start()
-            {
-                Control control = null;
-                var ready = new ManualResetEventSlim();
-                var thread = new Thread(() =>
-                {
-                    control = new Control();
-                    control.CreateControl();
-                    var handle = control.Handle;
-                    ready.Set();
-                    Application.Run();
-                }) { IsBackground = true };
-                thread.SetApartmentState(ApartmentState.STA);
-                thread.Start();
-                ready.Wait();
-                return control;
-            }
-
-            public static void Run(Action action) => Marshal.Invoke(action);
-
-            public static T Get<T>(Func<T> func) => (T)Marshal.Invoke(func);
-
-            public static IEnumerable<T> All<T>(Control root) where T : Control =>
-                (root is T t ? new[] { t } : new T[0]).Concat(root.Controls.Cast<Control>().SelectMany(All<T>));
-
-            /// <summary>Polls the condition on the UI thread until it holds, or fails after the timeout.</summary>
-            public static void WaitUntil(Func<bool> condition, int timeoutMs = 15000, [CallerLineNumber] int line = 0)
-            {
-                var end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
-                while (DateTime.UtcNow < end)
-                {
-                    if (Get(() => { try { return condition(); } catch (Exception) { return false; } })) return;
-                    Thread.Sleep(100);
-                }
-                Assert.True(false, "Condition at line " + line + " not met within " + timeoutMs + " ms");
             }
         }
     }

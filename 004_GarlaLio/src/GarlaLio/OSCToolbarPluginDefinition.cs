@@ -231,6 +231,14 @@ namespace GarlaLio
                     false,
                     ItemsAllowed.One,
                     new OptimizerOptionsItemManager()));
+
+                if (FeatureFlags.OscManager)
+                {
+                    adminItemNodes.Add(new ItemNode(new Guid("5B0E3C1A-8F2D-4E6B-9C47-2D81A6F0B3E9"), Guid.Empty,
+                        Properties.Resources.OperatorControlsManagement, GetOptimizerNodeIcon(),
+                        Properties.Resources.OperatorControlsManagement, GetOptimizerNodeIcon(),
+                        Category.Properties, false, ItemsAllowed.One, new GarlaLio.Manager.OscManager()));
+                }
             }
             catch (Exception e)
             {
