@@ -91,6 +91,7 @@ namespace Telvonex.Tests
         /// <summary>The client's part: a one-pane live view of the camera with the plug-in's button, an image viewer and live video.</summary>
         private ViewItemToolbarPluginInstance Open<TPlugin>(Item camera) where TPlugin : ViewItemToolbarPlugin
         {
+            ImageViewerAddOn addOn = null;
             Ui.Run(() =>
             {
                 var serverId = EnvironmentManager.Instance.MasterSite.ServerId;
@@ -106,15 +107,23 @@ namespace Telvonex.Tests
                 });
                 instance = Plugins.OfType<TPlugin>().Single().GenerateViewItemToolbarPluginInstance();
                 instance.Init(viewItem, window);
-                var addOn = new ImageViewerAddOn
+                addOn = new ImageViewerAddOn
                 {
                     CameraFQID = camera.FQID, WindowInformation = new WindowInformation { Window = window, ViewAndLayoutItem = view },
                     Location = new Point(100, 100), Size = new Size(400, 300), PaintSize = new Size(400, 300), ImageSize = new Size(800, 600),
                 };
-                ClientControl.Instance.OnNewImageViewerControl(addOn);
-                ThreadPool.QueueUserWorkItem(_ => { Thread.Sleep(300); Ui.Run(() => addOn.OnLiveStreamInformation(new LiveStreamInformationEventArgs { LiveStreamActive = true, ImageSize = addOn.ImageSize })); });
-                cleanup.Insert(0, () => Ui.Run(addOn.OnClose));
             });
+            cleanup.Insert(0, () => Ui.Run(addOn.OnClose));
+            // Init looks the camera up on a worker thread: a viewer reported while that lookup replays the queued
+            // viewers is lost, and live video that starts before the camera's driver exists starts no query. So the
+            // viewer comes once the camera is known, and live video once the camera is confirmed (the engine exists).
+            Ui.WaitUntil(() => Field(instance, "currentCameraItem") != null);
+            Ui.Run(() => ClientControl.Instance.OnNewImageViewerControl(addOn));
+            if (instance is OSCToolbarPluginInstance)
+            {
+                for (var end = DateTime.UtcNow.AddSeconds(3); DateTime.UtcNow < end && Ui.Get(() => Field(instance, "oscEngine")) == null;) Thread.Sleep(50);
+                Ui.Run(() => addOn.OnLiveStreamInformation(new LiveStreamInformationEventArgs { LiveStreamActive = true, ImageSize = addOn.ImageSize }));
+            }
             return instance;
         }
 
@@ -131,10 +140,12 @@ namespace Telvonex.Tests
             return All(Menu.Items).FirstOrDefault(i => i.Text == text);
         }
 
-        private void Click(string text)
+        /// <summary>Clicks the first item with one of the texts once it is there and enabled (the menu is rebuilt as answers come in).</summary>
+        private void Click(params string[] texts)
         {
-            Ui.WaitUntil(() => Item(text) != null && Item(text).Enabled);
-            Ui.Post(() => Item(text).PerformClick()); // posted: a click may open a modal dialog
+            ToolStripMenuItem item = null;
+            Ui.WaitUntil(() => (item = texts.Select(Item).FirstOrDefault(i => i != null && i.Enabled)) != null);
+            Ui.Post(item.PerformClick); // posted: a click may open a modal dialog
         }
 
         private static T OpenForm<T>() where T : Form
@@ -276,8 +287,8 @@ namespace Telvonex.Tests
             Click(GarlaLio.Properties.Resources.TurnOnAutotracking);
             var manager = Field(instance, "ptzAutotrackingOverlayManager");
             Ui.WaitUntil(() => Osc(state).AutotrackingEnabled && (bool)Field(manager, "autotrackingEnabled")); // read back from the camera
-            // The item toggles the camera's state; its text follows when the menu is next rebuilt.
-            Click(Ui.Get(() => Item(GarlaLio.Properties.Resources.TurnOffAutotracking) != null) ? GarlaLio.Properties.Resources.TurnOffAutotracking : GarlaLio.Properties.Resources.TurnOnAutotracking);
+            // The item toggles the camera's state; its text follows when the menu is next rebuilt (maybe not yet).
+            Click(GarlaLio.Properties.Resources.TurnOffAutotracking, GarlaLio.Properties.Resources.TurnOnAutotracking);
             Ui.WaitUntil(() => !Osc(state).AutotrackingEnabled && !(bool)Field(manager, "autotrackingEnabled"));
         }
 

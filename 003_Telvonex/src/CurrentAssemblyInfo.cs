@@ -12,4 +12,3 @@ using System.Windows.Forms;
 [assembly: AssemblyCulture("")]
 [assembly: ComVisible(false)]
 [assembly: AssemblyVersion("1.3.5.0")]
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Telvonex.Tests")]

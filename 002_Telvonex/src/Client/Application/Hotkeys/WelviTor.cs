@@ -35,7 +35,7 @@ namespace Client.Application.Hotkeys
         private const int PublicDeadZone = 250;
         private const int PublicThreshold = 10;
         private const int PublicOverlap = 50;
-        private static object mainWindow; // a WPF Window, or a window handle (IntPtr) where WPF is not there
+        private static Window mainWindow;
         private static readonly IList<WelviTorDevice> JoystickDevices = new List<WelviTorDevice>();
         private static BackgroundWorker joystickPollWorker;
         /// <summary>
@@ -61,7 +61,7 @@ namespace Client.Application.Hotkeys
         /// joystickPollWorker is set. A null window keeps the previous mainWindow, which is reused
         /// for rediscovery after a disconnect.
         /// </summary>
-        public static void JoystickStart(object parentWindow)
+        public static void JoystickStart(Window parentWindow)
         {
             Log.Info("JoystickStart");
             if (joystickPollWorker != null)
@@ -124,7 +124,7 @@ namespace Client.Application.Hotkeys
             return GetDevice(DeviceType.Joystick) != null;
         }
         
-        private static void InitiateJoystick(object parentWindow)
+        private static void InitiateJoystick(Window parentWindow)
         {
             Log.Info("InitiateJoystick");
             try
@@ -143,7 +143,7 @@ namespace Client.Application.Hotkeys
         /// scratch. Needs a window because DirectInput's cooperative level is bound to a window
         /// handle.
         /// </summary>
-        private static void JoystickSearch(object parentWindow)
+        private static void JoystickSearch(Window parentWindow)
         {
             Log.Info("JoystickSearch");
             if (parentWindow == null)
@@ -165,7 +165,7 @@ namespace Client.Application.Hotkeys
             if (directInputDevices.Count <= 0)
                 return;
             Log.Info("Devices found");
-            var handle = parentWindow is IntPtr windowHandle ? windowHandle : WpfWindowHandle(parentWindow);
+            var handle = new WindowInteropHelper(parentWindow).Handle;
             foreach (var directInputDevice in directInputDevices)
             {
                 Log.Info("Joystick {0} found", directInputDevice.InstanceName.TrimEnd('\0'));
@@ -176,7 +176,7 @@ namespace Client.Application.Hotkeys
                 // Set range of telvonex
                 foreach (var deviceObject in joystick.GetObjects())
                 {
-                    if (HasPropertyOf(deviceObject, DeviceObjectTypeFlags.Axis))
+                    if (HasPropertyOf(deviceObject, DeviceObjectTypeFlags.Telvonex))
                         joystick.GetObjectPropertiesById(deviceObject.ObjectId).Range = new InputRange(MinValue, MaxValue);
                 }
                 // Acquire the joystick
@@ -185,9 +185,6 @@ namespace Client.Application.Hotkeys
                 JoystickDevices.Add(joystickDevice);
             }
         }
-
-        /// <summary>In its own method: under Mono WPF does not load.</summary>
-        private static IntPtr WpfWindowHandle(object window) => new WindowInteropHelper((Window)window).Handle;
 
         private static bool HasPropertyOf(DeviceObjectInstance deviceObject, DeviceObjectTypeFlags flags)
         {
