@@ -11,10 +11,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
-using System.Threading.Tasks;
 using Newtonsoft.Json;
 using VideoOS.Platform;
 
@@ -38,7 +36,6 @@ namespace Stubs.AppStore
     public static class AppStoreServer
     {
         private static readonly object Sync = new object();
-        private static HttpListener listener;
 
         /// <summary>Base address, ending in '/', once started.</summary>
         public static string Url { get; private set; }
@@ -56,7 +53,7 @@ namespace Stubs.AppStore
         {
             lock (Sync)
             {
-                if (listener != null) return Url;
+                if (Url != null) return Url;
                 var piaId = 1;
                 foreach (var model in site.Hardware.Where(h => string.Equals(h.Brand, "Telvonex", StringComparison.OrdinalIgnoreCase)).Select(h => h.Model).Distinct())
                 {
@@ -66,12 +63,10 @@ namespace Stubs.AppStore
                 AddPackage(1002, 143, "Object Analytics", "1.1.0", new[] { "M3058", "Q6155" }, "Object Analytics 1.1.0\n- Counts crossing objects.\n- Faster start.");
                 AddPackage(1003, 4, "Motion Guard", "4.5.1", new[] { "M3058", "P3807", "Q6155" }, "Motion Guard 4.5.1\n- Fixes.");
 
-                var port = FreePort();
-                Url = "http://127.0.0.1:" + port + "/store/";
-                listener = new HttpListener();
-                listener.Prefixes.Add(Url);
-                listener.Start();
-                Task.Run(() => ListenAsync(listener));
+                Url = LoopbackServer.Start((HttpListenerRequest request, out string contentType, out byte[] body) =>
+                {
+                    lock (Sync) return Answer(request, out contentType, out body);
+                }) + "store/";
                 return Url;
             }
         }
@@ -115,56 +110,6 @@ namespace Stubs.AppStore
                 Id = id, ApplicationId = appId, ApplicationName = name, Version = version, Models = models,
                 ReleaseNotes = notes, Bytes = bytes, AdvertisedHash = Sha256(bytes)
             });
-        }
-
-        private static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
-        private static async Task ListenAsync(HttpListener http)
-        {
-            while (http.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = await http.GetContextAsync();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                var _ = Task.Run(() => Serve(context));
-            }
-        }
-
-        private static void Serve(HttpListenerContext context)
-        {
-            var response = context.Response;
-            try
-            {
-                int status;
-                string contentType;
-                byte[] body;
-                lock (Sync) status = Answer(context.Request, out contentType, out body);
-                response.StatusCode = status;
-                response.ContentType = contentType;
-                response.ContentLength64 = body.Length;
-                response.OutputStream.Write(body, 0, body.Length);
-            }
-            catch (Exception)
-            {
-                // The client went away.
-            }
-            finally
-            {
-                try { response.Close(); } catch (Exception) { }
-            }
         }
 
         private static int Answer(HttpListenerRequest request, out string contentType, out byte[] body)

@@ -7,16 +7,13 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading.Tasks;
 
 namespace Stubs.Updates
 {
     public static class UpdateServer
     {
         private static readonly object Sync = new object();
-        private static HttpListener listener;
 
         /// <summary>Base address, ending in '/', once started.</summary>
         public static string Url { get; private set; }
@@ -41,47 +38,24 @@ namespace Stubs.Updates
                     var notes = Path.Combine(folder, "relnote.txt");
                     ReleaseNotes = File.Exists(notes) ? File.ReadAllText(notes) : string.Empty;
                 }
-                if (listener != null) return Url;
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                Url = "http://127.0.0.1:" + port + "/updates/";
-                listener = new HttpListener();
-                listener.Prefixes.Add(Url);
-                listener.Start();
-                Task.Run(() => ListenAsync(listener));
+                if (Url != null) return Url;
+                Url = LoopbackServer.Start(Answer) + "updates/";
                 return Url;
             }
         }
 
-        private static async Task ListenAsync(HttpListener http)
+        private static int Answer(HttpListenerRequest request, out string contentType, out byte[] body)
         {
-            while (http.IsListening)
+            string text;
+            lock (Sync)
             {
-                HttpListenerContext context;
-                try
-                {
-                    context = await http.GetContextAsync();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                string text;
-                lock (Sync)
-                {
-                    RequestCount++;
-                    var file = context.Request.Url.AbsolutePath.Substring("/updates/".Length);
-                    text = context.Request.HttpMethod != "GET" ? null : file == "ver.txt" ? Version : file == "relnote.txt" ? ReleaseNotes : null;
-                }
-                var bytes = Encoding.UTF8.GetBytes(text ?? "Not found");
-                context.Response.StatusCode = text == null ? 404 : 200;
-                context.Response.ContentType = "text/plain; charset=utf-8";
-                context.Response.ContentLength64 = bytes.Length;
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
+                RequestCount++;
+                var file = request.Url.AbsolutePath.Substring("/updates/".Length);
+                text = request.HttpMethod != "GET" ? null : file == "ver.txt" ? Version : file == "relnote.txt" ? ReleaseNotes : null;
             }
+            contentType = "text/plain; charset=utf-8";
+            body = Encoding.UTF8.GetBytes(text ?? "Not found");
+            return text == null ? 404 : 200;
         }
     }
 }
