@@ -179,11 +179,12 @@ namespace Telvonex.ApplicationTracking
     public static class TrackExtensions
     {
         /// <summary>
-        /// Records the task's exception as an error with the tracker when the task faults.
+        /// Records the task's exception as an error with the tracker when the task faults; returns the
+        /// continuation that does it.
         /// </summary>
-        public static void Track(this Task task, ITracker tracker, string description)
+        public static Task Track(this Task task, ITracker tracker, string description)
         {
-            task.ContinueWith(t => t.TrackTaskResult(tracker, description), TaskScheduler.Default);
+            return task.ContinueWith(t => t.TrackTaskResult(tracker, description), TaskScheduler.Default);
         }
 
         /// <summary>

@@ -106,7 +106,7 @@ namespace GarlaLio.CamDry
 
             // Camera lookup may call the server, so it runs off the UI thread; the result only
             // sets Visible.
-            Task.Run(() =>
+            _ = Task.Run(() =>
             {
                 try
                 {
