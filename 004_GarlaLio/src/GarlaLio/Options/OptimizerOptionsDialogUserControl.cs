@@ -138,63 +138,49 @@ namespace GarlaLio.Options
             }
         }
 
-        private void ShowError(Exception e)
+        /// <summary>Runs a change the user asked for; a failure is shown under the options and tracked.</summary>
+        private void Run(Action change)
         {
-            errorLabel.Text = e.Message;
-            Tracker.Instance.TrackException(e);
+            try
+            {
+                change();
+            }
+            catch (Exception e)
+            {
+                errorLabel.Text = e.Message;
+                Tracker.Instance.TrackException(e);
+            }
         }
 
         private void UsageDataCheckBox_CheckedChanged(object sender, EventArgs e)
         {
             if (loading) return;
-            try
-            {
-                Settings.UsageDataCollectionEnabled = usageDataCheckBox.Checked;
-            }
-            catch (Exception ex)
-            {
-                ShowError(ex);
-            }
+            Run(() => Settings.UsageDataCollectionEnabled = usageDataCheckBox.Checked);
         }
 
         private void DeviceDataCheckBox_CheckedChanged(object sender, EventArgs e)
         {
             if (loading) return;
-            try
-            {
-                Settings.DeviceDataCollectionEnabled = deviceDataCheckBox.Checked;
-            }
-            catch (Exception ex)
-            {
-                ShowError(ex);
-            }
+            Run(() => Settings.DeviceDataCollectionEnabled = deviceDataCheckBox.Checked);
         }
 
         private void DebugLogCheckBox_CheckedChanged(object sender, EventArgs e)
         {
             if (loading) return;
-            try
+            Run(() =>
             {
                 errorLabel.Text = string.Empty;
                 LogManagement.UpdateLogSettings(LogConfigurations, debugLogCheckBox.Checked);
-            }
-            catch (Exception ex)
-            {
-                ShowError(ex);
-            }
+            });
         }
 
         private void OpenLogFolderButton_Click(object sender, EventArgs e)
         {
-            try
+            Run(() =>
             {
                 DirectoryInfo directory = LogManagement.ComponentsLogDirectory;
                 Process.Start(directory.FullName);
-            }
-            catch (Exception ex)
-            {
-                ShowError(ex);
-            }
+            });
         }
 
         private void NotificationComboBox_SelectedIndexChanged(object sender, EventArgs e)
@@ -202,29 +188,18 @@ namespace GarlaLio.Options
             if (!(notificationComboBox.SelectedItem is NotificationPreferenceItem item)) return;
             notificationDescriptionLabel.Text = item.ToDescription();
             if (loading) return;
-            try
-            {
-                UpdateChecker.Preference = item.Value;
-            }
-            catch (Exception ex)
-            {
-                ShowError(ex);
-            }
+            Run(() => UpdateChecker.Preference = item.Value);
         }
 
         private void FeedbackButton_Click(object sender, EventArgs e)
         {
-            try
+            Run(() =>
             {
                 var form = new FeedbackRating();
                 var screenPoint = PointToScreen(feedbackButton.Location);
                 form.Location = new Point(screenPoint.X, screenPoint.Y + feedbackButton.Height);
                 form.Show(this);
-            }
-            catch (Exception ex)
-            {
-                ShowError(ex);
-            }
+            });
         }
 
         /// <summary>
@@ -232,7 +207,7 @@ namespace GarlaLio.Options
         /// </summary>
         private void CompatibilityButton_Click(object sender, EventArgs e)
         {
-            try
+            Run(() =>
             {
                 var data = new CompatibilityService().GetCompatibilityData();
                 bool lightTheme = ClientControl.Instance?.Theme.ThemeType != VideoOS.Platform.Client.ThemeType.Dark;
@@ -240,26 +215,18 @@ namespace GarlaLio.Options
                 string file = Path.Combine(Path.GetTempPath(), "OptimizerCompatibilityReport.html");
                 File.WriteAllText(file, html);
                 Process.Start(file);
-            }
-            catch (Exception ex)
-            {
-                ShowError(ex);
-            }
+            });
         }
 
         private void SiteDesignImportButton_Click(object sender, EventArgs e)
         {
-            try
+            Run(() =>
             {
                 using (var wizard = new SiteDesignImportWizardForm())
                 {
                     wizard.ShowDialog(this);
                 }
-            }
-            catch (Exception ex)
-            {
-                ShowError(ex);
-            }
+            });
         }
     }
 }
