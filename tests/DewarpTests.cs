@@ -63,7 +63,7 @@ namespace Telvonex.Tests
             public void Key(Keys key) => Ui.Run(() => Raise(Field(Control, "pictureBox"), "OnKeyDown", new KeyEventArgs(key)));
         }
 
-        private View Open(string cameraName)
+        private View Open(string cameraName, params ViewItemToolbarPlugin[] others)
         {
             var view = new View();
             Ui.Run(() =>
@@ -73,7 +73,10 @@ namespace Telvonex.Tests
                 var window = new Item(new FQID(serverId, Guid.NewGuid(), Kind.Window), "Main window");
                 var layout = new ViewAndLayoutItem(new FQID(serverId, window.FQID.ObjectId, Guid.NewGuid(), FolderType.No, Kind.View), "View", new[] { new Rectangle(0, 0, 1000, 1000) });
                 window.AddChild(layout);
-                var viewItem = layout.AddViewItem(VideoDewarpDefinition.VideoDewarpingViewItemPlugin, new Dictionary<string, string>());
+                var viewItem = layout.AddViewItem(VideoDewarpDefinition.VideoDewarpingViewItemPlugin, new Dictionary<string, string>
+                {
+                    ["CurrentCameraId"] = camera.FQID.ObjectId.ToString(), [ClientControl.EmbeddedCameraFQIDProperty] = camera.FQID.ToXmlNode().OuterXml,
+                });
                 var info = new WindowInformation { Window = window, ViewAndLayoutItem = layout };
                 view.Manager = (ZalmeLixViewItemManager)definition.ViewItemPlugins.Single().GenerateViewItemManager();
                 view.Manager.FQID = viewItem.FQID;
@@ -89,7 +92,7 @@ namespace Telvonex.Tests
                 view.Form.Controls.Add(view.Control);
                 view.Form.Show();
                 view.Control.Selected = true;
-                foreach (var plugin in definition.ViewItemToolbarPlugins)
+                foreach (var plugin in definition.ViewItemToolbarPlugins.Concat(others))
                 {
                     plugin.Init();
                     var instance = plugin.GenerateViewItemToolbarPluginInstance();
@@ -113,6 +116,20 @@ namespace Telvonex.Tests
             Ui.Run(definition.Close);
             Assert.Empty(definition.ViewItemPlugins);
             Assert.Empty(definition.ViewItemToolbarPlugins);
+        }
+
+        [Fact]
+        public void D2_Live_start_lets_the_on_screen_controls_of_the_view_item_query_the_camera()
+        {
+            EnvironmentManager.Instance.EnvironmentType = EnvironmentType.SmartClient;
+            var osc = new GarlaLio.OSCToolbarPluginDefinition();
+            osc.Init();
+            closers.Add(osc.Close);
+            var view = Open(Fisheye, osc.ViewItemToolbarPlugins.OfType<GarlaLio.Client.OSCToolbarPlugin>().Single());
+            var button = view.Toolbar.Values.OfType<GarlaLio.Client.OSCToolbarPluginInstance>().Single();
+
+            // No image viewer reports live video here: only the dewarping view's message starts the query.
+            Ui.WaitUntil(() => button.Visible);
         }
 
         [Fact]

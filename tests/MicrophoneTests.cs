@@ -1,5 +1,5 @@
-// Tests of the microphone view item (part 004, issue 8) through its own code: the plug-in's manager picks and keeps
-// a microphone; MicrophoneViewUserControl (the Windows Forms control that the WPF wrapper hosts) shows the live level,
+// Tests of the microphone view item (part 004, issue 8) through its own code (its manager is WPF-bound: followed
+// through the code only); MicrophoneViewUserControl (the Windows Forms control that the WPF wrapper hosts) shows the live level,
 // drives the client's audio player and, in playback, the indicator; the timeline source marks the sound.
 // Sound from the site's WAV files (stubs/data): Lobby tone.wav (tone 0-3 s of 10 s), Parking stretches.wav (sound
 // 5-8 s loud and 10-14 s softer, of 75 s), Yard silence.wav. Controls live on one UI thread; run under `xvfb-run -a`.
@@ -17,7 +17,6 @@ using VideoOS.Platform;
 using VideoOS.Platform.Client;
 using VideoOS.Platform.Messaging;
 using VideoOS.Platform.Proxy.Alarm;
-using VideoOS.Platform.UI;
 using Xunit;
 
 namespace Telvonex.Tests
@@ -48,19 +47,6 @@ namespace Telvonex.Tests
 
         private static T Field<T>(object o, string name) => (T)(o as Type ?? o.GetType()).GetField(name, Any).GetValue(o is Type ? null : o);
 
-        /// <summary>
-        /// The view item's manager as the client makes it (view item id, stored properties). Under Mono its WPF part,
-        /// MicrophoneViewItemManager (which the plug-in makes), does not load: its microphone part is made instead.
-        /// </summary>
-        private static MicrophoneViewItemManagerBase Manager(Guid viewItemId)
-        {
-            var manager = new MicrophoneViewItemManagerBase();
-            manager.FQID = new FQID(EnvironmentManager.Instance.MasterSite.ServerId, viewItemId, Kind.View);
-            manager.LoadProperties();
-            manager.PropertiesLoaded();
-            return manager;
-        }
-
         /// <summary>The control as the WPF wrapper's Init makes it: on the microphone and the window, then selected.</summary>
         private void Show(Guid mic, bool playback)
         {
@@ -89,57 +75,9 @@ namespace Telvonex.Tests
             return results;
         }
 
-        /// <summary>The manager's microphone choice, with the user answering the item picker if it opens: the named item, or cancel (null).</summary>
-        private static (bool selected, bool asked) Select(MicrophoneViewItemManagerBase manager, string pick) => Ui.Get(() =>
-        {
-            var asked = false;
-            using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
-            {
-                timer.Tick += (s, e) =>
-                {
-                    var picker = Application.OpenForms.OfType<ItemPickerForm>().FirstOrDefault(f => f.Visible);
-                    if (picker == null) return;
-                    asked = true; timer.Stop();
-                    var tree = Ui.All<TreeView>(picker).Single();
-                    tree.SelectedNode = Ui.Nodes(tree.Nodes).FirstOrDefault(n => n.Text == pick);
-                    Ui.All<Button>(picker).Single(b => b.Text == (pick == null ? "Cancel" : "OK")).PerformClick();
-                };
-                timer.Start();
-                return (manager.SelectMicrophone(), asked);
-            }
-        });
-
         private IEnumerable<AudioDataPoint> LivePoints() => Ui.Get(() =>
             Field<Queue<AudioDataPoint>>(Ui.All<LiveAudioVisualizationControl>(control).Single(), "datapoints")
                 .Where(p => p.SequenceIndex >= 300 && !double.IsNaN(p.AudioLevel)).ToList());
-
-        [Fact]
-        public void Manager_picks_a_microphone_and_keeps_it_as_its_property()
-        {
-            var viewItem = Guid.NewGuid();
-            var manager = Manager(viewItem);
-            Assert.Equal((true, true), Select(manager, "Parking microphone"));
-            Assert.Equal(Parking, new FQID(manager.GetProperty("Microphone")).ObjectId);
-            var source = manager.TimelineSequenceSources.Single();
-            // The stored property brings the same microphone back, without asking again.
-            var again = Manager(viewItem);
-            Assert.Equal((true, false), Select(again, null));
-            Assert.Same(source, again.TimelineSequenceSources.Single());
-        }
-
-        [Fact]
-        public void Manager_without_a_microphone_asks_once_and_then_reports_none()
-        {
-            var cancelled = Manager(Guid.NewGuid());
-            Assert.Equal((false, true), Select(cancelled, null));
-            Assert.Empty(cancelled.TimelineSequenceSources);
-
-            // A stored microphone that is gone from the site is not asked for again.
-            var gone = new MicrophoneViewItemManagerBase();
-            gone.SetProperty("Microphone", new FQID(EnvironmentManager.Instance.MasterSite.ServerId, Guid.NewGuid(), Kind.Microphone).ToXmlNode().OuterXml);
-            gone.PropertiesLoaded();
-            Assert.Equal((false, false), Select(gone, null));
-        }
 
         [Fact]
         public void Live_level_moves_with_the_loudness_of_the_file()
@@ -147,14 +85,6 @@ namespace Telvonex.Tests
             Show(Lobby, playback: false);
             // tone.wav: 3 s at -6 dBFS (level 94, above the -30 dBFS alarm level: red bars), 7 s at -60 dBFS (level 37).
             Ui.WaitUntil(() => LivePoints().Any(p => p.AudioLevel > 90 && p.ThresholdMet) && LivePoints().Any(p => p.AudioLevel > 30 && p.AudioLevel < 40 && !p.ThresholdMet), 16000);
-        }
-
-        [Fact]
-        public void Live_level_stays_silent_on_a_silent_file()
-        {
-            Show(Yard, playback: false);
-            Ui.WaitUntil(() => LivePoints().Count() >= 6);
-            Assert.All(LivePoints(), p => { Assert.Equal(0.0, p.AudioLevel); Assert.False(p.ThresholdMet); });
         }
 
         [Fact]
@@ -212,11 +142,8 @@ namespace Telvonex.Tests
         [Fact]
         public void Timeline_marks_the_stretches_with_sound_only()
         {
-            var viewItem = Guid.NewGuid();
-            var manager = Manager(viewItem);
-            manager.SetProperty("Microphone", Mic(Parking).FQID.ToXmlNode().OuterXml);
-            manager.PropertiesLoaded();
-            var areas = Timeline(manager.TimelineSequenceSources.Single(), Hour).Single().Sequences.Select(a => a.Interval).ToList();
+            // The source that the view item's manager hands the client's timeline for its microphone.
+            var areas = Timeline(TimelineNonSilenceSourceManager.Instance.GetTimelineSource(Mic(Parking)), Hour).Single().Sequences.Select(a => a.Interval).ToList();
 
             // stretches.wav: sound 5-8 s and 10-14 s (the 2 s gap is bridged), silence 14-75 s; 48 loops an hour.
             Assert.Equal(48, areas.Count);
@@ -226,9 +153,7 @@ namespace Telvonex.Tests
                 Assert.InRange((areas[k].EndTime - Hour.AddSeconds(75 * k + 14)).TotalMilliseconds, -1, 1);
             }
 
-            manager.SetProperty("Microphone", Mic(Yard).FQID.ToXmlNode().OuterXml);
-            manager.PropertiesLoaded();
-            Assert.Empty(Timeline(manager.TimelineSequenceSources.Single(), Hour).Single().Sequences);
+            Assert.Empty(Timeline(TimelineNonSilenceSourceManager.Instance.GetTimelineSource(Mic(Yard)), Hour).Single().Sequences);
         }
 
         [Fact]

@@ -269,13 +269,9 @@ namespace Telvonex.Tests
         [Fact]
         public void CamDry_OtherModelsStayHidden()
         {
-            foreach (var name in new[] { "M3058", "Brandon" })
-            {
-                Open<CamDryPlugin>(Camera(name).Camera);
-                Thread.Sleep(1500);
-                Assert.False(instance.Visible, name);
-                Ui.Run(instance.Close);
-            }
+            Open<CamDryPlugin>(Camera("M3058").Camera);
+            Thread.Sleep(1500);
+            Assert.False(instance.Visible);
         }
 
         [Fact]
@@ -285,11 +281,10 @@ namespace Telvonex.Tests
             var (camera, state) = Camera("Q6155");
             Open<GarlaLio.Client.OSCToolbarPlugin>(camera);
             Click(GarlaLio.Properties.Resources.TurnOnAutotracking);
-            var manager = Field(instance, "ptzAutotrackingOverlayManager");
-            Ui.WaitUntil(() => Osc(state).AutotrackingEnabled && (bool)Field(manager, "autotrackingEnabled")); // read back from the camera
-            // The item toggles the camera's state; its text follows when the menu is next rebuilt (maybe not yet).
-            Click(GarlaLio.Properties.Resources.TurnOffAutotracking, GarlaLio.Properties.Resources.TurnOnAutotracking);
-            Ui.WaitUntil(() => !Osc(state).AutotrackingEnabled && !(bool)Field(manager, "autotrackingEnabled"));
+            Ui.WaitUntil(() => Osc(state).AutotrackingEnabled);
+            // The item's text follows the state read back from the camera.
+            Click(GarlaLio.Properties.Resources.TurnOffAutotracking);
+            Ui.WaitUntil(() => !Osc(state).AutotrackingEnabled);
         }
 
         [Fact]

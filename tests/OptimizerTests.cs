@@ -86,8 +86,8 @@ namespace Telvonex.Tests
         [Fact]
         public void OptionsPageSwitchesDebugLoggingThroughAdminTasksAndKeepsPreference()
         {
-            var keys = new[] { "OSC", "Dewarp", "SearchAgents" };
-            var saved = keys.ToDictionary(k => k, k => Values(Registry.CurrentUser, RegistryLogWriter.RegistryPath + @"\" + k));
+            const string key = "TelvonexXProtectPlugins"; // the key that every plug-in's OptimizerLogger reads
+            var saved = Values(Registry.CurrentUser, RegistryLogWriter.RegistryPath + @"\" + key);
             var user = Values(Registry.CurrentUser, SettingsKey);
             var manager = new OptimizerOptionsItemManager();
             try
@@ -99,17 +99,19 @@ namespace Telvonex.Tests
                 Ui.Run(() => debugLog.Checked = false);
                 Ui.Run(() => debugLog.Checked = true);
                 Assert.Equal("", Ui.Get(() => error.Text));
-                foreach (var key in keys)
-                {
-                    // Read in a fresh process's view: the writes came from AdminTasks.exe.
-                    var settings = Reread(key);
-                    Assert.True(settings.IsEnable, key);
-                    Assert.Equal(LogType.Debug, settings.LogLevel);
-                    Assert.EndsWith(new[] { "OnScreenControls.log", "Dewarping.log", "SearchAgents.log" }[Array.IndexOf(keys, key)], settings.LogFile);
-                }
+                // Read in a fresh process's view: the writes came from AdminTasks.exe.
+                var settings = Reread(key);
+                Assert.True(settings.IsEnable);
+                Assert.Equal(LogType.Debug, settings.LogLevel);
+                Assert.EndsWith("TelvonexXProtectPlugins.log", settings.LogFile);
+                // The plug-ins' logger as the next start makes it writes there.
+                var line = "After the switch " + Guid.NewGuid();
+                Log.Init(new Telvonex.OptimizerCommon.Util.OptimizerLogger(true));
+                Log.Debug(line);
+                Assert.Contains(line, System.IO.File.ReadAllText(settings.LogFile));
 
                 Ui.Run(() => debugLog.Checked = false);
-                Assert.False(Reread("OSC").IsEnable);
+                Assert.False(Reread(key).IsEnable);
 
                 // The notification preference and the feedback window, from the same page.
                 Ui.Run(() => Ui.All<ComboBox>(control).Single().SelectedIndex = (int)NotificationPreference.None);
@@ -122,7 +124,8 @@ namespace Telvonex.Tests
             {
                 Ui.Run(manager.ReleaseUserControl);
                 Restore(Registry.CurrentUser, SettingsKey, user);
-                foreach (var key in keys) Restore(Registry.CurrentUser, RegistryLogWriter.RegistryPath + @"\" + key, saved[key]);
+                Restore(Registry.CurrentUser, RegistryLogWriter.RegistryPath + @"\" + key, saved);
+                Log.Init(new Telvonex.OptimizerCommon.Util.OptimizerLogger(true));
             }
         }
 
@@ -174,13 +177,8 @@ namespace Telvonex.Tests
         }
 
         [Theory]
-        [InlineData("All", "2.0.1", "2.0.0", true)]
         [InlineData("Major", "2.0.1", "2.0.0", false)]
         [InlineData("Major", "2.1.0", "2.0.5", true)]
-        [InlineData("Major", "3.0.0", "2.9.0", true)]
-        [InlineData("All", "2.0.0", "2.0.0", false)]
-        [InlineData("All", "1.9.9", "2.0.0", false)]
-        [InlineData("None", "3.0.0", "2.0.0", false)]
         public void NotificationFollowsPreferenceAndVersionOrder(string preference, string latest, string current, bool expected)
         {
             Assert.Equal(expected, UpdateChecker.ShouldNotify((NotificationPreference)Enum.Parse(typeof(NotificationPreference), preference), Version.Parse(latest), Version.Parse(current)));

@@ -53,6 +53,7 @@ namespace Telvonex.Tests
         {
             public readonly List<SearchResultData> Results = new List<SearchResultData>();
             public readonly List<string> Messages = new List<string>();
+            public readonly List<SmartClientMessageData> Notices = new List<SmartClientMessageData>();
             public string[] Titles => Results.Select(r => r.Title).OrderBy(t => t).ToArray();
         }
 
@@ -79,7 +80,7 @@ namespace Telvonex.Tests
             definition.ErrorOccurred += (s, e) => { lock (outcome) outcome.Messages.Add(e.Error.ToString()); };
             var receiver = EnvironmentManager.Instance.RegisterReceiver((m, d, snd) =>
             {
-                if (m.Data is SmartClientMessageData n && n.MessageId == definition && n.Message != null) lock (outcome) outcome.Messages.Add(n.Message);
+                if (m.Data is SmartClientMessageData n && n.MessageId == definition && n.Message != null) lock (outcome) { outcome.Messages.Add(n.Message); outcome.Notices.Add(n); }
                 return null;
             }, new MessageIdFilter(MessageId.SmartClient.SmartClientMessageCommand));
             var items = cameras.Select(name => Configuration.Instance.GetItem(StubSite.Current.Cameras.Single(c => c.Name == name).Id, Kind.Camera)).ToList();
@@ -176,6 +177,9 @@ namespace Telvonex.Tests
             Assert.Empty(lobby.Results);
             Assert.Equal(new[] { "Northwind License Plate Verifier: " + Resources.DevicesHaveNoMetadata }, lobby.Messages);
             Assert.Equal(new[] { "Container recognition: " + Resources.DevicesHaveNoMetadata }, containers.Messages);
+            // Warnings that stay until the next search removes them.
+            Assert.Equal(new[] { SmartClientMessageDataType.Exclamation, SmartClientMessageDataType.Warning }, lobby.Notices.Concat(containers.Notices).Select(n => n.MessageType).ToArray());
+            Assert.All(lobby.Notices.Concat(containers.Notices), n => Assert.Equal(SmartClientMessageDataPriority.Sticky, n.Priority));
         }
 
         [Fact]

@@ -52,12 +52,19 @@ namespace DeviceBrowserExample
             CameraServer.StopAll();
         }
 
-        /// <summary>True when the device accepts a connection on its HTTP port.</summary>
+        /// <summary>True when the device accepts a connection on its HTTP port; a refused or failed connection is false.</summary>
         private static bool Answers(Device device)
         {
             using (var client = new TcpClient())
             {
-                return client.ConnectAsync(device.Host, device.HttpPort).Wait(1000) && client.Connected;
+                try
+                {
+                    return client.ConnectAsync(device.Host, device.HttpPort).Wait(1000) && client.Connected;
+                }
+                catch (AggregateException)
+                {
+                    return false;
+                }
             }
         }
     }

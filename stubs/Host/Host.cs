@@ -264,7 +264,7 @@ namespace Stubs.Host
                 var b = new Button { AutoSize = true, TextImageRelation = TextImageRelation.ImageBeforeText };
                 var tip = new ToolTip();
                 void Look() { b.Text = inst.Title ?? tp.Name; b.Image = inst.Icon; b.Visible = inst.Visible; b.Enabled = inst.Enabled; b.FlatStyle = inst.Selected ? FlatStyle.Flat : FlatStyle.Standard; tip.SetToolTip(b, inst.Tooltip); }
-                EventHandler changed = (s, e) => { if (b.IsDisposed) return; if (b.InvokeRequired) b.BeginInvoke((Action)Look); else Look(); };
+                EventHandler changed = (s, e) => BeginInvoke((Action)(() => { if (!b.IsDisposed) Look(); })); // the form: the button may have no handle yet
                 Look(); inst.PropertyChangedEvent += changed;
                 b.Click += (s, e) => Try(tp.Name, inst.Activate);
                 _toolbar.Controls.Add(b);

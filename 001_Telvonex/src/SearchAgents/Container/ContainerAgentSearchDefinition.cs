@@ -32,7 +32,7 @@ namespace Telvonex.SearchAgents.Container
 
         public ContainerAgentSearchDefinition(SearchScope searchScope) : base(searchScope) 
         {
-            notification = new SmartClientNotification(this);
+            notification = new SmartClientNotification(this, SmartClientMessageDataType.Warning, SmartClientMessageDataPriority.Sticky);
             metadataSearcher = new MetadataSearcher();
             // Results are raised from this handler, so it must be attached before any search
             // starts.

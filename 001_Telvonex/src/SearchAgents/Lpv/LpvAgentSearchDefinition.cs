@@ -30,7 +30,7 @@ namespace Telvonex.SearchAgents.Lpv
         public LpvAgentSearchDefinition(SearchScope searchScope)
             : base(searchScope)
         {
-            notification = new SmartClientNotification(this);
+            notification = new SmartClientNotification(this, SmartClientMessageDataType.Warning, SmartClientMessageDataPriority.Sticky);
             metadataSearcher = new LpvMetadataSearcher();
             metadataSearcher.OnMatch += LpvMetadataSearcher_OnMatch;
         }

@@ -1929,6 +1929,8 @@ namespace PelreTro.Client
 
                     _bitmapLiveSource.Init();
                     _bitmapLiveSource.LiveModeStart = true;
+                    // The on-screen controls of this view item wait for this message to query the camera.
+                    EnvironmentManager.Instance.SendMessage(new Message(OptimizerMessages.DewarpLiveStarted, _viewItemManager.SelectedCamera.FQID) { RelatedFQID = _viewItemManager.FQID });
                     try
                     {
                         SetSingleFrameQueue();

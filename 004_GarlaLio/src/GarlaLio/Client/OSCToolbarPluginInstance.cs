@@ -918,8 +918,10 @@ namespace GarlaLio.Client
             {
                 this.AddMenuSeparatorIfNeeded(menuList);
 
-                foreach (ToolStripMenuItem menu in contextMenu.Items)
+                foreach (ToolStripMenuItem menu in contextMenu.Items.Cast<ToolStripItem>().ToList())
                 {
+                    // Taken out of the engine's menu first, so that it belongs to the button's menu alone.
+                    contextMenu.Items.Remove(menu);
                     menuList.Add(menu);
                 }
             }

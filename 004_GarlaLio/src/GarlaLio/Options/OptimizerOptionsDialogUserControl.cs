@@ -26,9 +26,8 @@ namespace GarlaLio.Options
         [Localizable(false)]
         private static readonly List<LogConfiguration> LogConfigurations = new List<LogConfiguration>
         {
-            new LogConfiguration("OSC", "TELVONEX On-Screen Controls", "OnScreenControls.log", true),
-            new LogConfiguration("Dewarp", "TELVONEX Dewarping", "Dewarping.log", true),
-            new LogConfiguration("SearchAgents", "TELVONEX Search Agents", "SearchAgents.log", true)
+            // The key and name that every plug-in's OptimizerLogger reads.
+            new LogConfiguration("TelvonexXProtectPlugins", "TELVONEX XProtect Plugins", "TelvonexXProtectPlugins.log", true)
         };
 
         private readonly FlowLayoutPanel mainPanel = new FlowLayoutPanel();

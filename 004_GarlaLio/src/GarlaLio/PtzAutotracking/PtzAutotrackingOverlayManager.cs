@@ -40,6 +40,7 @@ namespace GarlaLio.PtzAutotracking
         private ImageViewerAddOn imageViewerAddOn;
         private dynamic statusUserControl; // an AutotrackingStatusUserControl (WPF): typed dynamic so this class loads without WPF
         private JoystickController joystickController;
+        private ToolStripMenuItem menu;
         private Guid shapesOverlayId = Guid.Empty;
         private Guid statusOverlayId = Guid.Empty;
         private bool autotrackingEnabled;
@@ -146,9 +147,9 @@ namespace GarlaLio.PtzAutotracking
         /// </summary>
         public List<ToolStripItem> CreateMenus()
         {
-            var menu = new ToolStripMenuItem(this.autotrackingEnabled ? Resources.TurnOffAutotracking : Resources.TurnOnAutotracking);
-            menu.Click += (sender, e) => this.SetAutotrackingStateAsync(!this.autotrackingEnabled).Track(this.tracker, "Toggle PTZ Autotracking");
-            return new List<ToolStripItem> { menu };
+            this.menu = new ToolStripMenuItem(this.autotrackingEnabled ? Resources.TurnOffAutotracking : Resources.TurnOnAutotracking);
+            this.menu.Click += (sender, e) => this.SetAutotrackingStateAsync(!this.autotrackingEnabled).Track(this.tracker, "Toggle PTZ Autotracking");
+            return new List<ToolStripItem> { this.menu };
         }
 
         public void Dispose()
@@ -174,6 +175,10 @@ namespace GarlaLio.PtzAutotracking
             await this.autotrackingService.SetAutotrackingStateAsync(enable);
             this.autotrackingEnabled = await this.autotrackingService.GetAutotrackingStateAsync(CancellationToken.None);
             this.tracker.TrackEvent("PTZ Autotracking " + (this.autotrackingEnabled ? "On" : "Off"));
+            if (this.menu != null)
+            {
+                this.menu.Text = this.autotrackingEnabled ? Resources.TurnOffAutotracking : Resources.TurnOnAutotracking;
+            }
 
             this.metadataListener?.ActivateMetadataLiveContent(this.autotrackingEnabled);
             this.OnOverlay(() => this.shapeManager.Canvas.Dispatcher.Invoke(() =>

@@ -33,7 +33,7 @@ namespace GarlaLio.Manager.UI
         public OscManagerUserControl()
         {
             cameraTreeView = new TreeView { Dock = DockStyle.Fill, HideSelection = false, ShowNodeToolTips = true };
-            featureListBox = new CheckedListBox { Dock = DockStyle.Fill, CheckOnClick = true, IntegralHeight = false };
+            featureListBox = new CheckedListBox { Dock = DockStyle.Fill, CheckOnClick = true, IntegralHeight = false, FormattingEnabled = true };
             statusLabel = new Label { Dock = DockStyle.Bottom, Height = 24, TextAlign = System.Drawing.ContentAlignment.MiddleLeft };
 
             var split = new SplitContainer { Dock = DockStyle.Fill, SplitterDistance = 260 };

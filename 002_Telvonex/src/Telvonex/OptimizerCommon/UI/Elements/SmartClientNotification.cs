@@ -11,15 +11,21 @@ namespace Telvonex.OptimizerCommon.UI.Elements
     class SmartClientNotification : IDisposable
     {
         private readonly object messageId;
+        private readonly SmartClientMessageDataType defaultType;
+        private readonly SmartClientMessageDataPriority priority;
 
         private List<object> messageRegistrationObjects = new List<object>();
 
         public event EventHandler OnClose;
         public event EventHandler OnButtonClicked;
 
-        public SmartClientNotification(object messageId)
+        /// <param name="defaultType">The type of a notice shown without one.</param>
+        /// <param name="priority">The priority of every notice (the search agents' stay until removed).</param>
+        public SmartClientNotification(object messageId, SmartClientMessageDataType defaultType = SmartClientMessageDataType.Information, SmartClientMessageDataPriority priority = SmartClientMessageDataPriority.Normal)
         {
             this.messageId = messageId;
+            this.defaultType = defaultType;
+            this.priority = priority;
             messageRegistrationObjects.Add(EnvironmentManager.Instance.RegisterReceiver(
                 SmartClientMessageButtonClickedIndicationReceiver,
                 new MessageIdFilter("SmartClient.SmartClientMessageButtonClickedIndication")));
@@ -39,13 +45,13 @@ namespace Telvonex.OptimizerCommon.UI.Elements
             messageRegistrationObjects.Clear();
         }
 
-        public void Show(string text, SmartClientMessageDataType type = SmartClientMessageDataType.Information, string button = null)
+        public void Show(string text, SmartClientMessageDataType? type = null, string button = null)
         {
             var data = new SmartClientMessageData
             {
                 MessageId = this.messageId,
-                MessageType = type,
-                Priority = SmartClientMessageDataPriority.Normal,
+                MessageType = type ?? this.defaultType,
+                Priority = this.priority,
                 Message = text
             };
             if (!string.IsNullOrEmpty(button))
