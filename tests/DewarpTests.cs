@@ -63,20 +63,32 @@ namespace Telvonex.Tests
             public void Key(Keys key) => Ui.Run(() => Raise(Field(Control, "pictureBox"), "OnKeyDown", new KeyEventArgs(key)));
         }
 
-        private View Open(string cameraName, params ViewItemToolbarPlugin[] others)
+        private View Open(string cameraName, ViewItemToolbarPlugin first = null)
         {
             var view = new View();
+            Item camera = null, window = null, viewItem = null;
+            ViewAndLayoutItem layout = null;
             Ui.Run(() =>
             {
-                var camera = Configuration.Instance.GetItem(site.Cameras.First(c => c.Name == cameraName).Id, Kind.Camera);
+                camera = Configuration.Instance.GetItem(site.Cameras.First(c => c.Name == cameraName).Id, Kind.Camera);
                 var serverId = EnvironmentManager.Instance.MasterSite.ServerId;
-                var window = new Item(new FQID(serverId, Guid.NewGuid(), Kind.Window), "Main window");
-                var layout = new ViewAndLayoutItem(new FQID(serverId, window.FQID.ObjectId, Guid.NewGuid(), FolderType.No, Kind.View), "View", new[] { new Rectangle(0, 0, 1000, 1000) });
+                window = new Item(new FQID(serverId, Guid.NewGuid(), Kind.Window), "Main window");
+                layout = new ViewAndLayoutItem(new FQID(serverId, window.FQID.ObjectId, Guid.NewGuid(), FolderType.No, Kind.View), "View", new[] { new Rectangle(0, 0, 1000, 1000) });
                 window.AddChild(layout);
-                var viewItem = layout.AddViewItem(VideoDewarpDefinition.VideoDewarpingViewItemPlugin, new Dictionary<string, string>
+                viewItem = layout.AddViewItem(VideoDewarpDefinition.VideoDewarpingViewItemPlugin, new Dictionary<string, string>
                 {
                     ["CurrentCameraId"] = camera.FQID.ObjectId.ToString(), [ClientControl.EmbeddedCameraFQIDProperty] = camera.FQID.ToXmlNode().OuterXml,
                 });
+                if (first == null) return;
+                first.Init();
+                var button = first.GenerateViewItemToolbarPluginInstance();
+                button.Init(viewItem, window);
+                view.Toolbar[button.Title] = button;
+            });
+            // A button made first has looked its camera up before the live video starts, as it has the time to in the client.
+            foreach (var button in view.Toolbar.Values) Ui.WaitUntil(() => (bool)Field(button, "sendQueryCommands"));
+            Ui.Run(() =>
+            {
                 var info = new WindowInformation { Window = window, ViewAndLayoutItem = layout };
                 view.Manager = (ZalmeLixViewItemManager)definition.ViewItemPlugins.Single().GenerateViewItemManager();
                 view.Manager.FQID = viewItem.FQID;
@@ -92,7 +104,7 @@ namespace Telvonex.Tests
                 view.Form.Controls.Add(view.Control);
                 view.Form.Show();
                 view.Control.Selected = true;
-                foreach (var plugin in definition.ViewItemToolbarPlugins.Concat(others))
+                foreach (var plugin in definition.ViewItemToolbarPlugins)
                 {
                     plugin.Init();
                     var instance = plugin.GenerateViewItemToolbarPluginInstance();
