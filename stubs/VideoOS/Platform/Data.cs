@@ -303,6 +303,11 @@ namespace VideoOS.Platform.Client
     /// <summary>A source of marks (a ribbon) on the client's timeline.</summary>
     public abstract class TimelineSequenceSource
     {
+        /// <summary>Every source made: the ones the client's timeline (the host) asks.</summary>
+        public static readonly List<TimelineSequenceSource> All = new List<TimelineSequenceSource>();
+
+        protected TimelineSequenceSource() { lock (All) All.Add(this); }
+
         public abstract Guid Id { get; }
         public abstract string Title { get; }
         public abstract TimelineSequenceSourceType SourceType { get; }
