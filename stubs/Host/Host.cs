@@ -60,7 +60,7 @@ namespace Stubs.Host
             // --updates <folder>: the release files (ver.txt, relnote.txt) served by the update stand-in, for the update check.
             if (Arg("updates") != null) Try("Update server", () => Environment.SetEnvironmentVariable("TELVONEX_UPDATE_URL", Stubs.Updates.UpdateServer.Start(Arg("updates"))));
             // The client's message bar: the last notice shown in the status line.
-            EnvironmentManager.Instance.RegisterReceiver((m, d, s) => { if (m.Data is SmartClientMessageData n) { Action a = () => Status(n.Message == null ? "" : "Notice: " + n.Message + (n.ButtonText == null ? "" : " [" + n.ButtonText + "]")); if (InvokeRequired) BeginInvoke(a); else a(); } return null; }, new MessageIdFilter(MessageId.SmartClient.SmartClientMessageCommand));
+            EnvironmentManager.Instance.RegisterReceiver((m, d, s) => { if (m.Data is SmartClientMessageData n) { Action a = () => Status(n.Message == null ? "" : "Notice (" + n.MessageType + "): " + n.Message + (n.ButtonText == null ? "" : " [" + n.ButtonText + "]")); if (InvokeRequired) BeginInvoke(a); else a(); } return null; }, new MessageIdFilter(MessageId.SmartClient.SmartClientMessageCommand));
             ClientControl.Instance.SetTheme((ThemeType)Enum.Parse(typeof(ThemeType), Arg("theme", "Dark"), true));
             ClientControl.Instance.ShownWorkSpace = WorkSpace(false);
             ClientControl.Instance.WorkSpaceState = WorkSpaceState.Normal;
