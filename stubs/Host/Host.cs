@@ -69,7 +69,7 @@ namespace Stubs.Host
             var top = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 30 };
             _time.Text = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             top.Controls.AddRange(new Control[] { _playback, new Label { Text = "Time:", AutoSize = true, Padding = new Padding(0, 5, 0, 0) }, _time });
-            _playback.CheckedChanged += (s, e) => { ClientControl.Instance.ShownWorkSpace = WorkSpace(_playback.Checked); SetTime(); Reopen(); SetTime(); };
+            _playback.CheckedChanged += (s, e) => { ClientControl.Instance.ShownWorkSpace = WorkSpace(_playback.Checked); SetTime(); Reopen(); };
             _time.KeyDown += (s, e) => { if (e.KeyCode == Keys.Enter) SetTime(); };
             var left = new Panel { Dock = DockStyle.Left, Width = 300 };
             left.Controls.Add(_tree); left.Controls.Add(_devices);
@@ -96,13 +96,19 @@ namespace Stubs.Host
         private void SetTime()
         {
             if (!DateTime.TryParse(_time.Text, out var t)) { Status("Bad time: " + _time.Text); return; }
-            var utc = t.ToUniversalTime();
-            EnvironmentManager.Instance.CurrentPlaybackTime = utc;
-            // The client's timeline: in playback each source is asked for the hour shown, and the time told again when it answers.
-            var hour = new TimeInterval(utc.Date.AddHours(utc.Hour), utc.Date.AddHours(utc.Hour + 1));
+            EnvironmentManager.Instance.CurrentPlaybackTime = t.ToUniversalTime();
+            BeginInvoke((Action)AskTimeline); // posted: after the views that a switch to playback reopens are made
+        }
+
+        /// <summary>The client's timeline: tells the time, and in playback asks each source for the hour shown, telling the time again when it answers.</summary>
+        private void AskTimeline()
+        {
+            var utc = EnvironmentManager.Instance.CurrentPlaybackTime;
+            var hour = new[] { new TimeInterval(utc.Date.AddHours(utc.Hour), utc.Date.AddHours(utc.Hour + 1)) };
             List<TimelineSequenceSource> sources;
-            lock (TimelineSequenceSource.All) sources = _playback.Checked ? TimelineSequenceSource.All.ToList() : new List<TimelineSequenceSource>();
-            foreach (var source in sources) { source.SequencesRetrieved -= TellTime; source.SequencesRetrieved += TellTime; source.StartGetSequences(new[] { hour }); }
+            lock (TimelineSequenceSource.All) sources = TimelineSequenceSource.All.ToList();
+            if (_playback.Checked)
+                foreach (var source in sources) { source.SequencesRetrieved -= TellTime; source.SequencesRetrieved += TellTime; source.StartGetSequences(hour); }
             TellTime(null, null);
         }
 
