@@ -162,7 +162,7 @@ namespace Telvonex.Tests
             var all = Search(agent, new[] { Yard }, 0, 59);
             Assert.Equal(new[] { "MAEU7654321", "MSCU1234565" }, all.Titles);
             Assert.Contains("Owner: Maersk", all.Results.Single(r => r.Title == "MAEU7654321").LoadPropertiesAsync(CancellationToken.None).Result.Select(p => p.ToString()));
-            Assert.Equal(new[] { "MSCU1234565" }, Titles(("Container code", "MSCU")));
+            Assert.Equal(new[] { "MSCU1234565" }, Titles(("Container code", "MSCU1234565")));
             Assert.Equal(new[] { "MAEU7654321" }, Titles(("Owner", "Maersk"), ("Size", "20ft")));
             Assert.Empty(Titles(("Owner", "maersk")));
             Assert.Equal(new[] { "MAEU7654321" }, Titles(("Validation", new[] { "Owner verified" })));
@@ -194,12 +194,12 @@ namespace Telvonex.Tests
         }
 
         [Fact]
-        public void ConditionsMatchFromTheStartOrAnywhereWhenPartial()
+        public void ConditionsMatchWholeValuesOrAnywhereWhenPartial()
         {
             var items = new SimpleItemList { Items = new List<SimpleItem> { new SimpleItem { Name = "direction", Value = "-1" }, new SimpleItem { Name = "text", Value = "ABC123" } } };
 
-            Assert.True(new Condition("text", "abc", false, true).MatchAny(items));
-            Assert.False(new Condition("text", "abc").MatchAny(items));
+            Assert.True(new Condition("text", "abc123", false, true).MatchAny(items));
+            Assert.False(new Condition("text", "abc", false, true).MatchAny(items));
             Assert.False(new Condition("text", "123").MatchAny(items));
             Assert.True(new Condition("text", "123", true).MatchAny(items));
             Assert.False(new Condition("direction", "1").MatchAny(items));

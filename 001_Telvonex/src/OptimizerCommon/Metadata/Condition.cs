@@ -53,12 +53,12 @@ namespace Telvonex.OptimizerCommon.Metadata
                         var comparisonType = this.IgnoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
                         foreach (var value in this.Value)
                         {
-                            // An empty condition value gives index 0 and matches any item with
-                            // this name.
+                            // An empty condition value gives index 0; with partial matching it
+                            // matches any item with this name.
                             int idx = item.Value.IndexOf(value, comparisonType);
 
                             // Do (partial) value match based on current value of PartialMatch
-                            if (idx == 0)
+                            if (idx == 0 && item.Value.Length == value.Length)
                             {
                                 return true;
                             }
