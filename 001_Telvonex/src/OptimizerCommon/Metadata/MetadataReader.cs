@@ -41,9 +41,10 @@ namespace Telvonex.OptimizerCommon.Metadata
             // independently.
             return Task.Run(() =>
             {
+                MetadataPlaybackSource playbackSource = null;
                 try
                 {
-                    var playbackSource = new MetadataPlaybackSource(metaDataItem);
+                    playbackSource = new MetadataPlaybackSource(metaDataItem);
                     playbackSource.Init();
 
                     if (searchParameters.AscendingOrder)
@@ -89,6 +90,10 @@ namespace Telvonex.OptimizerCommon.Metadata
                 catch (MIPException e)
                 {
                     Log.Error($"Failed to retrieve metadata from {metaDataItem.Name}", e);
+                }
+                finally
+                {
+                    playbackSource?.Close();
                 }
                 return;
             });
