@@ -63,8 +63,8 @@ namespace Telvonex.OptimizerCommon.Metadata
                 var notifications = metadataXml.Descendants(wsnt + "NotificationMessage").Select(el => el);
                 foreach (var notification in notifications)
                 {
-                    // First throws if a notification lacks a Topic or a Message, and that
-                    // exception is not an XmlException.
+                    // First throws InvalidOperationException if a notification lacks a Topic or a
+                    // Message; like a failed deserialization, it counts as one parse error.
                     var messageTopic = notification.Descendants(wsnt + "Topic").First().Value;
                     var messageMessage = notification.Descendants(tt + "Message").First();
                     XmlSerializer serializer = new XmlSerializer(typeof(SimpleEvent));
@@ -81,7 +81,7 @@ namespace Telvonex.OptimizerCommon.Metadata
                 }
 #pragma warning restore S1481 // Unused local variables should be removed
             }
-            catch (XmlException e)
+            catch (Exception e) when (e is XmlException || e is InvalidOperationException)
             {
                 ErrorCount++;
                 // Only the first parse error of a search is logged, with up to 100 characters of
