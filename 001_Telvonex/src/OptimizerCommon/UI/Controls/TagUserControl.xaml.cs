@@ -145,9 +145,9 @@ namespace Telvonex.OptimizerCommon.UI.Controls
                 AddTag(((ListView)sender).SelectedItem as string);
             }
 
-            // Pressing Up on the first item returns focus to the search box. Items[0] assumes the
-            // list is not empty.
-            if (e.Key == Key.Up && TagList.SelectedItem == TagList.Items[0])
+            // Pressing Up on the first item returns focus to the search box. Items[0] is read only
+            // when the list is not empty.
+            if (e.Key == Key.Up && TagList.Items.Count != 0 && TagList.SelectedItem == TagList.Items[0])
             {
                 TagList.SelectedItem = null;
                 Keyboard.Focus(TagSearchBox);
@@ -155,7 +155,7 @@ namespace Telvonex.OptimizerCommon.UI.Controls
 
             // Pressing Down on the last item wraps to the first. Handled stops the ListView from
             // also moving the selection.
-            if (e.Key == Key.Down && TagList.SelectedItem == TagList.Items[TagList.Items.Count - 1])
+            if (e.Key == Key.Down && TagList.Items.Count != 0 && TagList.SelectedItem == TagList.Items[TagList.Items.Count - 1])
             {
                 TagList.SelectedItem = TagList.Items[0];
                 TagList.ScrollIntoView(TagList.SelectedItem);
