@@ -76,16 +76,16 @@ namespace Telvonex.OptimizerCommon.UI.Elements
 
         private object SmartClientMessageButtonClickedIndicationReceiver(Message message, FQID sender, FQID related)
         {
-            // This is a reference comparison on object. It matches only when the client returns
-            // the same instance that was passed in, and boxed value ids would never match.
-            if (message.Data == messageId)
+            // This is an equality comparison on object. It matches equal ids even when the client
+            // returns a different instance, including boxed value ids.
+            if (Equals(message.Data, messageId))
                 OnButtonClicked?.Invoke(this, EventArgs.Empty);
             return null;
         }
 
         private object SmartClientMessageRemovedIndicationReceiver(Message message, FQID sender, FQID related)
         {
-            if (message.Data == messageId)
+            if (Equals(message.Data, messageId))
                 OnClose?.Invoke(this, EventArgs.Empty);
             return null;
         }

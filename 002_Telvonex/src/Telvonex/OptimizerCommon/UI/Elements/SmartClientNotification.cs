@@ -91,9 +91,9 @@ namespace Telvonex.OptimizerCommon.UI.Elements
 
         private object SmartClientMessageButtonClickedIndicationReceiver(Message message, FQID sender, FQID related)
         {
-            // Reference comparison, so the indication must carry the very object passed to the
-            // constructor.
-            if (message.Data == this.messageId)
+            // Equality comparison, so an equal id matches even when the indication carries another
+            // instance, including boxed value ids.
+            if (Equals(message.Data, this.messageId))
             {
                 OnButtonClicked?.Invoke(this, EventArgs.Empty);
             }
@@ -102,7 +102,7 @@ namespace Telvonex.OptimizerCommon.UI.Elements
 
         private object SmartClientMessageRemovedIndicationReceiver(Message message, FQID sender, FQID related)
         {
-            if (message.Data == this.messageId)
+            if (Equals(message.Data, this.messageId))
             {
                 OnClose?.Invoke(this, EventArgs.Empty);
             }
