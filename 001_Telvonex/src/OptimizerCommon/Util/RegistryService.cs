@@ -107,8 +107,7 @@ namespace Telvonex.OptimizerCommon.Util
         /// <returns>The value on associated with the supplied key, if the key exist and there is no exceptions thrown</returns>
         public bool ReadBool(string name, bool defaultValue, bool isUserSpecific = false)
         {
-            // A missing key yields the default, but a present key with a missing value yields
-            // false regardless of the default.
+            // A missing key or a present key with a missing value yields the default.
             var value = defaultValue;
             try
             {
@@ -125,7 +124,7 @@ namespace Telvonex.OptimizerCommon.Util
                 {
                     // Only DWORD values work here; any other kind throws on the cast and falls
                     // back to the default.
-                    value = ((Int32)rKey.GetValue(name, 0) != 0);
+                    value = ((Int32)rKey.GetValue(name, defaultValue ? 1 : 0) != 0);
                 }
             }
             catch (Exception e)
