@@ -65,6 +65,17 @@ namespace Telvonex.SearchAgents.Lpv
                     SendIfMatch(guess);
                 }
             }
+            foreach (var queue in eventQueue.Values)
+            {
+                while (queue.Count > 0)
+                {
+                    var rest = queue.Dequeue();
+                    if (GetFfGroupId(rest.SimpleEvent) == -1 && !queue.Any(e => GetFfGroupLp(e.SimpleEvent) == GetFfGroupLp(rest.SimpleEvent)))
+                    {
+                        SendIfMatch(rest);
+                    }
+                }
+            }
         }
 
         private bool parseError;
@@ -97,6 +108,10 @@ namespace Telvonex.SearchAgents.Lpv
                 // The latest read of a carID group is kept as the best guess.
                 if (!bestGuesses[source.FQID].ContainsKey(ffGroupId) || bestGuesses[source.FQID][ffGroupId].SimpleEvent.Timestamp < simpleEvent.Timestamp)
                 {
+                    if (bestGuesses[source.FQID].ContainsKey(ffGroupId))
+                    {
+                        simpleEvent.Timestamp = bestGuesses[source.FQID][ffGroupId].SimpleEvent.Timestamp;
+                    }
                     bestGuesses[source.FQID][ffGroupId] = item;
                 }
 
