@@ -37,6 +37,7 @@ namespace Client.Application.Hotkeys
         private const int PublicOverlap = 50;
         private static Window mainWindow;
         private static readonly IList<WelviTorDevice> JoystickDevices = new List<WelviTorDevice>();
+        private static readonly object JoystickDevicesLock = new object();
         private static BackgroundWorker joystickPollWorker;
         /// <summary>
         /// One direction slot per telvonex, shared by all devices, so with two joysticks attached each
@@ -107,8 +108,8 @@ namespace Client.Application.Hotkeys
 
             try
             {
-                // Disposes and clears the device list while the worker thread may still be
-                // iterating it; the worker exits only on its next cancellation check.
+                // Disposes and clears the device list under the list lock; the worker exits only
+                // on its next cancellation check.
                 Dispose();
             }
             catch (System.IO.FileNotFoundException exception)
@@ -182,7 +183,10 @@ namespace Client.Application.Hotkeys
                 // Acquire the joystick
                 joystick.Acquire();
                 var joystickDevice = new WelviTorDevice(joystick, new WelviTorState());
-                JoystickDevices.Add(joystickDevice);
+                lock (JoystickDevicesLock)
+                {
+                    JoystickDevices.Add(joystickDevice);
+                }
             }
         }
 
@@ -201,6 +205,7 @@ namespace Client.Application.Hotkeys
             while (true)
             {
                 joystickDevicesToRemove.Clear();
+                lock (JoystickDevicesLock)
                 foreach (var joystickDevice in JoystickDevices)
                 {
 
@@ -236,10 +241,13 @@ namespace Client.Application.Hotkeys
 
                 // Removal is deferred until after the foreach, since changing JoystickDevices
                 // while enumerating it would throw.
-                foreach (var joystickDevice in joystickDevicesToRemove)
+                lock (JoystickDevicesLock)
                 {
-                    joystickDevice.JoystickDevice.Dispose();
-                    JoystickDevices.Remove(joystickDevice);
+                    foreach (var joystickDevice in joystickDevicesToRemove)
+                    {
+                        if (JoystickDevices.Remove(joystickDevice))
+                            joystickDevice.JoystickDevice.Dispose();
+                    }
                 }
             }
             // Clearing the field allows JoystickStart to create a new worker once this loop has
@@ -250,11 +258,14 @@ namespace Client.Application.Hotkeys
         private static void Dispose()
         {
             Log.Info("Dispose");
-            foreach (var joystickDevice in JoystickDevices)
+            lock (JoystickDevicesLock)
             {
-                joystickDevice.JoystickDevice.Dispose();
+                foreach (var joystickDevice in JoystickDevices)
+                {
+                    joystickDevice.JoystickDevice.Dispose();
+                }
+                JoystickDevices.Clear();
             }
-            JoystickDevices.Clear();
         }
 
         /// <summary>
