@@ -204,6 +204,7 @@ namespace PelreTro.Client.Forms
             {
                 this.OnKeyDownEvent(sender, e);
             }
+            e.Handled = true;
 
         }
         protected override void Dispose(bool disposing)
