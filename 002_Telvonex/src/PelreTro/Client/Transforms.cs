@@ -13,7 +13,7 @@ namespace PelreTro.Client
 		/// </summary>
 		public void SetTransformString(string str)
 		{
-			var items = str.Split(';');
+			var items = str.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 
 			foreach(var item in items)
 			{
