@@ -591,9 +591,12 @@ namespace PelreTro.Client
 
             _transform?.SetJoystickSensitivity(DewarpSettingsManager.GlobalJoystickSensitivity);
             myCurrentJoystickSensitivity = DewarpSettingsManager.GlobalJoystickSensitivity;
-            _fetchThread = new Thread(BitmapFetchThread);
+            if (_fetchThread == null)
+            {
+                _fetchThread = new Thread(BitmapFetchThread);
 
-            _fetchThread.Start();
+                _fetchThread.Start();
+            }
             myWindow = pictureBox.Handle;
             WelviTor.JoystickStart(JoystickWindow());
             WelviTor.JoystickMove += OnJoystickMove;
@@ -2631,6 +2634,7 @@ namespace PelreTro.Client
                             }
                             catch (Exception e)
                             {
+                                _requestInProgress = false;
                                 return;
                             }
                         }
@@ -2714,6 +2718,7 @@ namespace PelreTro.Client
                                 hasTrackedOnce = true;
                                 Tracker.Instance.TrackError("AMV RenderVideoSample Failed!", ex);
                             }
+                            _requestInProgress = false;
                             return;
                         }
     
@@ -2956,6 +2961,7 @@ namespace PelreTro.Client
                                     }
                                     catch (Exception e)
                                     {
+                                        liveViewThread = null;
                                         return;
                                     }
                                 }
@@ -3132,6 +3138,7 @@ namespace PelreTro.Client
                                         hasTrackedOnce = true;
                                         Tracker.Instance.TrackError("AMV RenderVideoSampleLive Failed!", ex);
                                     }
+                                    liveViewThread = null;
                                     return;
                                 }
                                 
@@ -3155,8 +3162,8 @@ namespace PelreTro.Client
                     }
                     renderingTotalTimes.Add(renderingTime.ElapsedMilliseconds);
                 }
-                // This is reset only on a normal exit, so the next OpenLiveSession starts a new
-                // thread.
+                // This is reset here and before each early return, so the next OpenLiveSession
+                // starts a new thread.
                 liveViewThread = null;
             }
 
