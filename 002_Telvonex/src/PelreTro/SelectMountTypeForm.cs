@@ -40,8 +40,13 @@ namespace PelreTro
 
         private void btnOk_Click(object sender, EventArgs e)
         {
-            // SelectedItem is null when nothing was chosen, which makes ToString throw; callers
-            // should preselect a value with SetValue.
+            // SelectedItem is null when nothing was chosen, so the form stays open until a value
+            // is picked; callers should preselect a value with SetValue.
+            if (MountTypeComboBox.SelectedItem == null)
+            {
+                DialogResult = DialogResult.None;
+                return;
+            }
             MountType = MountTypeComboBox.SelectedItem.ToString();
             Tracker.Instance.TrackEvent("Mount Selected", "Mount", MountType);
             // Also closes the form explicitly because Click handling here runs in addition to the
