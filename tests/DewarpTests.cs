@@ -227,11 +227,18 @@ namespace Telvonex.Tests
                     DewarpSettingsManager.GlobalSnapshotPath = "elsewhere";
                     var again = (EvriNor)plugin.GenerateUserControl();
                     Assert.Equal((80, false, snapshots), (again.JoystickSensitivity, again.ShowFPS, again.SnapshotPath));
+                    // A user with no settings of their own still follows the server-wide operator control switch.
+                    again.AllowOperatorControl = false;
+                    Assert.True(plugin.SaveChanges());
+                    File.Delete(Path.Combine(Configuration.StoreFolder, "user-" + Environment.UserName + "-" + VideoDewarpDefinition.PrivateProperties + ".xml"));
+                    DewarpSettingsManager.GlobalAllowOperatorControl = true;
+                    DewarpSettingsManager.Load();
+                    Assert.False(DewarpSettingsManager.GlobalAllowOperatorControl);
                 });
             }
             finally
             {
-                (DewarpSettingsManager.GlobalJoystickSensitivity, DewarpSettingsManager.GlobalShowFPS, DewarpSettingsManager.GlobalSnapshotPath) = (50, true, @"C:\Snapshots");
+                (DewarpSettingsManager.GlobalJoystickSensitivity, DewarpSettingsManager.GlobalShowFPS, DewarpSettingsManager.GlobalSnapshotPath, DewarpSettingsManager.GlobalAllowOperatorControl) = (50, true, @"C:\Snapshots", true);
                 DewarpSettingsManager.Save();
                 Ui.Run(plugin.Close);
             }

@@ -25,8 +25,8 @@ namespace PelreTro.Utility
 
         public static void Load()
         {
-            // User-specific settings block. When it exists, the server-wide block is read as well;
-            // otherwise the older combined block is tried.
+            // User-specific settings block. When it is missing, the older combined block is tried.
+            // The server-wide block is read in every case.
             XmlNode setting = VideoOS.Platform.Configuration.Instance.GetOptionsConfiguration(PrivateProperties, true);
             if (setting != null && setting.OuterXml != "")
             {
@@ -49,25 +49,6 @@ namespace PelreTro.Utility
                 catch (Exception ex)
                 {
                     Log.Error("Could not read DewarpSettingsPrivate", ex);
-                }
-
-                // Read only when private settings exist. On a first run with no settings at all,
-                // AllowOperatorControl keeps its default.
-                setting = VideoOS.Platform.Configuration.Instance.GetOptionsConfiguration(FollowServerProperties, false);
-                if (setting != null && setting.OuterXml != "")
-                {
-                    serializer = new XmlSerializer(typeof(DewarpSettingsFollowServer));
-                    reader = new StringReader(setting.OuterXml);
-                    try
-                    {
-                        var dewarpSettingsFollowServer = (DewarpSettingsFollowServer)serializer.Deserialize(reader);
-                        GlobalAllowOperatorControl = dewarpSettingsFollowServer.AllowOperatorControl;
-
-                    }
-                    catch (Exception ex)
-                    {
-                        Log.Error("Could not read DewarpSettingsFollowServer", ex);
-                    }
                 }
             }
             else
@@ -96,6 +77,25 @@ namespace PelreTro.Utility
                     {
                         Log.Error("Could not read legacy dewarpSettings", ex);
                     }
+                }
+            }
+
+            // Read in every case, after any private or legacy values, so the server-wide value applies.
+            // When no server-wide block exists, AllowOperatorControl keeps its current value.
+            setting = VideoOS.Platform.Configuration.Instance.GetOptionsConfiguration(FollowServerProperties, false);
+            if (setting != null && setting.OuterXml != "")
+            {
+                var serializer = new XmlSerializer(typeof(DewarpSettingsFollowServer));
+                var reader = new StringReader(setting.OuterXml);
+                try
+                {
+                    var dewarpSettingsFollowServer = (DewarpSettingsFollowServer)serializer.Deserialize(reader);
+                    GlobalAllowOperatorControl = dewarpSettingsFollowServer.AllowOperatorControl;
+
+                }
+                catch (Exception ex)
+                {
+                    Log.Error("Could not read DewarpSettingsFollowServer", ex);
                 }
             }
             //Track current selected settings as they seem to change in the future
