@@ -128,9 +128,9 @@ namespace PelreTro.Utility
 
             if (isOverview)
             {
-                // The overview name begins with homePosition, but SaveOverviewThumbnail writes the
-                // name without it. The two match only when homePosition is empty.
-                thumbnailPath += cameraFolder + @"\" + homePosition + overviewThumbnailName;
+                // The overview name matches the one SaveOverviewThumbnail writes, which does not
+                // include homePosition.
+                thumbnailPath += cameraFolder + @"\" + overviewThumbnailName;
             }
             else
             {
@@ -142,8 +142,9 @@ namespace PelreTro.Utility
                 // Loading through a memory stream keeps the file from staying locked, so
                 // SaveThumbnail can later delete and rewrite it.
                 using (var ms = new MemoryStream(File.ReadAllBytes(thumbnailPath)))
+                using (var loaded = new Bitmap(ms))
                 {
-                    bitmap = new Bitmap(ms);
+                    bitmap = new Bitmap(loaded);
                 }
                 return new Bitmap(bitmap);
             }
