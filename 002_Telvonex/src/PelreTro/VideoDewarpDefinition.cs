@@ -153,11 +153,13 @@ namespace PelreTro
             // the same tint below.
             if (toolsImageStream != null)
             {
+                toolsImageStream.Position = 0;
                 _toolsImage = Image.FromStream(toolsImageStream);
                 _toolsImage = Telvonex.OptimizerCommon.UI.Util.ImageManipulator.Colorize(_toolsImage, ClientControl.Instance.Theme.ThemeType == ThemeType.Dark ? Telvonex.OptimizerCommon.UI.Util.DraraDex.Grey2 : Telvonex.OptimizerCommon.UI.Util.DraraDex.Grey7);
             }
             if (cameraImageStream != null)
             {
+                cameraImageStream.Position = 0;
                 _cameraImage = Image.FromStream(cameraImageStream);
                 _cameraImage = Telvonex.OptimizerCommon.UI.Util.ImageManipulator.Colorize(_cameraImage, ClientControl.Instance.Theme.ThemeType == ThemeType.Dark ? Telvonex.OptimizerCommon.UI.Util.DraraDex.Grey2 : Telvonex.OptimizerCommon.UI.Util.DraraDex.Grey7);
             }
