@@ -14,6 +14,7 @@ namespace Telvonex.OptimizerCommon.DriverCommands
     class DriverCommandSender : IDeviceDriver, ISendDriverCommands
     {
         private readonly FQID fqid;
+        private readonly SemaphoreSlim requestLock = new SemaphoreSlim(1, 1);
 
         public event SendCommandEventHandler OnSendDriverCommand;
 
@@ -39,11 +40,13 @@ namespace Telvonex.OptimizerCommon.DriverCommands
             // A fresh service per request subscribes this sender and registers a response
             // receiver; it must be started before the command is posted or the reply can be
             // missed.
-            IDriverCommandService service = new DriverCommandService();
-            service.AddSender(this);
-            service.Start();
+            await requestLock.WaitAsync(ct);
+            IDriverCommandService service = null;
             try
             {
+                service = new DriverCommandService();
+                service.AddSender(this);
+                service.Start();
                 if (LoggingEnabled)
                 {
                     Log.Debug("Sending GET command: " + path + "?" + query);
@@ -55,7 +58,12 @@ namespace Telvonex.OptimizerCommon.DriverCommands
                 OnSendDriverCommand(this, new SendCommandEventArgs(fqid, Verb.GET, path, query, data));
                 // The AsyncRequestData travels as user data and comes back in HandleResponse; it
                 // is not disposed here.
-                var result = await data.GetResponseAsync();
+                var responseTask = data.GetResponseAsync();
+                if (await Task.WhenAny(responseTask, Task.Delay(Timeout.Infinite, ct)) != responseTask)
+                {
+                    ct.ThrowIfCancellationRequested();
+                }
+                var result = await responseTask;
                 LogResponse(result);
                 return result;
             }
@@ -63,7 +71,8 @@ namespace Telvonex.OptimizerCommon.DriverCommands
             {
                 // Stopping unsubscribes this sender, so a reply arriving afterwards is ignored by
                 // the service.
-                service.Stop();
+                service?.Stop();
+                requestLock.Release();
             }
         }
 
@@ -72,11 +81,13 @@ namespace Telvonex.OptimizerCommon.DriverCommands
         /// </summary>
         public async Task<string> SendPostCommandAsync(string path, string postData, CancellationToken ct = default)
         {
-            IDriverCommandService service = new DriverCommandService();
-            service.AddSender(this);
-            service.Start();
+            await requestLock.WaitAsync(ct);
+            IDriverCommandService service = null;
             try
             {
+                service = new DriverCommandService();
+                service.AddSender(this);
+                service.Start();
                 if (LoggingEnabled)
                 {
                     // Newlines are flattened to keep the log entry on one line; a null postData
@@ -86,13 +97,19 @@ namespace Telvonex.OptimizerCommon.DriverCommands
 
                 var data = new AsyncRequestData();
                 OnSendDriverCommand(this, new SendCommandEventArgs(fqid, Verb.POST, path, postData, data));
-                var result = await data.GetResponseAsync();
+                var responseTask = data.GetResponseAsync();
+                if (await Task.WhenAny(responseTask, Task.Delay(Timeout.Infinite, ct)) != responseTask)
+                {
+                    ct.ThrowIfCancellationRequested();
+                }
+                var result = await responseTask;
                 LogResponse(result);
                 return result;
             }
             finally
             {
-                service.Stop();
+                service?.Stop();
+                requestLock.Release();
             }
         }
 
