@@ -137,6 +137,7 @@ namespace Telvonex.OptimizerCommon.DriverCommands
             {
                 reason = message.Reason;
             }
+            reason = reason ?? string.Empty;
             // For further information on the different reasons why the command could not be sent, see Milestone Driver Developer Guide
             if (reason.Contains("Empty response from device"))
             {
