@@ -280,7 +280,8 @@ namespace Telvonex.OptimizerCommon.Network
                 // to the generic log-and-throw at the end.
                 if (ex.Status == WebExceptionStatus.ProtocolError)
                 {
-                    HttpWebResponse response = (HttpWebResponse)ex.Response;
+                    using (HttpWebResponse response = (HttpWebResponse)ex.Response)
+                    {
                     // A 401 under ForceDigest whose challenge does not offer Digest is reported as
                     // an authentication problem; every other 401 counts as wrong credentials.
                     if (response.StatusCode == HttpStatusCode.Unauthorized)
@@ -302,6 +303,7 @@ namespace Telvonex.OptimizerCommon.Network
                     if (response.StatusCode == HttpStatusCode.ServiceUnavailable)
                     {
                         throw new DeviceDriverException("Service Unavailable", ex);
+                    }
                     }
                 }
                 else if (ex.Status == WebExceptionStatus.ReceiveFailure)
