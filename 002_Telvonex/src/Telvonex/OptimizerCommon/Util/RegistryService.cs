@@ -110,10 +110,9 @@ namespace Telvonex.OptimizerCommon.Util
 
                 if (rk != null)
                 {
-                    // A missing value reads as 0, which gives false, not defaultValue. The default
-                    // applies only when the key is missing or on error. A non-DWORD value fails
-                    // the cast and also gives the default.
-                    returnValue = (int)rk.GetValue(name, 0) != 0;
+                    // A missing value reads as defaultValue, as does a missing key or an error.
+                    // A non-DWORD value fails the cast and also gives the default.
+                    returnValue = (int)rk.GetValue(name, defaultValue ? 1 : 0) != 0;
                 }
             }
             catch (Exception ex)
