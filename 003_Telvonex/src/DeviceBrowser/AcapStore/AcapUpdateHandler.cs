@@ -71,7 +71,7 @@ namespace Telvonex.DeviceBrowser.AcapStore {
                     var matchingDownloadables = matchingAcap.Downloadables.Where(d => d.CompatibleProducts.Any(p => p.ModelName.Contains(modelName)));
                     if (matchingDownloadables != null) {
                         /// Find latest version.
-                        string latestVersion = matchingDownloadables.Select(d => d.AcapVersion.Version).Max();
+                        string latestVersion = matchingDownloadables.Select(d => d.AcapVersion.Version).Aggregate((string)null, (m, v) => m == null || CompareVersions(v, m) > 0 ? v : m);
                         return matchingDownloadables.FirstOrDefault(d => d.AcapVersion.Version == latestVersion);
                     }
                 }
@@ -88,8 +88,8 @@ namespace Telvonex.DeviceBrowser.AcapStore {
                 if (hideForgotten && IsVersionForgotten(newAcapVersion)) {
                     return false;
                 }
-                // Ordinal string comparison, so the same multi-digit caveat applies here.
-                return acapVersion.Version.CompareTo(newAcapVersion.Version) < 0;
+                // Compared part by part, numerically where both parts are numbers.
+                return CompareVersions(acapVersion.Version, newAcapVersion.Version) < 0;
             }
             return false;
         }
@@ -168,7 +168,26 @@ namespace Telvonex.DeviceBrowser.AcapStore {
         private bool IsVersionForgotten(AcapVersion acapVersion) {
             // A stored entry matches when it has the same app id and a version at or above the one
             // offered.
-            return this.settings.ForgottenVersions.Any(v => v.Id == acapVersion.Id && v.Version.CompareTo(acapVersion.Version) >= 0);
+            return this.settings.ForgottenVersions.Any(v => v.Id == acapVersion.Id && CompareVersions(v.Version, acapVersion.Version) >= 0);
+        }
+
+        /// Compares dotted versions part by part, numerically where both parts are numbers.
+        private static int CompareVersions(string a, string b) {
+            if (a == null || b == null) {
+                return string.CompareOrdinal(a, b);
+            }
+            string[] x = a.Split('.');
+            string[] y = b.Split('.');
+            for (int i = 0; i < Math.Max(x.Length, y.Length); i++) {
+                string px = i < x.Length ? x[i] : "0";
+                string py = i < y.Length ? y[i] : "0";
+                int nx, ny;
+                int result = int.TryParse(px, out nx) && int.TryParse(py, out ny) ? nx.CompareTo(ny) : string.CompareOrdinal(px, py);
+                if (result != 0) {
+                    return result;
+                }
+            }
+            return 0;
         }
 
         /// Create hash with SHA256-function.
