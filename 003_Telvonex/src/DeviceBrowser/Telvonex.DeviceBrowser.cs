@@ -64,7 +64,7 @@ namespace Telvonex.DeviceBrowser
     /// </summary>
     public class Device
     {
-        private bool isComplete = false;
+        private volatile bool isComplete = false;
         private object deviceDetailsLock = new object();
 
         public Device(string name, DeviceType deviceType, string host, string model, string serialNumber, string userName,
@@ -131,8 +131,6 @@ namespace Telvonex.DeviceBrowser
                     var device = this.DetailsRequestCallback.Invoke(this, EventArgs.Empty);
                     // Every property is overwritten with the callback's values, including UserData
                     // and any field the callback leaves null.
-                    this.isComplete = true;
-
                     this.Name = device.Name;
                     this.DeviceType = device.DeviceType;
                     this.Model = device.Model;
@@ -144,6 +142,8 @@ namespace Telvonex.DeviceBrowser
                     this.HttpsPort = device.HttpsPort;
                     this.SecurityOptions = device.SecurityOptions;
                     this.UserData = device.UserData;
+
+                    this.isComplete = true;
                 }
             });
         }
