@@ -138,6 +138,13 @@ namespace Telvonex.DeviceBrowser.UI.Controls
                 hasPackageManagerSupport = await GetPackageManagerSupportAsync(deviceToLoad);
                 await UpdateAppListAsync(deviceToLoad);
 
+                if (lastError != null && uiState == UiState.Loading && deviceToLoad == this.device)
+                {
+                    uiState = UiState.Error;
+                    UpdateUI();
+                    return;
+                }
+
                 if (uiState == UiState.Loading && deviceToLoad == this.device)
                 {
                     // Tabs can only be built after the Load event. Before that,
@@ -328,6 +335,9 @@ namespace Telvonex.DeviceBrowser.UI.Controls
             else
             {
                 flatTabControl.ClearPages();
+                // The cleared tabs' browsers go back to the pool, hidden until their tab is selected.
+                browserCache.ForEach(bi => bi.Browser.GetUserControl().Visible = false);
+                browserCache.ForEach(bi => bi.IsUsed = false);
                 if (applicationInfoList.Count() > 0)
                 {
                     var tabPages = new List<FlatTabPage>();
