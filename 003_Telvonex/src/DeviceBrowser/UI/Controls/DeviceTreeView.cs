@@ -121,8 +121,14 @@ namespace Telvonex.DeviceBrowser.UI.Controls
         {
             if (deviceControlList != null)
             {
-                deviceStatusMap.Clear();
-                deviceIsUpdateMap.Clear();
+                lock (deviceStatusMap)
+                {
+                    deviceStatusMap.Clear();
+                }
+                lock (deviceIsUpdateMap)
+                {
+                    deviceIsUpdateMap.Clear();
+                }
                 tableLayoutPanel.Controls.Clear();
                 infoLabel.ShowProgress = true;
                 tableLayoutPanel.Controls.Add(infoLabel);
@@ -169,13 +175,19 @@ namespace Telvonex.DeviceBrowser.UI.Controls
                     // built.
                     foreach (var deviceControl in deviceControlList)
                     {
-                        if (deviceIsUpdateMap.ContainsKey(deviceControl.Device))
+                        lock (deviceIsUpdateMap)
                         {
-                            deviceControl.IsUpdate = deviceIsUpdateMap[deviceControl.Device];
+                            if (deviceIsUpdateMap.ContainsKey(deviceControl.Device))
+                            {
+                                deviceControl.IsUpdate = deviceIsUpdateMap[deviceControl.Device];
+                            }
                         }
-                        if (deviceStatusMap.ContainsKey(deviceControl.Device))
+                        lock (deviceStatusMap)
                         {
-                            deviceControl.DeviceStatus = deviceStatusMap[deviceControl.Device];
+                            if (deviceStatusMap.ContainsKey(deviceControl.Device))
+                            {
+                                deviceControl.DeviceStatus = deviceStatusMap[deviceControl.Device];
+                            }
                         }
                     }
 
@@ -200,7 +212,10 @@ namespace Telvonex.DeviceBrowser.UI.Controls
         /// </summary>
         public void SetUpdateStatus(Device device, bool isUpdate)
         {
-            deviceIsUpdateMap[device] = isUpdate;
+            lock (deviceIsUpdateMap)
+            {
+                deviceIsUpdateMap[device] = isUpdate;
+            }
             var deviceControl = FindDeviceControl(device);
             if (deviceControl != null)
             {
@@ -213,7 +228,10 @@ namespace Telvonex.DeviceBrowser.UI.Controls
 
         public void UpdateDeviceStatus(Device device, DeviceStatus status)
         {
-            deviceStatusMap[device] = status;
+            lock (deviceStatusMap)
+            {
+                deviceStatusMap[device] = status;
+            }
             var deviceControl = FindDeviceControl(device);
             if (deviceControl != null)
             {
