@@ -84,6 +84,7 @@ namespace Telvonex.DeviceBrowser.UI.Controls
         public void SetItems(IEnumerable<TabLinkBarItem> items)
         {
             this.tabButtonsFlowLayoutPanel.Controls.Clear();
+            this.selectedTabLinkButton = null;
             foreach (TabLinkBarItem item in items)
             {
                 TabLinkButton tabButton = CreateButton(item);
