@@ -210,8 +210,8 @@ namespace Telvonex.OptimizerCommon.Network
             {
                 if (e.Status == WebExceptionStatus.ProtocolError)
                 {
-                    HttpWebResponse webResponse = (HttpWebResponse)e.Response;
-
+                    using (HttpWebResponse webResponse = (HttpWebResponse)e.Response)
+                    {
                     if (webResponse.StatusCode == HttpStatusCode.Unauthorized)
                     {
                         if (securityOptions.HasFlag(SecurityOptions.ForceDigest) && 
@@ -231,6 +231,7 @@ namespace Telvonex.OptimizerCommon.Network
                     else if (webResponse.StatusCode == HttpStatusCode.ServiceUnavailable)
                     {
                         throw new DeviceDriverException("Service Unavailable", e);
+                    }
                     }
                 }
                 else if (e.Status == WebExceptionStatus.ReceiveFailure)
