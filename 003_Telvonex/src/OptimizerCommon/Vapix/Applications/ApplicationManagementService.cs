@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
@@ -26,10 +25,10 @@ namespace Telvonex.OptimizerCommon.Vapix.Applications
                 return new List<ApplicationInfo>();
             }
             
-            using (var stream = new MemoryStream(Encoding.Unicode.GetBytes(response)))
+            using (var reader = new StringReader(response))
             {
                 var serializer = new XmlSerializer(typeof(ApplicationListResponse));
-                return ((ApplicationListResponse)serializer.Deserialize(stream)).ApplicationsList;
+                return ((ApplicationListResponse)serializer.Deserialize(reader)).ApplicationsList;
             }
         }
     }
