@@ -185,10 +185,12 @@ namespace GarlaLio.CamDry
                     // The asynchronous call does not always trigger, so the command is also sent synchronously
                     rcs.SendDriverCommand(loginSettings.Token, currentCameraItem.FQID.ObjectId, driverCommandString);
 #pragma warning restore DE0006
-                }).ContinueWith(a => a.TrackTaskResult(Tracker.Instance, "Send CamDry Command"));
-                // Runs right after the task is queued, not after it finishes, so the service
-                // object may be disposed while the task still uses it.
-                rcs.Dispose();
+                }).ContinueWith(a =>
+                {
+                    a.TrackTaskResult(Tracker.Instance, "Send CamDry Command");
+                    // The service object is disposed only once the task has finished using it.
+                    rcs.Dispose();
+                });
             }
             catch (Exception ex)
             {
