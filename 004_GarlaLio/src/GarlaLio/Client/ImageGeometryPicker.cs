@@ -170,6 +170,7 @@ namespace GarlaLio.Client
 
             // Channel stays "0" when the camera item has no Channel property.
             cameraItem?.Properties.TryGetValue("Channel", out channel);
+            channel = channel ?? "0";
 
             var parameters = await oscDeviceDriver.SendGetCommandAsync(
                 "telvonex-cgi/param.cgi", 
@@ -256,7 +257,7 @@ namespace GarlaLio.Client
                         // the sensor. Half the size difference is added back, then the result is
                         // normalized to the sensor. For example, sensor 1920x1440 and view
                         // 1920x1080 give offsetY 180, so a view y of 540 maps to 720/1440 = 0.5.
-                        if (sensor != view)
+                        if (sensor != view && sensorSize.Width > 0 && sensorSize.Height > 0)
                         {
                             // This is integer division, so an odd difference loses half a pixel.
                             var offsetX = (sensorSize.Width - viewSize.Width) / 2;
