@@ -691,7 +691,7 @@ namespace GarlaLio.Client
                     Log.Error("Camera error when querying optics capabilities: " + json.SelectToken("error.message")?.ToString());
                 }
             }
-            catch (DriverCommandException e)
+            catch (DeviceDriverException e)
             {
                 Log.Error(String.Format("Failed to query new optics api {0}: {1}", this.currentCameraItem.Name, e.Message));
             }
