@@ -239,7 +239,7 @@ namespace GarlaLio.Client
                 return featureGroup;
             }
 
-            foreach (var fg in featureGroup.FeatureGroups)
+            foreach (var fg in featureGroup.FeatureGroups ?? Enumerable.Empty<FeatureGroup>())
             {
                 // The original name argument, which may be null, is passed on, so each level falls
                 // back to the same default id.
