@@ -119,11 +119,12 @@ namespace GarlaLio.Forms
 			{
 				// The request uses the point from the click. The cursor is read again after the
 				// await, because the user may have moved away while the camera was answering.
-				string response = await deviceDriver.SendGetCommandAsync("telvonex-cgi/temperature_alarm/getspottemperature.cgi", $"coordinates={lastMeasurementPoint.X},{lastMeasurementPoint.Y}");
+				Point requestedPoint = lastMeasurementPoint;
+				string response = await deviceDriver.SendGetCommandAsync("telvonex-cgi/temperature_alarm/getspottemperature.cgi", $"coordinates={requestedPoint.X},{requestedPoint.Y}");
 				Point currentMeasurementPoint = GetCursorCoordinateInVideoSpace();
 				// Drops the reading when the cursor is no longer near the clicked point. This
 				// keeps a stale value from being shown beside a different spot.
-				if (IsCloseToLastMeasurment(currentMeasurementPoint))
+				if (requestedPoint == lastMeasurementPoint && IsCloseToLastMeasurment(currentMeasurementPoint))
 				{
 					// Only whole non-negative numbers match. A negative or decimal reply shows
 					// "--".
