@@ -269,6 +269,11 @@ namespace GarlaLio.MicrophoneView
 			{
 				components.Dispose();
 			}
+			if (disposing)
+			{
+				timer.Stop();
+				timer.Dispose();
+			}
 			base.Dispose(disposing);
 		}
 
