@@ -107,6 +107,9 @@ namespace Telvonex.Tests
             Assert.True(player.Mute);
             ClickMute();
             Assert.False(player.Mute);
+            // A theme change repaints the header and keeps the choice.
+            Ui.Run(() => ClientControl.Instance.SetTheme(ThemeType.Light));
+            Assert.False(player.Mute);
             Ui.Run(() => control.KillUserControl());
             Assert.True(player.Mute);
             Assert.False(player.Connected);

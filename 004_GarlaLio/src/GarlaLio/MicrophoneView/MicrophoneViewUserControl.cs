@@ -266,9 +266,13 @@ namespace GarlaLio.MicrophoneView
         {
             try
             {
-                // Reassigning the same value re-applies the header colours from the new theme, but
-                // it also resets any manual mute choice.
-                Selected = selected;
+                // Re-applies the header colours from the new theme without touching the mute choice.
+                panelHeader.BackColor = selected
+                  ? ClientControl.Instance.Theme.ViewItemSelectedHeaderColor
+                  : ClientControl.Instance.Theme.ViewItemHeaderColor;
+                panelHeader.ForeColor = selected
+                  ? ClientControl.Instance.Theme.ViewItemSelectedHeaderTextColor
+                  : ClientControl.Instance.Theme.ViewItemHeaderTextColor;
             }
             catch (Exception ex)
             {
