@@ -97,11 +97,11 @@ namespace GarlaLio.MicrophoneView
         private void PopulateTimeline(IEnumerable<TimeInterval> queryIntervals, List<TimeInterval> eventIntervals)
         {
             // Insert data area objects for the timeline
-            List<TimelineDataArea> dataAreas = new List<TimelineDataArea>();
             foreach (TimeInterval queryInterval in queryIntervals)
             {
-                // dataAreas is not reset for each query interval, so each result also holds the
-                // areas of the query intervals before it.
+                // dataAreas is created anew for each query interval, so each result holds only
+                // its own areas.
+                List<TimelineDataArea> dataAreas = new List<TimelineDataArea>();
                 foreach (TimeInterval eventInterval in eventIntervals.Where(e => e.StartTime < queryInterval.EndTime && e.EndTime > queryInterval.StartTime))
                 {
                     dataAreas.Add(new TimelineDataArea(eventInterval));
@@ -240,6 +240,7 @@ namespace GarlaLio.MicrophoneView
             return Task.Run(() =>
             {
                 List<EventLine> eventLines = new List<EventLine>();
+                HashSet<Guid> seenIds = new HashSet<Guid>();
 
                 DateTime startTime = queryIntervals.First().StartTime;
                 DateTime endTime = queryIntervals.Last().EndTime;
@@ -248,8 +249,8 @@ namespace GarlaLio.MicrophoneView
                 int fallbackCount = 0;
                 while (getEvents)
                 {
-                    eventLines.AddRange(alarmClient.GetEventLines(0, EventBatchSize, CreateAudioEventFilter(AudioRisingMessage, startTime, endTime)));
-                    eventLines.AddRange(alarmClient.GetEventLines(0, EventBatchSize, CreateAudioEventFilter(AudioFallingMessage, startTime, endTime)));
+                    eventLines.AddRange(alarmClient.GetEventLines(0, EventBatchSize, CreateAudioEventFilter(AudioRisingMessage, startTime, endTime)).Where(l => seenIds.Add(l.Id)));
+                    eventLines.AddRange(alarmClient.GetEventLines(0, EventBatchSize, CreateAudioEventFilter(AudioFallingMessage, startTime, endTime)).Where(l => seenIds.Add(l.Id)));
 
                     // Get all events by moving the endtime to the last received event
                     if (eventLines.Count > fallbackCount)
