@@ -142,6 +142,8 @@ namespace GarlaLio.MicrophoneView.Visualization
             {
                 Tracker.Instance.TrackException(excp);
             }
+
+            base.DestroyHandle();
         }
 
         /// <summary>
@@ -266,6 +268,11 @@ namespace GarlaLio.MicrophoneView.Visualization
 
                 Rectangle MyRectangle = new Rectangle(x, Rect.entry.Key.Y, width, Rect.entry.Key.Height);
                 g.FillRectangle(Rect.entry.Value, MyRectangle);
+            }
+
+            foreach (var brush in Rectangles.Values)
+            {
+                brush.Dispose();
             }
         }
 
