@@ -95,6 +95,8 @@ namespace GarlaLio.MicrophoneView.Visualization
             {
                 Tracker.Instance.TrackException(excp);
             }
+
+            base.DestroyHandle();
         }
 
         private void SetAudioImage()
