@@ -51,14 +51,14 @@ namespace GarlaLio.Options.SiteDesigner.Api
         }
 
         /// <summary>
-        /// Hashes Resolution by reference while Equals compares its values, so two equal settings
-        /// with distinct SdResolution objects can get different hash codes.
+        /// Hashes Resolution by its two values, matching how Equals compares it.
         /// </summary>
         public override int GetHashCode()
         {
             var hashCode = 1071133583;
             hashCode = hashCode * -1521134295 + Fps.GetHashCode();
-            hashCode = hashCode * -1521134295 + EqualityComparer<SdResolution>.Default.GetHashCode(Resolution);
+            hashCode = hashCode * -1521134295 + EqualityComparer<object>.Default.GetHashCode(Resolution?.Horizontal);
+            hashCode = hashCode * -1521134295 + EqualityComparer<object>.Default.GetHashCode(Resolution?.Vertical);
             hashCode = hashCode * -1521134295 + Compression.GetHashCode();
             hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(ScheduleId);
             hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(VideoEncoding);
