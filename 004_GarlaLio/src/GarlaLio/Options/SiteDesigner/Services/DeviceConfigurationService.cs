@@ -35,8 +35,7 @@ namespace GarlaLio.Options.SiteDesigner.Services
 
                 var validationResult = ConfigurationService.ValidateItem(deviceItem);
 
-                // A failed validation is neither thrown nor logged, so the caller cannot tell; the
-                // local item still holds the new value.
+                // A failed validation is thrown; the local item still holds the new value.
                 if (validationResult.ValidatedOk)
                 {
                     deviceItem = ConfigurationService.SetItem(deviceItem).ResultItem;
@@ -47,6 +46,10 @@ namespace GarlaLio.Options.SiteDesigner.Services
                     {
                         throw new Exception($"{nameof(deviceItem.EnableProperty.Enabled)} property could not be set");
                     }
+                }
+                else
+                {
+                    throw new Exception($"{nameof(deviceItem.EnableProperty.Enabled)} property could not be set: {validationResult}");
                 }
             }
             else
