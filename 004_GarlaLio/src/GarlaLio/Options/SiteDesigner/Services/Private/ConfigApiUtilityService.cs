@@ -73,7 +73,7 @@ namespace GarlaLio.Options.SiteDesigner.Services.Private
                         {
                             // get sub items per folder
                             var subFolderItems = client.GetChildItems(subFolder.Path);
-                            if (subFolderItems.Any())
+                            if (subFolderItems != null && subFolderItems.Any())
                             {
                                 var fullList = new System.Collections.Generic.List<ConfigurationItem>();
                                 if (getOnlyEnabledDevices)
