@@ -316,12 +316,12 @@ namespace GarlaLio.Options.SiteDesigner.Services
 
             if (videoValidationResult.ValidatedOk)
             {
-                // The returned item is discarded, and the check below reads the local children
-                // that were edited above, not a fresh copy from the server.
-                _ = ConfigurationService.SetItem(configItem).ResultItem;
+                // The check below reads the children of the item the server returns, so a save
+                // that failed or did not apply the flag is reported.
+                var resultItem = ConfigurationService.SetItem(configItem).ResultItem;
 
                 ConfigurationItem selectedStream =
-                   configItem.Children?.FirstOrDefault(s => s.DisplayName == stream.DisplayName);
+                   resultItem?.Children?.FirstOrDefault(s => s.DisplayName == stream.DisplayName);
 
                 // The comparison uses bool.TrueString because the flags were written with that
                 // exact text above.

@@ -338,11 +338,11 @@ namespace GarlaLio.Options.SiteDesigner.Services.Private
             var streamValidationResult = ConfigurationService.ValidateItem(configItem);
             if (streamValidationResult.ValidatedOk)
             {
-                ConfigurationService.SetItem(configItem);
+                var response = ConfigurationService.SetItem(configItem);
                 // Only the chosen stream is checked for "True" after saving; the state of the
                 // other streams is not read back.
                 if (GetProperty(
-                            configItem.Children?.FirstOrDefault(s =>
+                            response?.ResultItem?.Children?.FirstOrDefault(s =>
                                 s.DisplayName == stream.DisplayName), streamTypePropertyKey)
                         ?.Value != bool.TrueString)
                     throw new ConfigApiException("New selected stream could not be set");
