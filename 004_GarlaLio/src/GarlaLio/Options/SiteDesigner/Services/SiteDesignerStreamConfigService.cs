@@ -76,10 +76,10 @@ namespace GarlaLio.Options.SiteDesigner.Services
                 var sdCameras = sdMultiChannelCamera.Cameras.ToList();
                 for (int i = 0; i < sdMultiChannelCamera.Cameras.Count(); i++)
                 {
-                    // Find returns the first match across all item types, so the channel's camera,
-                    // microphone or metadata item may be picked depending on folder order. A
-                    // missing or non-numeric Channel property throws here.
-                    var cfgItem = hardwareSubItems.Find(s => int.Parse(s.Properties.FirstOrDefault(p => p.Key == DeviceProperties.Channel).Value) == i);
+                    // Only camera items are matched, so the channel's camera is picked whatever
+                    // the folder order. A missing or non-numeric Channel property on a camera
+                    // throws here.
+                    var cfgItem = hardwareSubItems.Find(s => s.ItemType == "Camera" && int.Parse(s.Properties.FirstOrDefault(p => p.Key == DeviceProperties.Channel).Value) == i);
                     if (cfgItem == null)
                     {
                         // This could happen if the channel didn't exist on multi channel device, the number / count is not in sync or some other unexpected case.
