@@ -236,8 +236,9 @@ namespace GarlaLio.Options.SiteDesigner.UI.DevicePairing
                         // The bitmap is built while the stream is still open because
                         // Image.FromStream reads from it lazily.
                         using (MemoryStream ms = new MemoryStream(liveContentEventArg.LiveContent.Content))
+                        using (System.Drawing.Image frame = System.Drawing.Image.FromStream(ms))
                         {
-                            UpdateUI(true, System.Drawing.Image.FromStream(ms) as System.Drawing.Bitmap);
+                            UpdateUI(true, new System.Drawing.Bitmap(frame));
                         }
                     }
                 }
