@@ -30,7 +30,7 @@ namespace GarlaLio.Options.SiteDesigner.UI.DevicePairing
                 if (value != null)
                 {
                     items = value;
-                    PropertyChanged(this, new PropertyChangedEventArgs("DevicesToPair"));
+                    PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("DevicesToPair"));
                 }
             }
         }
@@ -47,7 +47,7 @@ namespace GarlaLio.Options.SiteDesigner.UI.DevicePairing
                 if (value != null)
                 {
                     devicesPairedLabel = value;
-                    PropertyChanged(this, new PropertyChangedEventArgs("DevicesPairedLabel"));
+                    PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("DevicesPairedLabel"));
                 }
             }
         }
