@@ -49,7 +49,7 @@ namespace GarlaLio.Options.SiteDesigner.UI
         {
             base.OnDeactivated();
             // Signals the running apply to stop when the user leaves the step.
-            cts.Cancel();
+            cts?.Cancel();
             applyDesignOnVms1.MainContent.IsEnabled = false;
         }
 
