@@ -175,6 +175,7 @@ namespace GarlaLio.PtzAutotracking.Overlay
                 case ShapeType.Polygon:
                     // Reuses the stored colour, so a new colour in shapeData is ignored for
                     // polygons.
+                    this.pointList = shapeData.PointList;
                     this.shape = this.CreatePolygon(shapeData.PointList, this.Color);
                     break;
                 default:
