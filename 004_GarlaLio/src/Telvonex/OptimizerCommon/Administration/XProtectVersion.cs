@@ -110,7 +110,8 @@ namespace Telvonex.OptimizerCommon.Administration
         }
 
         /// <summary>
-        /// Turns a product name into "year-2006.release" to match XProtectVersions. "2019 R2" gives
+        /// Turns a product name into "year-2006.release" ("year-2000.release" from 2020 on) to match
+        /// XProtectVersions. "2019 R2" gives
         /// year 13; since 13 &gt;= 11, the release number is kept, giving "13.2". "2016 R3" gives
         /// year 10; below 11, the release is reduced by one, giving "10.2". A name with a year but
         /// no following number gives "year.0". A name with no digit group starting with "20" gives
@@ -134,7 +135,7 @@ namespace Telvonex.OptimizerCommon.Administration
                         // such group is read as the release number.
                         if (year == 0)
                         {
-                            year = y - 2006;
+                            year = y >= 2020 ? y - 2000 : y - 2006;
                             continue;
                         }
                     }
