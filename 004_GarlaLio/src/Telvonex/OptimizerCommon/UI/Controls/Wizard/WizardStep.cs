@@ -37,7 +37,7 @@ namespace Telvonex.OptimizerCommon.UI.Controls.Wizard
                 // Raised only on an actual change, so assigning the same value again does nothing.
                 if (oldValue != isValid)
                 {
-                    ValidChanged.Invoke(this, EventArgs.Empty);
+                    ValidChanged?.Invoke(this, EventArgs.Empty);
                 }
             }
         }
