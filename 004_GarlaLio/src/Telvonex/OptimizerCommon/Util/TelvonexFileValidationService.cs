@@ -37,9 +37,9 @@ namespace Telvonex.OptimizerCommon.Util
         public bool IsOptimizerSetup(string file, out string error)
         {
             var fileName = FileVersionInfo.GetVersionInfo(file).ProductName;
-            // ProductName can be null when the file has no version resource, in which case
-            // StartsWith throws.
-            if (fileName.StartsWith(Definitions.TelvonexProductName))
+            // ProductName can be null when the file has no version resource, so it is checked
+            // before StartsWith.
+            if (fileName != null && fileName.StartsWith(Definitions.TelvonexProductName))
             {
                 error = string.Empty;
                 return true;
