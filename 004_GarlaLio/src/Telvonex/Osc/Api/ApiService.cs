@@ -291,9 +291,10 @@ namespace Telvonex.Osc.Api
         {
             ThrowIfUnsupported(feature);
             string request = feature.RequestURL;
+            FindPathAndQuery(request, out string path, out string query);
 
-            // Each parameter is replaced in order. A value that contains a later "{Name}" would be
-            // replaced again.
+            // Each parameter is replaced in order. A value that contains a later "{Name}" in the
+            // path would be replaced again.
             foreach (Parameter parameter in feature.Parameters)
             {
                 string value;
@@ -315,11 +316,11 @@ namespace Telvonex.Osc.Api
                         throw new Exception("Unsupported parameter type: " + parameter.Type);
                 }
 
-                // Every occurrence of the placeholder is replaced. Values are put in unescaped and
-                // escaped only as part of the query below.
-                request = request.Replace("{" + parameter.Name + "}", value);
+                // Every occurrence of the placeholder is replaced. Values in the query are escaped
+                // as data so reserved characters stay part of the value.
+                path = path.Replace("{" + parameter.Name + "}", value);
+                query = query.Replace(Uri.EscapeUriString("{" + parameter.Name + "}"), Uri.EscapeDataString(value ?? string.Empty));
             }
-            FindPathAndQuery(request, out string path, out string query);
             return new CommandData(path, query, string.Empty);
         }
 
