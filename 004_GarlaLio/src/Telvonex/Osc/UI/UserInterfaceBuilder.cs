@@ -105,9 +105,13 @@ namespace Telvonex.Osc.UI
                             }
                         }
                     }
+                }
 
-                    // Top-level features go after the group submenus. This assumes Features is not
-                    // null, since CreateMenusForFeatures iterates it directly.
+                // Top-level features go after the group submenus or the compact group's features.
+                // Outside compact mode this assumes Features is not null, since
+                // CreateMenusForFeatures iterates it directly.
+                if (!isCompactMenuBuilt || featureDescription.Features != null)
+                {
                     cmsMenu.Items.AddRange(CreateMenusForFeatures(featureDescription.Features));
                 }
             }
