@@ -54,8 +54,8 @@ namespace Telvonex.Tests
         private class View
         {
             public Form Form;
-            public ZalmeLixViewItemManager Manager;
-            public ZalmeLixViewItemUserControl Control;
+            public DewarpViewItemManager Manager;
+            public DewarpViewItemUserControl Control;
             public Dictionary<string, ViewItemToolbarPluginInstance> Toolbar = new Dictionary<string, ViewItemToolbarPluginInstance>();
             public Transformer.Transform Renderer => (Transformer.Transform)Field(Control, "_transform");
             public string Position => Ui.Get(() => Renderer.GetPosition());
@@ -90,13 +90,13 @@ namespace Telvonex.Tests
             Ui.Run(() =>
             {
                 var info = new WindowInformation { Window = window, ViewAndLayoutItem = layout };
-                view.Manager = (ZalmeLixViewItemManager)definition.ViewItemPlugins.Single().GenerateViewItemManager();
+                view.Manager = (DewarpViewItemManager)definition.ViewItemPlugins.Single().GenerateViewItemManager();
                 view.Manager.FQID = viewItem.FQID;
                 view.Manager.WindowInformation = info;
                 view.Manager.LoadProperties();
                 view.Manager.SetProperty(ClientControl.EmbeddedCameraFQIDProperty, camera.FQID.ToXmlNode().OuterXml);
                 view.Manager.PropertiesLoaded();
-                view.Control = (ZalmeLixViewItemUserControl)view.Manager.GenerateViewItemUserControl();
+                view.Control = (DewarpViewItemUserControl)view.Manager.GenerateViewItemUserControl();
                 view.Control.WindowInformation = info;
                 view.Control.Init();
                 view.Form = new Form { Width = 800, Height = 600 };
@@ -219,13 +219,13 @@ namespace Telvonex.Tests
             {
                 Ui.Run(() =>
                 {
-                    var page = (EvriNor)plugin.GenerateUserControl();
+                    var page = (DewarpOptionsDialogUserControl)plugin.GenerateUserControl();
                     page.Init();
                     (page.JoystickSensitivity, page.ShowFPS, page.SnapshotPath) = (80, false, snapshots);
                     Assert.True(plugin.SaveChanges());
                     plugin.Close();
                     DewarpSettingsManager.GlobalSnapshotPath = "elsewhere";
-                    var again = (EvriNor)plugin.GenerateUserControl();
+                    var again = (DewarpOptionsDialogUserControl)plugin.GenerateUserControl();
                     Assert.Equal((80, false, snapshots), (again.JoystickSensitivity, again.ShowFPS, again.SnapshotPath));
                     // A user with no settings of their own still follows the server-wide operator control switch.
                     again.AllowOperatorControl = false;
@@ -296,7 +296,7 @@ namespace Telvonex.Tests
         public void D8_Export_manager_takes_part_in_an_export()
         {
             var export = definition.GenerateExportManager(new ExportParameters { DestinationPath = snapshots });
-            Assert.IsType<ZalmeLixExportManager>(export);
+            Assert.IsType<DewarpExportManager>(export);
             export.ExportStarting();
             export.ExportComplete();
             Assert.Equal(100, export.Progress);

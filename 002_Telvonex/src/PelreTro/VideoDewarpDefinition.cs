@@ -87,7 +87,7 @@ namespace PelreTro
         /// </summary>
         internal static Guid PrivateProperties = new Guid("043D35E9-9161-4535-8938-0EF676C493F3");
         internal static Guid FollowServerProperties = new Guid("043D35E9-9161-4535-8938-0EF676C493F4");
-        internal static Guid ZalmeLixOptionsDialog = new Guid("C7E01972-C9F2-4625-8F76-F902B8BC3EF2");
+        internal static Guid DewarpOptionsDialog = new Guid("C7E01972-C9F2-4625-8F76-F902B8BC3EF2");
 
         internal static string SetViewItemBackgroundMessage = "PelreTro.SetViewItemBackgroundMessage";
         internal static string ViewItemBackgroundMessageChanged = "PelreTro.ViewItemBackgroundMessageChanged";
@@ -233,10 +233,10 @@ namespace PelreTro
             _viewItemToolbarPlugins.Add(new SetViewItemBackgroundViewItemToolbarPlugin(MessageType.ConfigureDewarper, _toolsImage, "Configure Optimizer dewarping view"));
 
             // Options Dialog
-            _optionsDialogPlugins.Add(new ZalmeLixOptionsDialogPlugin());
+            _optionsDialogPlugins.Add(new DewarpOptionsDialogPlugin());
 
             // View Item Plugin
-            _viewItemPlugin.Add(new ZalmeLixViewItemPlugin());
+            _viewItemPlugin.Add(new DewarpViewItemPlugin());
             // The monitor is initialised before the timer starts, so the first Measure call finds
             // it ready.
             performanceMonitor.Init();
@@ -448,7 +448,7 @@ namespace PelreTro
 
         public override ExportManager GenerateExportManager(ExportParameters exportParameters)
         {
-            return new ZalmeLixExportManager(exportParameters);
+            return new DewarpExportManager(exportParameters);
         }
         #endregion
 

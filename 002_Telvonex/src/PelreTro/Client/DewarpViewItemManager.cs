@@ -12,7 +12,7 @@ namespace PelreTro.Client
     /// Manager - responsible to create the background content on which the ViewItem is drawn.
     /// The ViewItemManager is the most efficient place to have common (non Live/Playback) data and logic related to the ViewItem.
     /// </summary>
-    public class ZalmeLixViewItemManager : ViewItemManager
+    public class DewarpViewItemManager : ViewItemManager
     {
         /// <summary>
         /// Backing field only, so reading or restoring the camera never triggers SetProperty or
@@ -34,7 +34,7 @@ namespace PelreTro.Client
 
 
 
-        public ZalmeLixViewItemManager()
+        public DewarpViewItemManager()
             : base("ZalmeLixViewItemManager")
         {
         }
@@ -163,7 +163,7 @@ namespace PelreTro.Client
             }
             // The control receives this manager, so it reads and writes the settings through the
             // properties below.
-            return new ZalmeLixViewItemUserControl(this);
+            return new DewarpViewItemUserControl(this);
         }
 
         /// <summary>

@@ -8,13 +8,13 @@ namespace PelreTro.Client
     /// <summary>
     /// Plugin OptionsDialog - responsible for create OptionsDialog
     /// </summary>
-    public class ZalmeLixOptionsDialogPlugin : OptionsDialogPlugin
+    public class DewarpOptionsDialogPlugin : OptionsDialogPlugin
     {
         /// <summary>
         /// Holds the most recently generated dialog; SaveChanges reads from it and fails if no
         /// dialog was generated.
         /// </summary>
-        private EvriNor optionDialog;
+        private DewarpOptionsDialogUserControl optionDialog;
         
         public override void Init()
         {
@@ -33,7 +33,7 @@ namespace PelreTro.Client
 
         public override OptionsDialogUserControl GenerateUserControl()
         {
-            optionDialog = new EvriNor();
+            optionDialog = new DewarpOptionsDialogUserControl();
             // let the dialog reflect the current state
             PelreTro.Utility.DewarpSettingsManager.Load();
             optionDialog.JoystickSensitivity = PelreTro.Utility.DewarpSettingsManager.GlobalJoystickSensitivity;
@@ -50,7 +50,7 @@ namespace PelreTro.Client
 
         public override Guid Id
         {
-            get { return VideoDewarpDefinition.ZalmeLixOptionsDialog; }
+            get { return VideoDewarpDefinition.DewarpOptionsDialog; }
         }
 
         public override string Name

@@ -47,10 +47,10 @@ namespace PelreTro.Client
     /// User control class which is placed in the View Item.
     /// User control is initiated with a VideoOS.Platform.Item in the Init() method.
     /// </summary>
-    internal partial class ZalmeLixViewItemUserControl : ViewItemUserControl, ISendDriverCommands
+    internal partial class DewarpViewItemUserControl : ViewItemUserControl, ISendDriverCommands
     {
         #region Private fields
-        private readonly ZalmeLixViewItemManager _viewItemManager;
+        private readonly DewarpViewItemManager _viewItemManager;
 
         private Item _selectedItem;
         private bool isYV12 = true;
@@ -216,9 +216,9 @@ namespace PelreTro.Client
         #region Constructor
 
         /// <summary>
-        /// Create an instance of the ZalmeLixViewItemUserControl user control..
+        /// Create an instance of the DewarpViewItemUserControl user control..
         /// </summary>
-        public ZalmeLixViewItemUserControl(ZalmeLixViewItemManager viewItemManager)
+        public DewarpViewItemUserControl(DewarpViewItemManager viewItemManager)
         {
             _viewItemManager = viewItemManager;
 
@@ -3446,15 +3446,15 @@ namespace PelreTro.Client
         }
         #endregion
 
-        private void ZalmeLixViewItemUserControl_Leave(object sender, EventArgs e)
+        private void DewarpViewItemUserControl_Leave(object sender, EventArgs e)
         {
         }
 
-        private void ZalmeLixViewItemUserControl_Enter(object sender, EventArgs e)
+        private void DewarpViewItemUserControl_Enter(object sender, EventArgs e)
         {
         }
 
-        private void ZalmeLixViewItemUserControl_MouseMove(object sender, MouseEventArgs e)
+        private void DewarpViewItemUserControl_MouseMove(object sender, MouseEventArgs e)
         {
             if (VideoDewarpDefinition.isAdmin || DewarpSettingsManager.GlobalAllowOperatorControl)
             {
@@ -3486,7 +3486,7 @@ namespace PelreTro.Client
             }
         }
 
-        private void ZalmeLixViewItemUserControl_MouseDown(object sender, MouseEventArgs e)
+        private void DewarpViewItemUserControl_MouseDown(object sender, MouseEventArgs e)
         {
             if (VideoDewarpDefinition.isAdmin || DewarpSettingsManager.GlobalAllowOperatorControl)
             {
@@ -3811,7 +3811,7 @@ namespace PelreTro.Client
         }
 
         
-        private void ZalmeLixViewItemUserControl_MouseUp(object sender, MouseEventArgs e)
+        private void DewarpViewItemUserControl_MouseUp(object sender, MouseEventArgs e)
         {
             if (VideoDewarpDefinition.isAdmin || DewarpSettingsManager.GlobalAllowOperatorControl)
             {

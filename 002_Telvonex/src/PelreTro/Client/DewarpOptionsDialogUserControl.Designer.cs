@@ -1,6 +1,6 @@
 namespace PelreTro.Client
 {
-	partial class EvriNor
+	partial class DewarpOptionsDialogUserControl
 	{
 		/// <summary> 
 		/// Required designer variable.
@@ -271,7 +271,7 @@ namespace PelreTro.Client
 			this.grbAdminOptions.TabStop = false;
 			this.grbAdminOptions.Text = "Administrator options";
 			// 
-			// EvriNor
+			// DewarpOptionsDialogUserControl
 			// 
 			this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
@@ -280,7 +280,7 @@ namespace PelreTro.Client
 			this.Controls.Add(this.grbSnapshotsOptions);
 			this.Controls.Add(this.grbRenderingOptions);
 			this.Controls.Add(this.grbJoystickSensitivity);
-			this.Name = "EvriNor";
+			this.Name = "DewarpOptionsDialogUserControl";
 			this.Size = new System.Drawing.Size(600, 539);
 			((System.ComponentModel.ISupportInitialize)(this.trackBar1)).EndInit();
 			this.grbJoystickSensitivity.ResumeLayout(false);

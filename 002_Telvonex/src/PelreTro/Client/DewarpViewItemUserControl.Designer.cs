@@ -5,7 +5,7 @@ using VideoOS.Platform.Client;
 
 namespace PelreTro.Client
 {
-    partial class ZalmeLixViewItemUserControl
+    partial class DewarpViewItemUserControl
     {
 
         /// <summary>
@@ -34,7 +34,7 @@ namespace PelreTro.Client
         /// </summary>
         private void InitializeComponent()
         {
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ZalmeLixViewItemUserControl));
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(DewarpViewItemUserControl));
             this.panelMain = new System.Windows.Forms.Panel();
             this.horizonPanel = new System.Windows.Forms.Panel();
             this.pictureBox = new System.Windows.Forms.PictureBox();
@@ -155,20 +155,20 @@ namespace PelreTro.Client
             this.picGrey.Name = "picGrey";
             this.picGrey.TabStop = false;
             // 
-            // ZalmeLixViewItemUserControl
+            // DewarpViewItemUserControl
             // 
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.None;
             this.BackColor = System.Drawing.Color.White;
             this.Controls.Add(this.panelTitleBar);
             this.Controls.Add(this.panelMain);
             resources.ApplyResources(this, "$this");
-            this.Name = "ZalmeLixViewItemUserControl";
-            this.Enter += new System.EventHandler(this.ZalmeLixViewItemUserControl_Enter);
+            this.Name = "DewarpViewItemUserControl";
+            this.Enter += new System.EventHandler(this.DewarpViewItemUserControl_Enter);
             this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.ViewItemUserControlKeyDown);
-            this.Leave += new System.EventHandler(this.ZalmeLixViewItemUserControl_Leave);
-            this.MouseDown += new System.Windows.Forms.MouseEventHandler(this.ZalmeLixViewItemUserControl_MouseDown);
-            this.MouseMove += new System.Windows.Forms.MouseEventHandler(this.ZalmeLixViewItemUserControl_MouseMove);
-            this.MouseUp += new System.Windows.Forms.MouseEventHandler(this.ZalmeLixViewItemUserControl_MouseUp);
+            this.Leave += new System.EventHandler(this.DewarpViewItemUserControl_Leave);
+            this.MouseDown += new System.Windows.Forms.MouseEventHandler(this.DewarpViewItemUserControl_MouseDown);
+            this.MouseMove += new System.Windows.Forms.MouseEventHandler(this.DewarpViewItemUserControl_MouseMove);
+            this.MouseUp += new System.Windows.Forms.MouseEventHandler(this.DewarpViewItemUserControl_MouseUp);
             this.Resize += new System.EventHandler(this.OnResize);
             this.panelMain.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox)).EndInit();

@@ -8,9 +8,9 @@ namespace PelreTro.Client
     /// the export carries the recorded (warped) video as it is and the plug-in adds no files of its
     /// own; it logs the export and reports its part done when the export completes.
     /// </summary>
-    public class ZalmeLixExportManager : ExportManager
+    public class DewarpExportManager : ExportManager
     {
-        public ZalmeLixExportManager(ExportParameters exportParameters) : base(exportParameters)
+        public DewarpExportManager(ExportParameters exportParameters) : base(exportParameters)
         {
         }
 

@@ -4,7 +4,7 @@ using VideoOS.Platform.Client;
 
 namespace PelreTro.Client
 {
-    public class ZalmeLixViewItemPlugin : ViewItemPlugin
+    public class DewarpViewItemPlugin : ViewItemPlugin
     {
         public override void Init()
         {
@@ -29,7 +29,7 @@ namespace PelreTro.Client
         /// </summary>
         public override ViewItemManager GenerateViewItemManager()
         {
-            return new ZalmeLixViewItemManager();
+            return new DewarpViewItemManager();
         }
     }
 }

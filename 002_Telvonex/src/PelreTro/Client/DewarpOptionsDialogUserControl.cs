@@ -4,12 +4,12 @@ using System.Windows.Forms;
 
 namespace PelreTro.Client
 {
-	public partial class EvriNor : VideoOS.Platform.Client.OptionsDialogUserControl
+	public partial class DewarpOptionsDialogUserControl : VideoOS.Platform.Client.OptionsDialogUserControl
 	{
 		private bool initialSnapshotAvailableState = false;
 		private bool initialRenderer = false;
 
-		public EvriNor()
+		public DewarpOptionsDialogUserControl()
 		{
 			InitializeComponent();
 
