@@ -155,23 +155,23 @@ namespace PelreTro
             {
                 toolsImageStream.Position = 0;
                 _toolsImage = Image.FromStream(toolsImageStream);
-                _toolsImage = Telvonex.OptimizerCommon.UI.Util.ImageManipulator.Colorize(_toolsImage, ClientControl.Instance.Theme.ThemeType == ThemeType.Dark ? Telvonex.OptimizerCommon.UI.Util.DraraDex.Grey2 : Telvonex.OptimizerCommon.UI.Util.DraraDex.Grey7);
+                _toolsImage = Telvonex.OptimizerCommon.UI.Util.ImageManipulator.Colorize(_toolsImage, ClientControl.Instance.Theme.ThemeType == ThemeType.Dark ? Telvonex.OptimizerCommon.UI.Util.BrandColors.Grey2 : Telvonex.OptimizerCommon.UI.Util.BrandColors.Grey7);
             }
             if (cameraImageStream != null)
             {
                 cameraImageStream.Position = 0;
                 _cameraImage = Image.FromStream(cameraImageStream);
-                _cameraImage = Telvonex.OptimizerCommon.UI.Util.ImageManipulator.Colorize(_cameraImage, ClientControl.Instance.Theme.ThemeType == ThemeType.Dark ? Telvonex.OptimizerCommon.UI.Util.DraraDex.Grey2 : Telvonex.OptimizerCommon.UI.Util.DraraDex.Grey7);
+                _cameraImage = Telvonex.OptimizerCommon.UI.Util.ImageManipulator.Colorize(_cameraImage, ClientControl.Instance.Theme.ThemeType == ThemeType.Dark ? Telvonex.OptimizerCommon.UI.Util.BrandColors.Grey2 : Telvonex.OptimizerCommon.UI.Util.BrandColors.Grey7);
             }
             if (snapshotImageStream != null)
             {
                 _snapshotImage = Image.FromStream(snapshotImageStream);
-                _snapshotImage = Telvonex.OptimizerCommon.UI.Util.ImageManipulator.Colorize(_snapshotImage, ClientControl.Instance.Theme.ThemeType == ThemeType.Dark ? Telvonex.OptimizerCommon.UI.Util.DraraDex.Grey2 : Telvonex.OptimizerCommon.UI.Util.DraraDex.Grey7);
+                _snapshotImage = Telvonex.OptimizerCommon.UI.Util.ImageManipulator.Colorize(_snapshotImage, ClientControl.Instance.Theme.ThemeType == ThemeType.Dark ? Telvonex.OptimizerCommon.UI.Util.BrandColors.Grey2 : Telvonex.OptimizerCommon.UI.Util.BrandColors.Grey7);
             }
             if (copyImageToClipboardStream != null)
             {
                 _copyImage = Image.FromStream(copyImageToClipboardStream);
-                _copyImage = Telvonex.OptimizerCommon.UI.Util.ImageManipulator.Colorize(_copyImage, ClientControl.Instance.Theme.ThemeType == ThemeType.Dark ? Telvonex.OptimizerCommon.UI.Util.DraraDex.Grey2 : Telvonex.OptimizerCommon.UI.Util.DraraDex.Grey7);
+                _copyImage = Telvonex.OptimizerCommon.UI.Util.ImageManipulator.Colorize(_copyImage, ClientControl.Instance.Theme.ThemeType == ThemeType.Dark ? Telvonex.OptimizerCommon.UI.Util.BrandColors.Grey2 : Telvonex.OptimizerCommon.UI.Util.BrandColors.Grey7);
             }
             Stream imageServerStream = myAssembly.GetManifestResourceStream(ns + ".Resources.Server.png");
             if (imageServerStream != null)

@@ -938,8 +938,8 @@ namespace PelreTro.Client
 
                 Rectangle shadow = area;
                 shadow.Offset(1, 1);
-                graphics.DrawString(title, fontTitle, new SolidBrush(Telvonex.OptimizerCommon.UI.Util.DraraDex.Grey9), shadow, format);
-                graphics.DrawString(title, fontTitle, new SolidBrush(Telvonex.OptimizerCommon.UI.Util.DraraDex.Grey4), area, format);
+                graphics.DrawString(title, fontTitle, new SolidBrush(Telvonex.OptimizerCommon.UI.Util.BrandColors.Grey9), shadow, format);
+                graphics.DrawString(title, fontTitle, new SolidBrush(Telvonex.OptimizerCommon.UI.Util.BrandColors.Grey4), area, format);
 
                 if (!string.IsNullOrEmpty(text))
                 {
@@ -947,7 +947,7 @@ namespace PelreTro.Client
                     // The detail text goes below the centred title, one title height plus half a
                     // text height lower.
                     areaText.Offset(0, fontTitle.Height + fontText.Height/2);
-                    graphics.DrawString(text, fontText, new SolidBrush(Telvonex.OptimizerCommon.UI.Util.DraraDex.Grey4), areaText, format);
+                    graphics.DrawString(text, fontText, new SolidBrush(Telvonex.OptimizerCommon.UI.Util.BrandColors.Grey4), areaText, format);
                 }
                 UpdatePictureBoxImage(bm);
                 graphics.Dispose();            

@@ -150,10 +150,10 @@ namespace Telvonex.DeviceBrowser.CameraAssistant
           theme = new Theme
           {
             Name = "Dark",
-            BackColor = DraraDex.Grey11,
-            SelectedBackColor = DraraDex.Grey9,
-            ForeColor = DraraDex.Grey2,
-            SelectedForeColor = DraraDex.Grey2,
+            BackColor = BrandColors.Grey11,
+            SelectedBackColor = BrandColors.Grey9,
+            ForeColor = BrandColors.Grey2,
+            SelectedForeColor = BrandColors.Grey2,
             ThemeHint = ThemeHint.Dark
           };
         }

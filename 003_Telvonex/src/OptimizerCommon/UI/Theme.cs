@@ -13,10 +13,10 @@ namespace Telvonex.OptimizerCommon.UI
         {
             Name = "Default";
             BackColor = Color.White;
-            ForeColor = DraraDex.Grey7;
-            SelectedBackColor = DraraDex.Blue4;
+            ForeColor = BrandColors.Grey7;
+            SelectedBackColor = BrandColors.Blue4;
             SelectedForeColor = Color.White;
-            BorderColor = DraraDex.Grey5;
+            BorderColor = BrandColors.Grey5;
             ThemeHint = ThemeHint.None;
         }
         #endregion

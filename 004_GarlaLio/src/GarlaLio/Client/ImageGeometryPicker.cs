@@ -46,12 +46,12 @@ namespace GarlaLio.Client
             StyleLabel(ref this.titleLabel);
             StyleLabel(ref this.coordinateLabel);
 
-            this.doneButton.BackColor = DraraDex.Blue4;
+            this.doneButton.BackColor = BrandColors.Blue4;
             this.doneButton.ForeColor = Color.White;
-            this.doneButton.FlatAppearance.BorderColor = DraraDex.Grey7;
+            this.doneButton.FlatAppearance.BorderColor = BrandColors.Grey7;
 
             this.marqueeBar.BackColor = theme.BackgroundColor;
-            this.marqueeBar.ForeColor = DraraDex.Blue4;
+            this.marqueeBar.ForeColor = BrandColors.Blue4;
         }
 
         /// <summary>

@@ -20,10 +20,10 @@ namespace GarlaLio.CompatibilityTest
         /// </summary>
         public CompatibilityReportService()
         {
-            okImgElement = GetInlineImageElement(ImageManipulator.Colorize(Properties.Resources.Check_16x16, DraraDex.Green));
-            warningImgElement = GetInlineImageElement(ImageManipulator.Colorize(Properties.Resources.Info_16x16, DraraDex.Blue4));
-            nokImgElement = GetInlineImageElement(ImageManipulator.Colorize(Properties.Resources.Warning_16x16, DraraDex.Yellow4));
-            unknownImgElement = GetInlineImageElement(ImageManipulator.Colorize(Properties.Resources.QuestionMark_16x16, DraraDex.Grey7));
+            okImgElement = GetInlineImageElement(ImageManipulator.Colorize(Properties.Resources.Check_16x16, BrandColors.Green));
+            warningImgElement = GetInlineImageElement(ImageManipulator.Colorize(Properties.Resources.Info_16x16, BrandColors.Blue4));
+            nokImgElement = GetInlineImageElement(ImageManipulator.Colorize(Properties.Resources.Warning_16x16, BrandColors.Yellow4));
+            unknownImgElement = GetInlineImageElement(ImageManipulator.Colorize(Properties.Resources.QuestionMark_16x16, BrandColors.Grey7));
         }
 
         [System.ComponentModel.Localizable(false)]

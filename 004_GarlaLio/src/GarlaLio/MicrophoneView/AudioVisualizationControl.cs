@@ -129,7 +129,7 @@ namespace GarlaLio.MicrophoneView
 		{
 			if (!double.IsNaN(threshold))
 			{
-				SolidBrush thresholdBrush = new SolidBrush(DraraDex.Blue4);
+				SolidBrush thresholdBrush = new SolidBrush(BrandColors.Blue4);
 				int thresholdHeight = Convert.ToInt32(((chartPanel.Height / 100.0) * Threshold));
 				int thresholdStartingPointY = chartPanel.Height - thresholdHeight;
 
@@ -242,7 +242,7 @@ namespace GarlaLio.MicrophoneView
 					barRoundingErrorNextToPrevious = true;
 				}
 
-				SolidBrush graphicsBrush = dataPoint.AudioLevel >= Threshold ? new SolidBrush(DraraDex.Red) : new SolidBrush(DraraDex.Green);
+				SolidBrush graphicsBrush = dataPoint.AudioLevel >= Threshold ? new SolidBrush(BrandColors.Red) : new SolidBrush(BrandColors.Green);
 				graphics.FillRectangle(graphicsBrush, (barWidth * dataPointsDrawn) + errorOffset, chartPanel.Height - barHeight, currentBarWidth, barHeight);
 
 				errorOffset = barRoundingErrorNextToPrevious ? errorOffset + 1 : errorOffset;

@@ -297,8 +297,8 @@ namespace GarlaLio.MicrophoneView
             // A red "off" icon when muted, a green "on" icon when audible, matching what the
             // player is told by UpdateAudioPlayerMuteState.
             pBoxMuteStateIcon.Image = IsUserMuted() ?
-                ImageManipulator.Colorize(Properties.Resources.HeadphonesOff_24x24, DraraDex.Red) :
-                ImageManipulator.Colorize(Properties.Resources.HeadphonesOn_24x24, DraraDex.Green);
+                ImageManipulator.Colorize(Properties.Resources.HeadphonesOff_24x24, BrandColors.Red) :
+                ImageManipulator.Colorize(Properties.Resources.HeadphonesOn_24x24, BrandColors.Green);
 
             // The tooltip names the action a click will perform: Unmute while muted, Mute while
             // audible.

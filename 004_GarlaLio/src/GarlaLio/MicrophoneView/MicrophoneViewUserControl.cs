@@ -233,8 +233,8 @@ namespace GarlaLio.MicrophoneView
         {
             // Mute state indicator
             pBoxMuteStateIcon.Image = IsUserMuted()
-              ? ImageManipulator.Colorize(Resources.HeadphonesOff_24x24, DraraDex.Red)
-              : ImageManipulator.Colorize(Resources.HeadphonesOn_24x24, DraraDex.Green);
+              ? ImageManipulator.Colorize(Resources.HeadphonesOff_24x24, BrandColors.Red)
+              : ImageManipulator.Colorize(Resources.HeadphonesOn_24x24, BrandColors.Green);
 
             string toggleMuteTooltip = IsUserMuted()
               ? Resources.MicrophoneViewUnmute

@@ -107,21 +107,21 @@ namespace GarlaLio.Options
         {
             if (ClientControl.Instance.Theme.ThemeType == ThemeType.Dark)
             {
-                BackColor = Telvonex.OptimizerCommon.UI.Util.DraraDex.Grey11;
-                feedbackTextBox.BackColor = Telvonex.OptimizerCommon.UI.Util.DraraDex.Grey9;
-                panelFillPanel.BackColor = Telvonex.OptimizerCommon.UI.Util.DraraDex.Grey9;
-                panelRating.BackColor = Telvonex.OptimizerCommon.UI.Util.DraraDex.Grey10;
-                panelBrightBorder.BackColor = Telvonex.OptimizerCommon.UI.Util.DraraDex.Grey2;
+                BackColor = Telvonex.OptimizerCommon.UI.Util.BrandColors.Grey11;
+                feedbackTextBox.BackColor = Telvonex.OptimizerCommon.UI.Util.BrandColors.Grey9;
+                panelFillPanel.BackColor = Telvonex.OptimizerCommon.UI.Util.BrandColors.Grey9;
+                panelRating.BackColor = Telvonex.OptimizerCommon.UI.Util.BrandColors.Grey10;
+                panelBrightBorder.BackColor = Telvonex.OptimizerCommon.UI.Util.BrandColors.Grey2;
                 return;
             }
 
             if (ClientControl.Instance.Theme.ThemeType == ThemeType.Light)
             {
-                BackColor = Telvonex.OptimizerCommon.UI.Util.DraraDex.Grey3;
+                BackColor = Telvonex.OptimizerCommon.UI.Util.BrandColors.Grey3;
                 feedbackTextBox.BackColor = Color.White;
                 panelFillPanel.BackColor = Color.White;
-                panelBrightBorder.BackColor = Telvonex.OptimizerCommon.UI.Util.DraraDex.Grey9;
-                panelRating.BackColor = Telvonex.OptimizerCommon.UI.Util.DraraDex.Grey5;
+                panelBrightBorder.BackColor = Telvonex.OptimizerCommon.UI.Util.BrandColors.Grey9;
+                panelRating.BackColor = Telvonex.OptimizerCommon.UI.Util.BrandColors.Grey5;
             }
         }
 

@@ -159,9 +159,9 @@ namespace GarlaLio.PtzAutotracking
                             Shapes.TriggerZone zone = o.ToObject<Shapes.TriggerZone>();
                             // Zones are drawn yellow with opacity 0.5 and keyed by ProfileId, so
                             // zones sharing a profile get equal ids.
-                            shapesToSend.ObjectData.Add(new ShapeData(ShapeType.Polygon, zone.ProfileId, this.ConvertColor(DraraDex.Yellow4), default(Point), default(Size), zone.Polygons, 0.5)
+                            shapesToSend.ObjectData.Add(new ShapeData(ShapeType.Polygon, zone.ProfileId, this.ConvertColor(BrandColors.Yellow4), default(Point), default(Size), zone.Polygons, 0.5)
                                                             {
-                                                                HoveringEffect = new MouseHoverEffect(2, this.ConvertColor(DraraDex.Yellow4)),
+                                                                HoveringEffect = new MouseHoverEffect(2, this.ConvertColor(BrandColors.Yellow4)),
                                                             });
                         }
                     }
@@ -175,12 +175,12 @@ namespace GarlaLio.PtzAutotracking
                             var obj = o.ToObject<Shapes.TrackingObject>();
 
                             // Draw tracking objects
-                            Color color = this.ConvertColor(DraraDex.Blue3);
+                            Color color = this.ConvertColor(BrandColors.Blue3);
                             // Only one object is reported as tracked; if several set tracking, the
                             // last one wins.
                             if (obj.Tracking)
                             {
-                                color = this.ConvertColor(DraraDex.Red);
+                                color = this.ConvertColor(BrandColors.Red);
                                 shapesToSend.Tracking = true;
                                 shapesToSend.TrackedObjectId = obj.Id;
                             }

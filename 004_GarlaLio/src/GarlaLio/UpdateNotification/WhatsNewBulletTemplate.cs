@@ -142,15 +142,15 @@ namespace GarlaLio.UpdateNotification
             // textColor keeps its default value and bulletImage stays null.
             if (VideoOS.Platform.ClientControl.Instance.Theme.ThemeType == VideoOS.Platform.Client.ThemeType.Light)
             {
-                BackColor = DraraDex.Grey11;
-                textColor = DraraDex.Grey1;
-                bulletImage = ImageManipulator.Colorize(Properties.Resources.WhatsNew_Bullet8x8, DraraDex.Yellow4) as Bitmap;
+                BackColor = BrandColors.Grey11;
+                textColor = BrandColors.Grey1;
+                bulletImage = ImageManipulator.Colorize(Properties.Resources.WhatsNew_Bullet8x8, BrandColors.Yellow4) as Bitmap;
             }
             else if (VideoOS.Platform.ClientControl.Instance.Theme.ThemeType == VideoOS.Platform.Client.ThemeType.Dark)
             {
-                BackColor = DraraDex.Grey2;
-                textColor = DraraDex.Grey11;
-                bulletImage = ImageManipulator.Colorize(Properties.Resources.WhatsNew_Bullet8x8, DraraDex.Yellow5) as Bitmap;
+                BackColor = BrandColors.Grey2;
+                textColor = BrandColors.Grey11;
+                bulletImage = ImageManipulator.Colorize(Properties.Resources.WhatsNew_Bullet8x8, BrandColors.Yellow5) as Bitmap;
             }
         }
 

@@ -403,7 +403,7 @@ namespace Telvonex.DeviceBrowser.UI.Controls
             if (appInfo.IsStopped)
                 return null;
 
-            return Properties.Resources.StatusIcon.Colorize(DraraDex.Green);
+            return Properties.Resources.StatusIcon.Colorize(BrandColors.Green);
         }
 
         IList<AcapInfo> FilterAndSortApplications(IEnumerable<AcapInfo> applicationList)
@@ -584,7 +584,7 @@ namespace Telvonex.DeviceBrowser.UI.Controls
                     label.Text = "No applications loaded";
                     pictureBox.Visible = true;
                     pictureBox.Image = Resources.Refresh_32x32.Colorize(
-                        theme.ThemeHint == ThemeHint.Dark ? Color.White : DraraDex.Grey7);
+                        theme.ThemeHint == ThemeHint.Dark ? Color.White : BrandColors.Grey7);
                     break;
                 case UiState.Loading:
                     label.Visible = false;
@@ -605,7 +605,7 @@ namespace Telvonex.DeviceBrowser.UI.Controls
                     label.Visible = true;
                     pictureBox.Visible = true;
                     pictureBox.Image = Resources.Refresh_32x32.Colorize(
-                        theme.ThemeHint == ThemeHint.Dark ? Color.White : DraraDex.Grey7);
+                        theme.ThemeHint == ThemeHint.Dark ? Color.White : BrandColors.Grey7);
                     label.Text = lastError;
                     break;
             }

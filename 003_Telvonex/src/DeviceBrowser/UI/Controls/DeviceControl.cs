@@ -202,17 +202,17 @@ namespace Telvonex.DeviceBrowser.UI.Controls
             {
                 case DeviceStatus.CanOnboard:
                     name += " [Discovered]";
-                    statusIcon.Image = ImageManipulator.Colorize(Resources.StatusIcon, DraraDex.Yellow5); // Discovered
+                    statusIcon.Image = ImageManipulator.Colorize(Resources.StatusIcon, BrandColors.Yellow5); // Discovered
                     break;
                 case DeviceStatus.Onboarded:
                     name += " [Connected]";
-                    statusIcon.Image = ImageManipulator.Colorize(Resources.StatusIcon, DraraDex.Green); // Onboarded
+                    statusIcon.Image = ImageManipulator.Colorize(Resources.StatusIcon, BrandColors.Green); // Onboarded
                     break;
                 case DeviceStatus.IpDiscovered:
                 case DeviceStatus.Online:
                     // While the row is selected, the online dot takes the same color as the
                     // selected name text.
-                    statusIcon.Image = ImageManipulator.Colorize(Resources.StatusIcon, isSelected ? theme.SelectedForeColor : DraraDex.Green); // Online
+                    statusIcon.Image = ImageManipulator.Colorize(Resources.StatusIcon, isSelected ? theme.SelectedForeColor : BrandColors.Green); // Online
                     break;
                 case DeviceStatus.Offline:
                     statusIcon.Image = null;
@@ -225,7 +225,7 @@ namespace Telvonex.DeviceBrowser.UI.Controls
             // Update update status
             if (isUpdate)
             {
-                statusIcon.Image = isSelected ? ImageManipulator.Colorize(Resources.UpdateIcon, System.Drawing.Color.White): ImageManipulator.Colorize(Resources.UpdateIcon, DraraDex.Blue4);
+                statusIcon.Image = isSelected ? ImageManipulator.Colorize(Resources.UpdateIcon, System.Drawing.Color.White): ImageManipulator.Colorize(Resources.UpdateIcon, BrandColors.Blue4);
             }
             nameLabel.Text = name;
 

@@ -24,7 +24,7 @@ namespace Telvonex.DeviceBrowser.UI.Controls
             // bounds.
             modifiedBounds.Inflate(-Margin, -Margin);
 
-            e.Graphics.FillRectangle(new SolidBrush(DraraDex.Blue4), e.Bounds);
+            e.Graphics.FillRectangle(new SolidBrush(BrandColors.Blue4), e.Bounds);
 
             string text = e.ToolTipText;
       

@@ -98,24 +98,24 @@ namespace Telvonex.DeviceBrowser.UI.Controls
             // background is the only color taken directly from the passed theme.
             if (theme.ThemeHint == ThemeHint.Dark)
             {
-                buttonFlowLayoutPanel.BackColor = DraraDex.Grey8;
+                buttonFlowLayoutPanel.BackColor = BrandColors.Grey8;
                 this.theme = new Theme()
                 {
-                    BackColor = DraraDex.Grey10,
-                    ForeColor = DraraDex.Grey2,
-                    SelectedBackColor = DraraDex.Grey9,
-                    SelectedForeColor = DraraDex.Grey2,
+                    BackColor = BrandColors.Grey10,
+                    ForeColor = BrandColors.Grey2,
+                    SelectedBackColor = BrandColors.Grey9,
+                    SelectedForeColor = BrandColors.Grey2,
                 };
             }
             else
             {
-                buttonFlowLayoutPanel.BackColor = DraraDex.Grey4;
+                buttonFlowLayoutPanel.BackColor = BrandColors.Grey4;
                 this.theme = new Theme()
                 {
-                    BackColor = DraraDex.Grey3,
-                    ForeColor = DraraDex.Grey7,
+                    BackColor = BrandColors.Grey3,
+                    ForeColor = BrandColors.Grey7,
                     SelectedBackColor = System.Drawing.Color.White,
-                    SelectedForeColor = DraraDex.Grey7,
+                    SelectedForeColor = BrandColors.Grey7,
                 };
             }
             //update existing tabs

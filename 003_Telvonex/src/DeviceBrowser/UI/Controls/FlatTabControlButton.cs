@@ -14,16 +14,16 @@ namespace Telvonex.DeviceBrowser.UI.Controls
         /// Every colour setter reassigns IsSelected, so a colour change is repainted at once.
         /// </summary>
         private bool isSelected;
-        private Color selectedBackColor = DraraDex.Grey3;
-        private Color selectedForeColor = DraraDex.Grey9;
+        private Color selectedBackColor = BrandColors.Grey3;
+        private Color selectedForeColor = BrandColors.Grey9;
         private Color unselectedBackColor = Color.White;
-        private Color unselectedForeColor = DraraDex.Grey4;
+        private Color unselectedForeColor = BrandColors.Grey4;
 
         public FlatTabControlButton()
         {
             InitializeComponent();
-            yellowBarPanel.BackColor = DraraDex.Yellow4;
-            borderPanel.BackColor = DraraDex.Grey5;
+            yellowBarPanel.BackColor = BrandColors.Yellow4;
+            borderPanel.BackColor = BrandColors.Grey5;
         }
 
         public event EventHandler OnSelected;

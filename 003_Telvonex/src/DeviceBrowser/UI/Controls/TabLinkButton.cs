@@ -14,7 +14,7 @@ namespace Telvonex.DeviceBrowser.UI.Controls
         {
             this.InitializeComponent();
             // Replaces the designer's Gold so the underline uses the shared palette color.
-            this.underlinePanel.BackColor = DraraDex.Yellow4;
+            this.underlinePanel.BackColor = BrandColors.Yellow4;
         }
 
         private Telvonex.OptimizerCommon.UI.Theme theme = new Telvonex.OptimizerCommon.UI.Theme();               

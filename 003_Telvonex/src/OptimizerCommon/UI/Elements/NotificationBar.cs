@@ -34,8 +34,8 @@ namespace Telvonex.OptimizerCommon.UI.Elements
         {
             Height = 32;
             Padding = new Padding(6, 0, 6, 0);
-            BackColor = DraraDex.Yellow1;
-            ForeColor = DraraDex.Grey8;
+            BackColor = BrandColors.Yellow1;
+            ForeColor = BrandColors.Grey8;
 
             closePictureBox = new PictureBox
             {
@@ -68,8 +68,8 @@ namespace Telvonex.OptimizerCommon.UI.Elements
                 TextAlign = ContentAlignment.MiddleLeft,
                 Font = new Font("Segoe UI", 9F, FontStyle.Regular, GraphicsUnit.Point, 0),
                 LinkBehavior = LinkBehavior.HoverUnderline,
-                LinkColor = DraraDex.Blue5,
-                ActiveLinkColor = DraraDex.Blue4
+                LinkColor = BrandColors.Blue5,
+                ActiveLinkColor = BrandColors.Blue4
             };
             infoLinkLabel.LinkClicked += InfoLinkLabel_LinkClicked;
 
@@ -161,10 +161,10 @@ namespace Telvonex.OptimizerCommon.UI.Elements
         public void ApplyTheme(Theme theme)
         {
             var dark = theme.ThemeHint == ThemeHint.Dark;
-            BackColor = dark ? DraraDex.Grey9 : DraraDex.Yellow1;
-            ForeColor = dark ? DraraDex.Grey2 : DraraDex.Grey8;
+            BackColor = dark ? BrandColors.Grey9 : BrandColors.Yellow1;
+            ForeColor = dark ? BrandColors.Grey2 : BrandColors.Grey8;
             infoLinkLabel.ForeColor = ForeColor;
-            infoLinkLabel.LinkColor = dark ? DraraDex.Blue3 : DraraDex.Blue5;
+            infoLinkLabel.LinkColor = dark ? BrandColors.Blue3 : BrandColors.Blue5;
         }
         #endregion
 

@@ -62,7 +62,7 @@ namespace GarlaLio.MicrophoneView.Timeline
 
         public override TimelineSequenceSourceType SourceType => TimelineSequenceSourceType.Ribbon;
 
-        public override Color RibbonContentColor => DraraDex.Yellow4;
+        public override Color RibbonContentColor => BrandColors.Yellow4;
 
         public override void StartGetSequences(IEnumerable<TimeInterval> intervals)
         {

@@ -228,7 +228,7 @@ namespace GarlaLio.MicrophoneView.Visualization
                 // group is never drawn.
                 if (i <= (list.Count - j))
                 {
-                    ThresholdBrush = new SolidBrush(ThresholdMet ? DraraDex.Red : DraraDex.Green);
+                    ThresholdBrush = new SolidBrush(ThresholdMet ? BrandColors.Red : BrandColors.Green);
 
                     // Keys stay distinct because X grows with currentIndex; a repeated rectangle
                     // would make Add throw. Every bar starts about half a bar width in from the

@@ -22,8 +22,8 @@ namespace GarlaLio.MicrophoneView.Visualization
         /// audio and Faded for none.
         /// </summary>
         private static readonly Image AudioStateIconLight = Properties.Resources.Audio_White_96x96;
-        private static readonly Image AudioStateIconFaded = ImageManipulator.Colorize(Properties.Resources.Audio_White_96x96, DraraDex.Grey4);
-        private static readonly Image AudioStateIconDark = ImageManipulator.Colorize(Properties.Resources.Audio_White_96x96, DraraDex.Grey9);
+        private static readonly Image AudioStateIconFaded = ImageManipulator.Colorize(Properties.Resources.Audio_White_96x96, BrandColors.Grey4);
+        private static readonly Image AudioStateIconDark = ImageManipulator.Colorize(Properties.Resources.Audio_White_96x96, BrandColors.Grey9);
 
         #region AudioEventRelatedFields
 

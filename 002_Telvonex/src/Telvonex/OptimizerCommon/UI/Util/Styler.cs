@@ -12,13 +12,13 @@ namespace Telvonex.OptimizerCommon.UI.Util
         {
             if (ClientControl.Instance.Theme.ThemeType == ThemeType.Dark)
             {
-                linklabel.LinkColor = DraraDex.Blue4;
-                linklabel.ActiveLinkColor = DraraDex.Blue5;
+                linklabel.LinkColor = BrandColors.Blue4;
+                linklabel.ActiveLinkColor = BrandColors.Blue5;
             }
             else if (ClientControl.Instance.Theme.ThemeType == ThemeType.Light)
             {
-                linklabel.LinkColor = DraraDex.Grey8;
-                linklabel.ActiveLinkColor = DraraDex.Grey11;
+                linklabel.LinkColor = BrandColors.Grey8;
+                linklabel.ActiveLinkColor = BrandColors.Grey11;
             }
         }
     }

@@ -66,15 +66,15 @@ namespace GarlaLio.Options.SiteDesigner.UI
             camerasLbl.Text = string.Empty;
             vmsCamerasLbl.Text = string.Empty;
 
-            designHeaderLbl.ForeColor = DraraDex.Grey8;
-            nameLbl.ForeColor = DraraDex.Grey8;
-            nameTitleLbl.ForeColor = DraraDex.Grey8;
-            camerasLbl.ForeColor = DraraDex.Grey8;
-            camerasTitleLbl.ForeColor = DraraDex.Grey8;
-            vmsTitleLbl.ForeColor = DraraDex.Grey8;
-            vmsCamerasLbl.ForeColor = DraraDex.Grey8;
-            vmsCamerasTitleLbl.ForeColor = DraraDex.Grey8;
-            statusBar.ForeColor = DraraDex.Blue4;
+            designHeaderLbl.ForeColor = BrandColors.Grey8;
+            nameLbl.ForeColor = BrandColors.Grey8;
+            nameTitleLbl.ForeColor = BrandColors.Grey8;
+            camerasLbl.ForeColor = BrandColors.Grey8;
+            camerasTitleLbl.ForeColor = BrandColors.Grey8;
+            vmsTitleLbl.ForeColor = BrandColors.Grey8;
+            vmsCamerasLbl.ForeColor = BrandColors.Grey8;
+            vmsCamerasTitleLbl.ForeColor = BrandColors.Grey8;
+            statusBar.ForeColor = BrandColors.Blue4;
 
             designStatusPicBox.Visible = false;
             vmsStatusPicBox.Visible = false;
@@ -184,11 +184,11 @@ namespace GarlaLio.Options.SiteDesigner.UI
                 nameLbl.Text = sharedData.SiteDesign.Settings.Name;
                 camerasLbl.Text = sharedData.SiteDesign.Settings.Items?.Devices.ToList().Count.ToString();
 
-                designStatusPicBox.Image = ImageManipulator.Colorize(Resources.Done_64x64, DraraDex.Green);
+                designStatusPicBox.Image = ImageManipulator.Colorize(Resources.Done_64x64, BrandColors.Green);
             }
             else
             {
-                designStatusPicBox.Image = ImageManipulator.Colorize(Resources.Warning_24x24, DraraDex.Red);
+                designStatusPicBox.Image = ImageManipulator.Colorize(Resources.Warning_24x24, BrandColors.Red);
                 errorToolTip.SetToolTip(designStatusPicBox, errorMessage);
             }
 
@@ -200,7 +200,7 @@ namespace GarlaLio.Options.SiteDesigner.UI
             if (devices.Count > 0)
             {
                 vmsCamerasLbl.Text = devices.Count.ToString();
-                vmsStatusPicBox.Image = ImageManipulator.Colorize(Resources.Done_64x64, DraraDex.Green);
+                vmsStatusPicBox.Image = ImageManipulator.Colorize(Resources.Done_64x64, BrandColors.Green);
             }
             else
             {
@@ -211,7 +211,7 @@ namespace GarlaLio.Options.SiteDesigner.UI
                     : errorMessage;
 
                 errorToolTip.SetToolTip(vmsStatusPicBox, errorMessage);
-                vmsStatusPicBox.Image = ImageManipulator.Colorize(Resources.Warning_24x24, DraraDex.Red);
+                vmsStatusPicBox.Image = ImageManipulator.Colorize(Resources.Warning_24x24, BrandColors.Red);
             }
             vmsStatusPicBox.Visible = true;
         }

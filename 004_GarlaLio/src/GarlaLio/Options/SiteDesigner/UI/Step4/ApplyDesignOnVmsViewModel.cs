@@ -63,7 +63,7 @@ namespace GarlaLio.Options.SiteDesigner.UI.Step4
                     this.isLoading = value;
                     // Any change of IsLoading, either way, sets the result image to the green done
                     // icon, and ResultImage is raised before IsLoading.
-                    this.ResultImage = ImageHelper.ToBitmapImage(Properties.Resources.Done_64x64.Colorize(DraraDex.Green));
+                    this.ResultImage = ImageHelper.ToBitmapImage(Properties.Resources.Done_64x64.Colorize(BrandColors.Green));
                     this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("IsLoading"));
                 }
             }

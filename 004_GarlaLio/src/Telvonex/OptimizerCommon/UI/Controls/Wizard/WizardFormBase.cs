@@ -52,12 +52,12 @@ namespace Telvonex.OptimizerCommon.UI.Controls.Wizard
         private void InitUI()
         {
             nextBtn.ForeColor = Color.White;
-            nextBtn.BackColor = DraraDex.Blue4;
+            nextBtn.BackColor = BrandColors.Blue4;
             nextBtn.FlatAppearance.BorderSize = 0;
 
-            backBtn.ForeColor = DraraDex.Grey8;
-            backBtn.BackColor = DraraDex.Grey2;
-            backBtn.FlatAppearance.BorderColor = DraraDex.Grey2;
+            backBtn.ForeColor = BrandColors.Grey8;
+            backBtn.BackColor = BrandColors.Grey2;
+            backBtn.FlatAppearance.BorderColor = BrandColors.Grey2;
         }
 
 
@@ -92,12 +92,12 @@ namespace Telvonex.OptimizerCommon.UI.Controls.Wizard
                 newStep.IsActive = true;
 
                 backBtn.Enabled = currentStepIndex != 0;
-                backBtn.BackColor = currentStepIndex != 0 ? DraraDex.Grey3 : DraraDex.Grey2;
-                backBtn.FlatAppearance.BorderColor = currentStepIndex != 0 ? DraraDex.Grey3 : DraraDex.Grey1;
+                backBtn.BackColor = currentStepIndex != 0 ? BrandColors.Grey3 : BrandColors.Grey2;
+                backBtn.FlatAppearance.BorderColor = currentStepIndex != 0 ? BrandColors.Grey3 : BrandColors.Grey1;
 
                 nextBtn.Enabled = newStep.IsValid;
                 // On the last page Next becomes Done, and clicking it sets DialogResult OK.
-                nextBtn.BackColor = currentStepIndex == steps.Count - 1 ? DraraDex.Yellow4 : DraraDex.Blue4;
+                nextBtn.BackColor = currentStepIndex == steps.Count - 1 ? BrandColors.Yellow4 : BrandColors.Blue4;
                 nextBtn.Text = currentStepIndex == steps.Count - 1 ? ResourcesCommon.DoneLabel : ResourcesCommon.NextLabel;
 
                 // Runs after the IsActive changes because the progress colours are read from them.

@@ -41,12 +41,12 @@ namespace Telvonex.OptimizerCommon.UI.Controls.Wizard
                 // Set color for the icon
                 if(keyValue.Value.IsActive)
                 {
-                    keyValue.Key.Image = ImageManipulator.Colorize(keyValue.Value.ActiveStepIcon, DraraDex.Blue4);
+                    keyValue.Key.Image = ImageManipulator.Colorize(keyValue.Value.ActiveStepIcon, BrandColors.Blue4);
                     isDone = true;
                 }
                 else
                 {
-                    keyValue.Key.Image = ImageManipulator.Colorize(keyValue.Value.StepIcon, isDone ? DraraDex.Grey3 : DraraDex.Blue5);
+                    keyValue.Key.Image = ImageManipulator.Colorize(keyValue.Value.StepIcon, isDone ? BrandColors.Grey3 : BrandColors.Blue5);
                 }
 
 
@@ -56,7 +56,7 @@ namespace Telvonex.OptimizerCommon.UI.Controls.Wizard
                     // Init adds each connector directly after its icon, so the next control index
                     // is that icon's line.
                     var lineIndex = MainLayoutPanel.Controls.IndexOf(keyValue.Key) + 1;
-                    MainLayoutPanel.Controls[lineIndex].BackColor = isDone ? DraraDex.Grey3 : DraraDex.Blue5;
+                    MainLayoutPanel.Controls[lineIndex].BackColor = isDone ? BrandColors.Grey3 : BrandColors.Blue5;
                 }
             }
         }
@@ -96,7 +96,7 @@ namespace Telvonex.OptimizerCommon.UI.Controls.Wizard
                     var connectingLine = new Panel
                     {
                         Margin = new Padding(3, 0, 3, 0),
-                        BackColor = DraraDex.Grey3,
+                        BackColor = BrandColors.Grey3,
                         Anchor = AnchorStyles.Right | AnchorStyles.Left,
                         Height = 2
                     };

@@ -2,23 +2,12 @@ using System.Drawing;
 
 namespace Telvonex.OptimizerCommon.UI.Util
 {
-    /// <summary>
-    /// Fixed brand palette; greys run from lightest (Grey1) to darkest (Grey11).
-    /// </summary>
-    static class DraraDex
+    internal static class BrandColors
     {
-        /// <summary>
-        /// Blue shades get darker as the number rises.
-        /// </summary>
         public static readonly Color Blue3 = Color.FromArgb(61, 200, 255);
         public static readonly Color Blue4 = Color.FromArgb(0, 157, 220);
         public static readonly Color Blue5 = Color.FromArgb(0, 130, 181);
-
-        /// <summary>
-        /// Single accent colours without variants.
-        /// </summary>
         public static readonly Color Green = Color.FromArgb(141, 198, 63);
-
         public static readonly Color Grey1 = Color.FromArgb(250, 250, 250);
         public static readonly Color Grey2 = Color.FromArgb(244, 244, 244);
         public static readonly Color Grey3 = Color.FromArgb(230, 230, 230);
@@ -30,12 +19,7 @@ namespace Telvonex.OptimizerCommon.UI.Util
         public static readonly Color Grey9 = Color.FromArgb(55, 55, 55);
         public static readonly Color Grey10 = Color.FromArgb(43, 43, 43);
         public static readonly Color Grey11 = Color.FromArgb(31, 31, 31);
-
         public static readonly Color Red = Color.FromArgb(237, 26, 59);
-
-        /// <summary>
-        /// Yellows go from palest (Yellow1) to most saturated (Yellow5).
-        /// </summary>
         public static readonly Color Yellow1 = Color.FromArgb(255, 248, 227);
         public static readonly Color Yellow2 = Color.FromArgb(255, 233, 169);
         public static readonly Color Yellow3 = Color.FromArgb(255, 219, 110);
