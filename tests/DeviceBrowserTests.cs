@@ -1,4 +1,4 @@
-// Tests of the device browser library (part 003, issue 5) through its own code: DeviceBrowserFactory's camera
+// Tests of the device browser library (part 003) through its own code: DeviceBrowserFactory's camera
 // assistant browser in a shown form, against the camera and app store stand-ins (stubs/Camera, stubs/AppStore).
 // The controls live on one UI thread with its own message loop; run under `xvfb-run -a`.
 using System;

@@ -1,4 +1,4 @@
-// Tests of the dewarping plug-in (part 002, issue 3; shared/SCOPE.md D1-D8) through its own code as the host
+// Tests of the dewarping plug-in (part 002) through its own code as the host
 // joins it: VideoDewarpDefinition.Init, the view item manager's user control on a camera of the site (its
 // frames drawn by the renderer stand-in), the toolbar plug-in instances, the options page, the joystick
 // stand-in, the camera stand-ins' transform tables (stubs/Camera/DewarpHandlers.cs). The controls live on one
@@ -119,7 +119,7 @@ namespace Telvonex.Tests
         }
 
         [Fact]
-        public void D1_Init_hands_the_host_its_view_item_toolbar_buttons_and_options_page()
+        public void Init_hands_the_host_its_view_item_toolbar_buttons_and_options_page()
         {
             Assert.Equal("Dewarping view", definition.ViewItemPlugins.Single().Name);
             Assert.Equal(new[] { "Create snapshot", "Copy to Clipboard", "Select Camera", "Configure Optimizer dewarping view" },
@@ -131,7 +131,7 @@ namespace Telvonex.Tests
         }
 
         [Fact]
-        public void D2_Live_start_lets_the_on_screen_controls_of_the_view_item_query_the_camera()
+        public void Live_start_lets_the_on_screen_controls_of_the_view_item_query_the_camera()
         {
             EnvironmentManager.Instance.EnvironmentType = EnvironmentType.SmartClient;
             var osc = new GarlaLio.OSCToolbarPluginDefinition();
@@ -145,7 +145,7 @@ namespace Telvonex.Tests
         }
 
         [Fact]
-        public void D2_Fisheye_view_renders_frames_and_mouse_drag_and_keys_move_it()
+        public void Fisheye_view_renders_frames_and_mouse_drag_and_keys_move_it()
         {
             var view = Open(Fisheye);
             Assert.NotNull(Ui.Get(() => (Bitmap)Invoke(view.Control, "GetCurrentImage", false)));
@@ -164,7 +164,7 @@ namespace Telvonex.Tests
         }
 
         [Fact]
-        public void D2_View_types_switch_and_home_position_is_set_gone_to_and_cleared()
+        public void View_types_switch_and_home_position_is_set_gone_to_and_cleared()
         {
             var view = Open(Fisheye);
             Ui.Run(view.Toolbar["Configure Optimizer dewarping view"].Activate);
@@ -189,7 +189,7 @@ namespace Telvonex.Tests
         }
 
         [Fact]
-        public void D3_Select_camera_with_a_mount_type_then_snapshot_and_copy_the_image()
+        public void Select_camera_with_a_mount_type_then_snapshot_and_copy_the_image()
         {
             var view = Open(Fisheye);
             var other = Configuration.Instance.GetItem(site.Cameras.First(c => c.Name == OtherBrand).Id, Kind.Camera);
@@ -212,7 +212,7 @@ namespace Telvonex.Tests
         }
 
         [Fact]
-        public void D4_Options_page_saves_and_shows_again_what_was_saved()
+        public void Options_page_saves_and_shows_again_what_was_saved()
         {
             var plugin = definition.OptionsDialogPlugins.Single();
             try
@@ -245,7 +245,7 @@ namespace Telvonex.Tests
         }
 
         [Fact]
-        public void D5_D7_Panoramic_camera_gets_its_tables_and_horizon_calibration_is_kept_per_camera()
+        public void Panoramic_camera_gets_its_tables_and_horizon_calibration_is_kept_per_camera()
         {
             var view = Open(Panoramic);
             Ui.WaitUntil(() => view.Manager.CustomTransform != "");
@@ -277,7 +277,7 @@ namespace Telvonex.Tests
         }
 
         [Fact]
-        public void D6_Joystick_moves_the_view()
+        public void Joystick_moves_the_view()
         {
             var view = Open(Fisheye);
             var start = view.Position;
@@ -293,7 +293,7 @@ namespace Telvonex.Tests
         }
 
         [Fact]
-        public void D8_Export_manager_takes_part_in_an_export()
+        public void Export_manager_takes_part_in_an_export()
         {
             var export = definition.GenerateExportManager(new ExportParameters { DestinationPath = snapshots });
             Assert.IsType<DewarpExportManager>(export);

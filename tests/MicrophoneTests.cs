@@ -1,4 +1,4 @@
-// Tests of the microphone view item (part 004, issue 8) through its own code (its manager is WPF-bound: followed
+// Tests of the microphone view item (part 004) through its own code (its manager is WPF-bound: followed
 // through the code only); MicrophoneViewUserControl (the Windows Forms control that the WPF wrapper hosts) shows the live level,
 // drives the client's audio player and, in playback, the indicator; the timeline source marks the sound.
 // Sound from the site's WAV files (stubs/data): Lobby tone.wav (tone 0-3 s of 10 s), Parking stretches.wav (sound

@@ -1,4 +1,4 @@
-// Tests of the on-screen controls, CamDry and PTZ autotracking (part 004, issue 7) through the plug-in's own code:
+// Tests of the on-screen controls, CamDry and PTZ autotracking (part 004) through the plug-in's own code:
 // OSCToolbarPluginDefinition.Init hands the host its toolbar plug-ins; each test puts one instance on a one-pane
 // camera view as the client does (Init, image viewer add-on, live stream start) against the camera stand-ins
 // (stubs/Camera/OscHandlers.cs) and clicks the menus. Run under `xvfb-run -a`.

@@ -1,4 +1,4 @@
-// Tests of the on-screen-controls plug-in's start, options, role and update check (part 004, issue 6) through
+// Tests of the on-screen-controls plug-in's start, options, role and update check (part 004) through
 // its own code: the plug-in definition's Init in both environments, the options control as the admin node makes
 // it, AdminTasks.exe beside the product, the configuration API stand-in and the update stand-in (stubs/Updates).
 // The options control and the release window live on one UI thread with its own message loop; run under `xvfb-run -a`.

@@ -1,4 +1,4 @@
-// Tests of the search agents (part 001, issue 4) through their own code as the host joins it: the plug-in
+// Tests of the search agents (part 001) through their own code as the host joins it: the plug-in
 // definition hands out the agents, each agent makes a search definition that the host runs over the recorded
 // metadata of the site (stubs/site.json, stubs/data/plates.xml and containers.xml: looped every 60 s; Gate
 // holds ABC123 (two reads of one vehicle at +2 s and +3 s), Yard holds XYZ789 at +20 s and two containers at
@@ -106,7 +106,7 @@ namespace Telvonex.Tests
         [Fact]
         public void TagFiltersCarryTheConfigurationOfTheTagEditControl()
         {
-            // S3: the host hands a filter's configuration to the edit plug-in that claims its type (TagUserControlPlugin
+            // The host hands a filter's configuration to the edit plug-in that claims its type (TagUserControlPlugin
             // claims TagFilterConfiguration and builds TagControlWrapper with its Items).
             var agent = Agent<LpvSearchAgentPlugin>(true);
             var tagFilters = agent.SearchFilterCategory.Filters.Where(f => f.GetFilterConfiguration() is TagFilterConfiguration).ToList();

@@ -1,4 +1,4 @@
-// Tests of part 004's site design import (O8), compatibility report (O9) and OSC manager (O10), issue 9, through
+// Tests of part 004's site design import, compatibility report and OSC manager, through
 // the product's own classes as the options control and the admin node join them, against the stand-ins: the
 // configuration API (stubs/VideoOS/ConfigurationAPI), the site designer web API (stubs/SiteDesigner) and the
 // cameras (stubs/Camera). Each test works on its own copy of the process's site file (StubSite.Current), so the

@@ -510,7 +510,7 @@ namespace PelreTro.Client
                 {
                     VideoDewarpDefinition.DevicesWithDynamicFPSEnabled += cameraService.ModelName + ", ";
                     var warnAboutZipStreamMode = string.Format(PelreTro.Properties.Resources.WarnAboutZipStreamFPSModeDynamic, VideoDewarpDefinition.DevicesWithDynamicFPSEnabled.TrimEnd(' ').TrimEnd(','));
-                    //AAM-1385 -> A popup is much better, the talloon does not work with multiple displays
+                    // A popup is much better, the balloon does not work with multiple displays
                     MessageHandler.ShowMessage(Guid.Parse("5a697b4a-ed2f-4131-95a0-31c8143e2ac5"), SmartClientMessageDataType.PopUp, warnAboutZipStreamMode);
                 }
 
@@ -566,7 +566,7 @@ namespace PelreTro.Client
                     var bm = snapshotService.GetThumbnail(_viewItemManager.SelectedCamera.FQID.ObjectId.ToString(), _viewItemManager.Identifier, false, PelreTro.Properties.Resources.HomePosition);
                     if (bm != null)
                     {
-                        //AAM-1015 -> Cut if view is not live --- has to be live view
+                        // Cut if view is not live --- has to be live view
                         if (ClientControl.Instance.WorkSpaceState == WorkSpaceState.Setup)
                         {
                             ShowSetupText();
@@ -737,7 +737,7 @@ namespace PelreTro.Client
             try
             {
                 //Get ALL children of the viewItem we are running inside (includes the item we belong to)
-                List<Item> children = WindowInformation.ViewAndLayoutItem.GetChildren(); //AAM-7250
+                List<Item> children = WindowInformation.ViewAndLayoutItem.GetChildren();
 
                 // The view item's object id is its index among the layout's children. An index
                 // past the end drops the message.
@@ -1029,7 +1029,7 @@ namespace PelreTro.Client
                         var bm = snapshotService.GetThumbnail(_viewItemManager.SelectedCamera.FQID.ObjectId.ToString(), "", true, PelreTro.Properties.Resources.HomePosition);
                         if (bm != null)
                         {
-                            //AAM-1015 -> Cut if view is not live --- has to be live view
+                            // Cut if view is not live --- has to be live view
                             if (WorkSpaceState.Setup == ClientControl.Instance.WorkSpaceState)
                             {
                                 ShowSetupText();
@@ -1587,7 +1587,7 @@ namespace PelreTro.Client
                 // A floating window has no place in the workspace tree, so it counts as live or
                 // playback from its own window type.
                 if (currentWindow != Guid.Empty)
-                {//AAM-7453 we are in a popup, but that popup has no place in workspace tree, so we need to adapt and take the right workspacestate
+                {// We are in a popup, but that popup has no place in workspace tree, so we need to adapt and take the right workspacestate
                     workspaceToUse = WindowHelper.IsLiveWorkSpace(currentWindowItem) ? ClientControl.LiveBuildInWorkSpaceId : ClientControl.PlaybackBuildInWorkSpaceId;
 
                 }
@@ -1780,7 +1780,7 @@ namespace PelreTro.Client
                 }
                 else if (currentWorkSpaceState == WorkSpaceState.Setup)
                 {
-                    //AAM-1001 Close horizon panel in setup mode
+                    // Close horizon panel in setup mode
                     CloseHorizonCalibration();
                     ShowSetupText();
                 }
@@ -2052,7 +2052,7 @@ namespace PelreTro.Client
                         {
                             lock (_bitmapVideoSourceNextLock)
                             {
-                                //AAM-290: dispose to close netconnection
+                                // Dispose to close netconnection
                                 if (_bitmapVideoSource != null)
                                     _bitmapVideoSource.Close();
                                 _bitmapVideoSource = _bitmapVideoSourceNext;
@@ -2507,7 +2507,7 @@ namespace PelreTro.Client
                 {
                     // On this HRESULT the start is tried once more after 1 s. Any other error, or
                     // a second failure, sets couldNotStart and is thrown again to the caller.
-                    if (e.HResult == -2147467259) //AAM-3526 -> camera not ready
+                    if (e.HResult == -2147467259) // Camera not ready
                     {
                         Thread.Sleep(1000);
                         _transform?.StartAMV();
@@ -2560,7 +2560,7 @@ namespace PelreTro.Client
             // Once playback is stopped, late frames from the fetch thread are ignored.
             // _requestInProgress stays set until the fetch thread's next pass, which skips
             // requests while _stopPlayback is set.
-            if (_stopPlayback) //AAM-1678 User closes the view so don't do any more renderings
+            if (_stopPlayback) // User closes the view so don't do any more renderings
             {
                 return;
             }
@@ -2644,7 +2644,7 @@ namespace PelreTro.Client
                         // before continuous frames arrive.
                         if ((playbackMode != "Stop" && myPreviousPlaybackMode == "Stop") || isAMVPlaybackRestartRequired)
                         {
-                            // Stop playing when going from live to playback AAM-6647
+                            // Stop playing when going from live to playback
                             StopAMV();
                             try
                             {
@@ -2698,7 +2698,7 @@ namespace PelreTro.Client
                                                      bitmapData.GetPlanePointer(2), bitmapData.GetPlaneWidth(2), bitmapData.GetPlaneHeight(2), bitmapData.GetPlaneStride(2),
                                      bitmapData.DateTime.Ticks,
                                      bitmapData.DateTime.AddDays(1).Ticks + myAvgTimePerFrame, isYV12, false);
-                                isAMVPlaybackRestartRequired = true; //Resets timestamps for next request making sure that backwards playback is still working //AAM-6024
+                                isAMVPlaybackRestartRequired = true; //Resets timestamps for next request making sure that backwards playback is still working
                             }
                             else
                             {
@@ -2807,8 +2807,8 @@ namespace PelreTro.Client
                 // Freeing it assumes InitAMV does not keep the pointer.
                 IntPtr ptr = Marshal.AllocHGlobal((int)memStream.Length);
                 Marshal.Copy(memStream.ToArray(), 0, ptr, (int)memStream.Length);
-                //AAM-2234 -> render artifacts on our performance pc during live on wall with tilt
-                renderMarginTarget = DewarpSettingsManager.GlobalIsCompatibilityMode ? 2000000 : 500000; //Larger than 500ms in compatible mode fixes AAM-5353
+                // Render artifacts on our performance pc during live on wall with tilt
+                renderMarginTarget = DewarpSettingsManager.GlobalIsCompatibilityMode ? 2000000 : 500000; //Larger than 500ms in compatible mode
 
                 _transform?.InitAMV(myWindow, ptr, (int)memStream.Length, DewarpSettingsManager.GlobalIsCompatibilityMode);
 
@@ -3209,7 +3209,7 @@ namespace PelreTro.Client
                         
                         if (((((int)currentStatus) & (int)StatusFlags.VideoLost) > 0))
                         {
-                            isAMVRestartRequired = true; //AAM-7510 always restart AMV when reconnect
+                            isAMVRestartRequired = true; // Always restart AMV when reconnect
                         }
                     }
                 }
