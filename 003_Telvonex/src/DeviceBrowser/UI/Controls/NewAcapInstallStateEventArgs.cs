@@ -1,6 +1,19 @@
 namespace Telvonex.DeviceBrowser.UI.Controls
 {
     /// <summary>
+    /// Carries an AcapInstallState that is fixed at construction.
+    /// </summary>
+    class NewAcapInstallStateEventArgs
+    {
+        public NewAcapInstallStateEventArgs(AcapInstallState acapInstallState)
+        {
+            AcapInstallState = acapInstallState;
+        }
+
+        public AcapInstallState AcapInstallState { get; private set; }
+    }
+
+    /// <summary>
     /// Event that is raised when the user is requesting ACAP installation.
     /// </summary>
     /// <param name="sender"></param>
