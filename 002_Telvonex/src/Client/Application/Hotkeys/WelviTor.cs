@@ -177,7 +177,7 @@ namespace Client.Application.Hotkeys
                 // Set range of telvonex
                 foreach (var deviceObject in joystick.GetObjects())
                 {
-                    if (HasPropertyOf(deviceObject, DeviceObjectTypeFlags.Telvonex))
+                    if (HasPropertyOf(deviceObject, DeviceObjectTypeFlags.Axis))
                         joystick.GetObjectPropertiesById(deviceObject.ObjectId).Range = new InputRange(MinValue, MaxValue);
                 }
                 // Acquire the joystick
