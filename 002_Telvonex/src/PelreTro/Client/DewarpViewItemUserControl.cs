@@ -60,14 +60,14 @@ namespace PelreTro.Client
         private bool _redisplay;
         
         private bool closed = false; // bool indicating if view is closed
-        private SelectMountTypeForm aform = new SelectMountTypeForm(); // Form used for selecting camera moutn type
+        private SelectMountTypeForm mountTypeForm = new SelectMountTypeForm(); // Form used for selecting camera mount type
         private bool showMountDialog = false; // bool check if dialog should be shown when init
-        private object _objRef1; // Subscription object containing the registered receiver.
-        private object _objRef2; // Subscription object containing the registered receiver.
-        private object _objRef3; // Subscription object containing the registered receiver.
-        private object _objRef4; // Subscription object containing the registered receiver.
-        private object _objRef5; // Subscription object containing the registered receiver.
-        private object _objRef6; // Subscription object containing the registered receiver.
+        private object _playbackTimeChangedReceiver; // Subscription object containing the registered receiver.
+        private object _playbackCommandReceiver; // Subscription object containing the registered receiver.
+        private object _themeChangedReceiver; // Subscription object containing the registered receiver.
+        private object _shownWorkSpaceChangedReceiver; // Subscription object containing the registered receiver.
+        private object _selectedViewChangedReceiver; // Subscription object containing the registered receiver.
+        private object _workSpaceStateChangedReceiver; // Subscription object containing the registered receiver.
 
         Transformer.Transform _transform;
 
@@ -243,12 +243,12 @@ namespace PelreTro.Client
             SystemEvents.SessionSwitch += SystemEvents_SessionSwitch;
             _viewItemManager.PropertyChangedEvent += ViewItemManagerPropertyChangedEvent;
 
-            _objRef1 = EnvironmentManager.Instance.RegisterReceiver(new MessageReceiver(PlaybackTimeChangedHandler), new PlaybackControllerFilter("SmartClient.PlaybackCurrentTimeIndication", WindowInformation));
-            _objRef2 = EnvironmentManager.Instance.RegisterReceiver(new MessageReceiver(PlaybackCommandHandler), new PlaybackControllerFilter("SmartClient.PlaybackIndication", WindowInformation));
-            _objRef3 = EnvironmentManager.Instance.RegisterReceiver(new MessageReceiver(ThemeChangedIndicationHandler), new MessageIdFilter(MessageId.SmartClient.ThemeChangedIndication));
-            _objRef4 = EnvironmentManager.Instance.RegisterReceiver(ShownWorkSpaceChangedHandler, new MessageIdFilter(MessageId.SmartClient.ShownWorkSpaceChangedIndication));
-            _objRef5 = EnvironmentManager.Instance.RegisterReceiver(new MessageReceiver(SelectedViewChangedIndicationHandler), new MessageIdFilter("SmartClient.SelectedViewChangedIndication"));
-            _objRef6 = EnvironmentManager.Instance.RegisterReceiver(new MessageReceiver(WorkSpaceStateChangedIndicationHandler), new MessageIdFilter(MessageId.SmartClient.WorkSpaceStateChangedIndication));
+            _playbackTimeChangedReceiver = EnvironmentManager.Instance.RegisterReceiver(new MessageReceiver(PlaybackTimeChangedHandler), new PlaybackControllerFilter("SmartClient.PlaybackCurrentTimeIndication", WindowInformation));
+            _playbackCommandReceiver = EnvironmentManager.Instance.RegisterReceiver(new MessageReceiver(PlaybackCommandHandler), new PlaybackControllerFilter("SmartClient.PlaybackIndication", WindowInformation));
+            _themeChangedReceiver = EnvironmentManager.Instance.RegisterReceiver(new MessageReceiver(ThemeChangedIndicationHandler), new MessageIdFilter(MessageId.SmartClient.ThemeChangedIndication));
+            _shownWorkSpaceChangedReceiver = EnvironmentManager.Instance.RegisterReceiver(ShownWorkSpaceChangedHandler, new MessageIdFilter(MessageId.SmartClient.ShownWorkSpaceChangedIndication));
+            _selectedViewChangedReceiver = EnvironmentManager.Instance.RegisterReceiver(new MessageReceiver(SelectedViewChangedIndicationHandler), new MessageIdFilter("SmartClient.SelectedViewChangedIndication"));
+            _workSpaceStateChangedReceiver = EnvironmentManager.Instance.RegisterReceiver(new MessageReceiver(WorkSpaceStateChangedIndicationHandler), new MessageIdFilter(MessageId.SmartClient.WorkSpaceStateChangedIndication));
         }
 
         private void RemoveApplicationEventListeners()
@@ -256,18 +256,18 @@ namespace PelreTro.Client
             SystemEvents.SessionSwitch -= SystemEvents_SessionSwitch;
             _viewItemManager.PropertyChangedEvent -= ViewItemManagerPropertyChangedEvent;
             
-            EnvironmentManager.Instance.UnRegisterReceiver(_objRef1);
-            _objRef1 = null;
-            EnvironmentManager.Instance.UnRegisterReceiver(_objRef2);
-            _objRef2 = null;
-            EnvironmentManager.Instance.UnRegisterReceiver(_objRef3);
-            _objRef3 = null;
-            EnvironmentManager.Instance.UnRegisterReceiver(_objRef4);
-            _objRef4 = null;
-            EnvironmentManager.Instance.UnRegisterReceiver(_objRef5);
-            _objRef5 = null;
-            EnvironmentManager.Instance.UnRegisterReceiver(_objRef6);
-            _objRef6 = null;
+            EnvironmentManager.Instance.UnRegisterReceiver(_playbackTimeChangedReceiver);
+            _playbackTimeChangedReceiver = null;
+            EnvironmentManager.Instance.UnRegisterReceiver(_playbackCommandReceiver);
+            _playbackCommandReceiver = null;
+            EnvironmentManager.Instance.UnRegisterReceiver(_themeChangedReceiver);
+            _themeChangedReceiver = null;
+            EnvironmentManager.Instance.UnRegisterReceiver(_shownWorkSpaceChangedReceiver);
+            _shownWorkSpaceChangedReceiver = null;
+            EnvironmentManager.Instance.UnRegisterReceiver(_selectedViewChangedReceiver);
+            _selectedViewChangedReceiver = null;
+            EnvironmentManager.Instance.UnRegisterReceiver(_workSpaceStateChangedReceiver);
+            _workSpaceStateChangedReceiver = null;
         }
 
         private void OnStreamInfo(long currentRenderMargin)
@@ -1060,31 +1060,31 @@ namespace PelreTro.Client
         /// </summary>
         private void ShowSelectMountDialog(bool newCamera)
         {
-            if (_viewItemManager == null || aform == null)
+            if (_viewItemManager == null || mountTypeForm == null)
             {
-                Tracker.Instance.TrackError((_viewItemManager == null ? "_viewItemManager" : "aform") + " was null!");
+                Tracker.Instance.TrackError((_viewItemManager == null ? "_viewItemManager" : "mountTypeForm") + " was null!");
             }
             else
             {
                 try
                 {
-                    aform.StartPosition = FormStartPosition.Manual;
+                    mountTypeForm.StartPosition = FormStartPosition.Manual;
                     Point p = this.panelMain.PointToScreen(Point.Empty);
-                    aform.Location = new Point((p.X + Size.Width / 2) - (aform.Width / 2), (p.Y + Size.Height / 2) - (aform.Height / 2));
+                    mountTypeForm.Location = new Point((p.X + Size.Width / 2) - (mountTypeForm.Width / 2), (p.Y + Size.Height / 2) - (mountTypeForm.Height / 2));
                     if (newCamera)
                     {
-                        aform.SetValue(PelreTro.Properties.Resources.MountType_Ceiling);
+                        mountTypeForm.SetValue(PelreTro.Properties.Resources.MountType_Ceiling);
                     }
                     else
                     {
-                        aform.SetValue(_viewItemManager.CameraMount);
+                        mountTypeForm.SetValue(_viewItemManager.CameraMount);
                     }
 
-                    aform.ShowDialog();
+                    mountTypeForm.ShowDialog();
 
-                    if (aform.DialogResult == DialogResult.OK)
+                    if (mountTypeForm.DialogResult == DialogResult.OK)
                     {
-                        _viewItemManager.CameraMount = aform?.MountType;
+                        _viewItemManager.CameraMount = mountTypeForm?.MountType;
                         _transform?.SetCameraMount(_viewItemManager?.CameraMount);
                         // A wall mount cannot use quad view, so it falls back to normal view.
                         if (_viewItemManager.CameraMount.Equals(PelreTro.Properties.Resources.MountType_Wall) && _viewItemManager.CameraView != null && _viewItemManager.CameraView.Equals(PelreTro.Properties.Resources.MenuViewType_Quad))
@@ -1095,7 +1095,7 @@ namespace PelreTro.Client
                 }
                 catch (NullReferenceException ex)
                 {
-                    string nullObject = (_viewItemManager == null) ? "_viewItemManager" : ((aform == null) ? "aform" : "Something");
+                    string nullObject = (_viewItemManager == null) ? "_viewItemManager" : ((mountTypeForm == null) ? "mountTypeForm" : "Something");
                     Tracker.Instance.TrackError(nullObject + " was null! Error:" + ex.Message);
                 }
             }
@@ -3077,10 +3077,10 @@ namespace PelreTro.Client
                                         }
 
                                         //renderMarginTarget 500ms is enough but 750 is better
-                                        long theTimeOffsetDev2 = renderMarginTarget - theTimeOffsetDev - (long)(holdTimes.GetOffset() * 10000);
+                                        long timeOffsetCorrection = renderMarginTarget - theTimeOffsetDev - (long)(holdTimes.GetOffset() * 10000);
                                         // Corrections below 20 ms are ignored, so the timestamps
                                         // do not drift back and forth on noise.
-                                        if (Math.Abs(theTimeOffsetDev2) > 200000) //20ms
+                                        if (Math.Abs(timeOffsetCorrection) > 200000) //20ms
                                         {
                                             // A margin below 10 ms while frames are still waiting
                                             // means the renderer cannot keep up. Pushing
@@ -3094,7 +3094,7 @@ namespace PelreTro.Client
                                             {
                                                 // Corrections add up. totalTimeOffsetDev is cleared
                                                 // only in OnBeginStreamReset and CloseLiveSession.
-                                                totalTimeOffsetDev = totalTimeOffsetDev + theTimeOffsetDev2;
+                                                totalTimeOffsetDev = totalTimeOffsetDev + timeOffsetCorrection;
                                                 Log.Info("timeOffsetDev updated to: {0} timeOffsetDev1:{1}",
                                                             ToMS(totalTimeOffsetDev),
                                                             ToMS(theTimeOffsetDev));

@@ -124,16 +124,16 @@ namespace PelreTro.Utility
             };
 
             StringWriter writerPrivate = new StringWriter();
-            var serializer2 = new XmlSerializer(typeof(DewarpSettingsPrivate));
-            serializer2.Serialize(writerPrivate, dewarpSettings);
+            var privateSerializer = new XmlSerializer(typeof(DewarpSettingsPrivate));
+            privateSerializer.Serialize(writerPrivate, dewarpSettings);
             XmlDocument xmlPrivate = new XmlDocument();
             xmlPrivate.LoadXml(writerPrivate.ToString());
             VideoOS.Platform.Configuration.Instance.SaveOptionsConfiguration(PrivateProperties, true, xmlPrivate);
 
             var dewarpSettingsPublic = new DewarpSettingsFollowServer { AllowOperatorControl = GlobalAllowOperatorControl };
             var writerPublic = new StringWriter();
-            var serializer3 = new XmlSerializer(typeof(DewarpSettingsFollowServer));
-            serializer3.Serialize(writerPublic, dewarpSettingsPublic);
+            var publicSerializer = new XmlSerializer(typeof(DewarpSettingsFollowServer));
+            publicSerializer.Serialize(writerPublic, dewarpSettingsPublic);
             XmlDocument xmlPublic = new XmlDocument();
             xmlPublic.LoadXml(writerPublic.ToString());
             VideoOS.Platform.Configuration.Instance.SaveOptionsConfiguration(FollowServerProperties, false, xmlPublic);

@@ -104,12 +104,12 @@ namespace PelreTro.Utility
 
             // The bitmap wraps the SDK's pixel memory directly, so the content must stay alive
             // until Save returns. Unknown formats fall back to 32bpp.
-            Bitmap bmFromMIPSDK1 = new Bitmap(bitmapContent.GetPlaneWidth(0), bitmapContent.GetPlaneHeight(0), bitmapContent.GetPlaneStride(0), pf, bitmapContent.GetPlanePointer(0));
+            Bitmap overviewBitmap = new Bitmap(bitmapContent.GetPlaneWidth(0), bitmapContent.GetPlaneHeight(0), bitmapContent.GetPlaneStride(0), pf, bitmapContent.GetPlanePointer(0));
             if (File.Exists(thumbnailPath))
             {
                 File.Delete(thumbnailPath);
             }
-            bmFromMIPSDK1.Save(thumbnailPath, ImageFormat.Jpeg);
+            overviewBitmap.Save(thumbnailPath, ImageFormat.Jpeg);
             return true;
         }
 

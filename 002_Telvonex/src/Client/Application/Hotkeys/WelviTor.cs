@@ -378,7 +378,7 @@ namespace Client.Application.Hotkeys
                 overlap = TelvonexOverlap;
             }
 
-            var joystickState1 = new WelviTorState
+            var customJoystickState = new WelviTorState
             {
                 X = deviceState.X,
                 Y = deviceState.Y,
@@ -390,54 +390,54 @@ namespace Client.Application.Hotkeys
             // has the larger magnitude is used.
             if (Math.Abs(deviceState.Z) < Math.Abs(deviceState.RotationZ))
             {
-                joystickState1.Z = deviceState.RotationZ;
+                customJoystickState.Z = deviceState.RotationZ;
             }
 
-            joystickState1.X = FilterDeadZone(joystickState1.X, deadZone);
-            joystickState1.Y = FilterDeadZone(joystickState1.Y, deadZone);
-            joystickState1.Z = FilterDeadZone(joystickState1.Z, deadZone);
+            customJoystickState.X = FilterDeadZone(customJoystickState.X, deadZone);
+            customJoystickState.Y = FilterDeadZone(customJoystickState.Y, deadZone);
+            customJoystickState.Z = FilterDeadZone(customJoystickState.Z, deadZone);
 
-            joystickState1.X = FilterThreshold(joystickState1.X, joystickState.X, threshold);
-            joystickState1.Y = FilterThreshold(joystickState1.Y, joystickState.Y, threshold);
-            joystickState1.Z = FilterThreshold(joystickState1.Z, joystickState.Z, threshold);
+            customJoystickState.X = FilterThreshold(customJoystickState.X, joystickState.X, threshold);
+            customJoystickState.Y = FilterThreshold(customJoystickState.Y, joystickState.Y, threshold);
+            customJoystickState.Z = FilterThreshold(customJoystickState.Z, joystickState.Z, threshold);
 
-            joystickState1.X = FilterJitter(joystickState1.X, joystickState.X, ref Directions[0], overlap);
-            joystickState1.Y = FilterJitter(joystickState1.Y, joystickState.Y, ref Directions[1], overlap);
-            joystickState1.Z = FilterJitter(joystickState1.Z, joystickState.Z, ref Directions[2], overlap);
+            customJoystickState.X = FilterJitter(customJoystickState.X, joystickState.X, ref Directions[0], overlap);
+            customJoystickState.Y = FilterJitter(customJoystickState.Y, joystickState.Y, ref Directions[1], overlap);
+            customJoystickState.Z = FilterJitter(customJoystickState.Z, joystickState.Z, ref Directions[2], overlap);
 
             // Flags are set only when a filtered value differs from the last one, so a stick held
             // still produces no move events.
-            if (joystickState1.X != joystickState.X || joystickState1.Y != joystickState.Y)
+            if (customJoystickState.X != joystickState.X || customJoystickState.Y != joystickState.Y)
             {
-                joystickState1.IsMoveDetected = true;
+                customJoystickState.IsMoveDetected = true;
             }
 
-            if (joystickState1.Z != joystickState.Z)
+            if (customJoystickState.Z != joystickState.Z)
             {
-                joystickState1.IsZoomDetected = true;
+                customJoystickState.IsZoomDetected = true;
             }
 
             var deviceButtons = deviceState.Buttons;
             var inputButtons = joystickState.GetButtons();
             // Down and up are edges: down when pressed now but not before, up on release. Only the
             // first 12 device buttons are read.
-            for (var i = 0; i < joystickState1.GetButtons().Length; i++)
+            for (var i = 0; i < customJoystickState.GetButtons().Length; i++)
             {
                 if (deviceButtons[i])
                 {
-                    joystickState1.SetButton(i, true);
+                    customJoystickState.SetButton(i, true);
                     if (!inputButtons[i])
-                        joystickState1.SetButtonDown(i);
+                        customJoystickState.SetButtonDown(i);
                 }
                 else
                 {
-                    joystickState1.SetButton(i, false);
+                    customJoystickState.SetButton(i, false);
                     if (inputButtons[i])
-                        joystickState1.SetButtonUp(i);
+                        customJoystickState.SetButtonUp(i);
                 }
             }
 
-            return joystickState1;
+            return customJoystickState;
         }
 
         /// <summary>
