@@ -28,13 +28,13 @@ namespace Telvonex.OptimizerCommon.DriverCommands
 
         /// <summary>
         /// Blocks a thread-pool thread for up to timeout milliseconds (30 s by default) while
-        /// waiting for the driver reply.
+        /// waiting for the driver reply. A cancelled token ends the wait early.
         /// </summary>
-        public async Task<string> GetResponseAsync(int timeout = 30000)
+        public async Task<string> GetResponseAsync(int timeout = 30000, CancellationToken ct = default)
         {
             return await Task.Run(() =>
             {
-                if (responseEvent.WaitOne(timeout))
+                if (WaitHandle.WaitAny(new[] { responseEvent, ct.WaitHandle }, timeout) == 0)
                 {
                     if (response == null)
                     {
@@ -49,6 +49,7 @@ namespace Telvonex.OptimizerCommon.DriverCommands
                     }
                     return response.Message;
                 }
+                ct.ThrowIfCancellationRequested();
                 // A response arriving after the timeout is still stored but nobody reads it.
                 throw new DriverCommandException("Timeout when sending command", ResponseStatus.Timeout);
             });

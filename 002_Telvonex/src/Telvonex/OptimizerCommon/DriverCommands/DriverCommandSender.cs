@@ -58,12 +58,7 @@ namespace Telvonex.OptimizerCommon.DriverCommands
                 OnSendDriverCommand(this, new SendCommandEventArgs(fqid, Verb.GET, path, query, data));
                 // The AsyncRequestData travels as user data and comes back in HandleResponse; it
                 // is not disposed here.
-                var responseTask = data.GetResponseAsync();
-                if (await Task.WhenAny(responseTask, Task.Delay(Timeout.Infinite, ct)) != responseTask)
-                {
-                    ct.ThrowIfCancellationRequested();
-                }
-                var result = await responseTask;
+                var result = await data.GetResponseAsync(ct: ct);
                 LogResponse(result);
                 return result;
             }
@@ -97,12 +92,7 @@ namespace Telvonex.OptimizerCommon.DriverCommands
 
                 var data = new AsyncRequestData();
                 OnSendDriverCommand(this, new SendCommandEventArgs(fqid, Verb.POST, path, postData, data));
-                var responseTask = data.GetResponseAsync();
-                if (await Task.WhenAny(responseTask, Task.Delay(Timeout.Infinite, ct)) != responseTask)
-                {
-                    ct.ThrowIfCancellationRequested();
-                }
-                var result = await responseTask;
+                var result = await data.GetResponseAsync(ct: ct);
                 LogResponse(result);
                 return result;
             }
