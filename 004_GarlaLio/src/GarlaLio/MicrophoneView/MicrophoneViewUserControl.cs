@@ -74,17 +74,7 @@ namespace GarlaLio.MicrophoneView
 
                     UpdateAudioPlayerMuteState();
                     UpdateUI();
-
-                    if (value)
-                    {
-                        panelHeader.BackColor = ClientControl.Instance.Theme.ViewItemSelectedHeaderColor;
-                        panelHeader.ForeColor = ClientControl.Instance.Theme.ViewItemSelectedHeaderTextColor;
-                    }
-                    else
-                    {
-                        panelHeader.BackColor = ClientControl.Instance.Theme.ViewItemHeaderColor;
-                        panelHeader.ForeColor = ClientControl.Instance.Theme.ViewItemHeaderTextColor;
-                    }
+                    UpdateHeaderColors();
                 }
                 catch (Exception ex)
                 {
@@ -262,17 +252,26 @@ namespace GarlaLio.MicrophoneView
             return null;
         }
 
+        private void UpdateHeaderColors()
+        {
+            if (selected)
+            {
+                panelHeader.BackColor = ClientControl.Instance.Theme.ViewItemSelectedHeaderColor;
+                panelHeader.ForeColor = ClientControl.Instance.Theme.ViewItemSelectedHeaderTextColor;
+            }
+            else
+            {
+                panelHeader.BackColor = ClientControl.Instance.Theme.ViewItemHeaderColor;
+                panelHeader.ForeColor = ClientControl.Instance.Theme.ViewItemHeaderTextColor;
+            }
+        }
+
         private object ThemeChangedIndicationHandler(Message message, FQID dest, FQID source)
         {
             try
             {
                 // Re-applies the header colours from the new theme without touching the mute choice.
-                panelHeader.BackColor = selected
-                  ? ClientControl.Instance.Theme.ViewItemSelectedHeaderColor
-                  : ClientControl.Instance.Theme.ViewItemHeaderColor;
-                panelHeader.ForeColor = selected
-                  ? ClientControl.Instance.Theme.ViewItemSelectedHeaderTextColor
-                  : ClientControl.Instance.Theme.ViewItemHeaderTextColor;
+                UpdateHeaderColors();
             }
             catch (Exception ex)
             {
