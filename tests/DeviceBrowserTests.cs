@@ -117,6 +117,19 @@ namespace Telvonex.Tests
         }
 
         [Fact]
+        public void ClickedApplicationsTabStaysChosenForTheNextDevice()
+        {
+            Open();
+            var tabBar = Ui.Get(() => Ui.All<TabLinkBar>(browser.UserControl).Single());
+            var applicationsButton = Ui.Get(() => Ui.All<TabLinkButton>(tabBar).Single(b => b.Label == "Applications"));
+            Ui.Run(() => typeof(TabLinkBar).GetMethod("TabLinkButton_MouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(tabBar, new object[] { applicationsButton, null }));
+            Ui.Run(() => browser.SelectedDevice = devices[1]);
+            Ui.WaitUntil(() => AppTabs().Length == 3);
+            Assert.Equal("Applications", Ui.Get(() => tabBar.SelectedTabLinkBarItem.Name));
+        }
+
+        [Fact]
         public void RestartReachesTheCamera()
         {
             Open(devices[1]);

@@ -655,18 +655,15 @@ namespace Telvonex.DeviceBrowser.CameraAssistant
       {
         var currentControl = contentPanel.Controls.Count > 0 ? contentPanel.Controls[0] : null;
 
-        // While the view is Undefined, tab clicks do not write it back, so settings keep Undefined
-        // and UpdateContent keeps falling back to the settings tab.
-        if (settings.View != CameraAssistantBrowserView.Undefined)
+        // The chosen tab is written back, also while the view is Undefined, so the next device
+        // selection keeps it.
+        if (tabLinkBar.SelectedTabLinkBarItem == tabLinks[CameraAssistantBrowserView.Settings])
         {
-          if (tabLinkBar.SelectedTabLinkBarItem == tabLinks[CameraAssistantBrowserView.Settings])
-          {
-            settings.View = CameraAssistantBrowserView.Settings;
-          }
-          else if (tabLinkBar.SelectedTabLinkBarItem == tabLinks[CameraAssistantBrowserView.Applications])
-          {
-            settings.View = CameraAssistantBrowserView.Applications;
-          }
+          settings.View = CameraAssistantBrowserView.Settings;
+        }
+        else if (tabLinkBar.SelectedTabLinkBarItem == tabLinks[CameraAssistantBrowserView.Applications])
+        {
+          settings.View = CameraAssistantBrowserView.Applications;
         }
 
         // Show content for this selection

@@ -6,7 +6,7 @@ namespace Telvonex.DeviceBrowser.CameraAssistant
     public enum CameraAssistantBrowserView
     {
         /// <summary>
-        /// No view chosen: the settings view is shown, and tab clicks are not stored back.
+        /// No view chosen: the settings view is shown.
         /// </summary>
         Undefined,
         /// <summary>
