@@ -157,6 +157,9 @@ namespace Telvonex.Tests
             }
 
             Assert.Empty(Timeline(TimelineNonSilenceSourceManager.Instance.GetTimelineSource(Mic(Yard)), Hour).Single().Sequences);
+            // Two hours asked for at once: each result holds its own hour's areas alone.
+            var twoHours = Timeline(TimelineNonSilenceSourceManager.Instance.GetTimelineSource(Mic(Parking)), Hour.AddHours(-5), Hour.AddHours(-4));
+            Assert.All(twoHours, r => Assert.Equal(48, r.Sequences.Count()));
         }
 
         [Fact]

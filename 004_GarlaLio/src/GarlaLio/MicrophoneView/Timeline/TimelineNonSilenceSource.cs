@@ -182,14 +182,15 @@ namespace GarlaLio.MicrophoneView.Timeline
 
         private void PopulateTimeline(IEnumerable<TimeInterval> queryIntervals, List<TimeInterval> eventIntervals)
         {
-            var areas = new List<TimelineDataArea>();
             foreach (var queryInterval in queryIntervals)
             {
+                // Each hour gets its own list, so its result holds only its own areas.
+                var areas = new List<TimelineDataArea>();
                 // A strict overlap test, so an area that only touches an hour boundary is not
                 // added to that hour.
                 foreach (var eventInterval in eventIntervals.Where(e => e.StartTime < queryInterval.EndTime && e.EndTime > queryInterval.StartTime))
                 {
-                    // An interval spanning several hours is added only once.
+                    // An interval spanning several hours is added once to each of them.
                     if (!areas.Any(a => a.Interval == eventInterval))
                     {
                         areas.Add(new TimelineDataArea(eventInterval));
