@@ -114,9 +114,8 @@ namespace GarlaLio.PtzAutotracking
         {
             try
             {
-                // Stopped on every frame, and restarted only after a frame with autotracking
-                // content is sent, so irrelevant frames still let the watchdog expire.
-                this.noLiveContentEventTimer.Stop();
+                // Restarted only after a frame with autotracking content is sent, so irrelevant
+                // frames still let the watchdog expire.
                 if (e.Content != null)
                 {
                     var dataGroups = e.Content.GetMetadataString();
@@ -195,8 +194,9 @@ namespace GarlaLio.PtzAutotracking
                     }
 
                     this.OnSendMetadataCommand?.Invoke(this, new SendMetadataArgs(shapesToSend));
-                    // Not reached when parsing throws, so a malformed frame leaves the watchdog
-                    // stopped until the next good frame.
+                    // Not reached when parsing throws, so a malformed frame lets the watchdog
+                    // expire as an irrelevant one does.
+                    this.noLiveContentEventTimer.Stop();
                     this.noLiveContentEventTimer.Start();
                 }
             }
