@@ -15,7 +15,7 @@ namespace Telvonex.OptimizerCommon.Util
         /// False until details have been loaded once; after that the callback is never invoked
         /// again.
         /// </summary>
-        private bool isComplete;
+        private volatile bool isComplete;
         private readonly object deviceDetailsLock = new object();
 
         public Device(string name, string id, DeviceType deviceType, string host, string model, string firmwareVersion, string serialNumber,
@@ -107,9 +107,6 @@ namespace Telvonex.OptimizerCommon.Util
                     }
 
                     var deviceWithDetails = DetailsRequestCallback.Invoke(this, EventArgs.Empty);
-                    // Set before copying, so if a copy throws the device stays marked complete
-                    // with partly updated fields.
-                    isComplete = true;
                     // Id and ParentFolder are not copied, so equality and hashing are unchanged by
                     // loading details.
                     this.Name = deviceWithDetails.Name;
@@ -125,6 +122,9 @@ namespace Telvonex.OptimizerCommon.Util
                     this.SecurityOptions = deviceWithDetails.SecurityOptions;
                     this.UserData = deviceWithDetails.UserData;
                     this.RelatedFolders = deviceWithDetails.RelatedFolders;
+                    // Set after copying, so other callers see complete fields, and a failed copy
+                    // leaves the device incomplete for a later call to retry.
+                    isComplete = true;
                 }
             });
         }
