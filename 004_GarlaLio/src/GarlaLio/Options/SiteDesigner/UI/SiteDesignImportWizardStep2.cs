@@ -218,9 +218,9 @@ namespace GarlaLio.Options.SiteDesigner.UI
 
         private void Finish()
         {
-            // Both sides need at least one device. A null design makes the lifted comparison
-            // false, so the step stays invalid.
-            if (devices.Count > 0 && sharedData.SiteDesign?.Settings.Items.Devices.ToList().Count > 0)
+            // Both sides need at least one device. A null design, or a design without items, makes
+            // the lifted comparison false, so the step stays invalid.
+            if (devices.Count > 0 && sharedData.SiteDesign?.Settings.Items?.Devices.ToList().Count > 0)
             {
                 IsValid = true;
                 // The same list instance is handed to the shared data for later steps.
