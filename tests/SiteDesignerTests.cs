@@ -89,6 +89,9 @@ namespace Telvonex.Tests
         [Fact]
         public void ImportedDesign_LeavesNamesStreamsStorageAndRulesInTheConfiguration()
         {
+            // The Entrance camera's microphone is disabled; the design wants it for live audio and recording.
+            var microphone = site.MicrophonesOf(site.Hardware[0].Id).Single();
+            microphone.Enabled = false;
             var (data, step) = ReadDesign(File.ReadAllText(DataFile("design.asds")));
             Ui.WaitUntil(() => step.IsValid);
             Assert.Equal("Office", data.SiteDesign.Settings.Name);
@@ -110,6 +113,7 @@ namespace Telvonex.Tests
             Assert.Equal("Entrance - Camera 1", Prop(entrance, "Name"));
             Assert.Equal("Yard - Camera 1", Prop(yard, "Name"));
             Assert.Equal("POINT (12.5 55.7)", Prop(entrance, "GisPoint"));
+            Assert.True(api.GetItem($"Microphone[{microphone.Id}]").EnableProperty.Enabled);
 
             var streams = api.GetItem($"DeviceDriverSettings[{site.CamerasOf(site.Hardware[0].Id).First().Id}]").Children.Where(c => c.ItemType == "Stream").ToList();
             string Stream(int n, string key) => streams[n].Properties.First(p => p.Key.Contains("/" + key + "/")).Value;
@@ -151,6 +155,26 @@ namespace Telvonex.Tests
             Thread.Sleep(500);
             Assert.False(Ui.Get(() => step.IsValid));
             Assert.Null(data.SiteDesign);
+
+            // A design without items: the step stays invalid and its progress bar stops.
+            var noItems = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(DataFile("design.asds")));
+            ((Newtonsoft.Json.Linq.JObject)noItems["settings"]).Remove("items");
+            var (_, emptyStep) = ReadDesign(noItems.ToString());
+            Ui.WaitUntil(() => !Field<Telvonex.OptimizerCommon.UI.Controls.MarqueeBar>(emptyStep, "statusBar").IsRunning);
+            Assert.False(Ui.Get(() => emptyStep.IsValid));
+        }
+
+        [Fact]
+        public void DeviceDetailsThatFailToLoad_AreAskedForAgain()
+        {
+            // Step 3 asks each system device for its details; the first answer fails, the second has them.
+            var answers = new Queue<Telvonex.OptimizerCommon.Util.Device>(new[] { null,
+                new Telvonex.OptimizerCommon.Util.Device("Gate", "1", Telvonex.OptimizerCommon.Util.DeviceType.Camera, "127.0.0.1", "M3058-PLVE", "10.12.1", "00AA", "root", "pass", 80, 443, null, null, null) });
+            var device = new Telvonex.OptimizerCommon.Util.Device("Gate", "1", Telvonex.OptimizerCommon.Util.DeviceType.Camera, "127.0.0.1", "", "", "", "root", "", 80, 443, null, null, null,
+                detailsRequestCallback: (s, e) => answers.Dequeue());
+            Assert.ThrowsAny<Exception>(() => device.RequestDeviceDetailsAsync().Wait());
+            device.RequestDeviceDetailsAsync().Wait();
+            Assert.Equal(("M3058-PLVE", "pass"), (device.Model, device.Password));
         }
 
         [Theory]

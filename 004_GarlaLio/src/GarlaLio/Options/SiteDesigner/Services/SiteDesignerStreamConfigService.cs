@@ -39,9 +39,9 @@ namespace GarlaLio.Options.SiteDesigner.Services
                     var hardwareConfigItem = pairedDevice.Vms.UserData as ConfigurationItem;
                     if (hardwareConfigItem != null)
                     {
-                        // Passing true limits the sub items to enabled devices, so disabled
-                        // channels are never given storage or stream settings here.
-                        var hardwareSubItems = configApiUtilityService.GetSubItemsForHardware(hardwareConfigItem, true);
+                        // Disabled sub items are listed too, so a microphone the design wants can
+                        // be enabled; each step checks the enabled state it needs.
+                        var hardwareSubItems = configApiUtilityService.GetSubItemsForHardware(hardwareConfigItem, false);
                         // Storage runs before stream settings, so a failure to find a sub device
                         // stops the run before any stream is changed.
                         ChangeStorage(pairedDevice, hardwareSubItems);
@@ -54,7 +54,7 @@ namespace GarlaLio.Options.SiteDesigner.Services
         [System.ComponentModel.Localizable(false)]
         private void ChangeStorage(PairedDevice pairedDevice, List<ConfigurationItem> hardwareSubItems)
         {
-            // A single-sensor design applies one retention value to every enabled sub item of the
+            // A single-sensor design applies one retention value to every sub item of the
             // hardware, including microphones and metadata.
             if (pairedDevice.Design is SdCamera sdCamera)
             {
@@ -86,8 +86,7 @@ namespace GarlaLio.Options.SiteDesigner.Services
                         throw new System.Exception($"Could not locate subdevice {i} for {pairedDevice.Design.Name}");
                     }
 
-                    // The list was already filtered to enabled items, so this check only matters
-                    // if an item changed state since it was fetched.
+                    // A disabled channel is found but given no storage.
                     if (cfgItem.EnableProperty.Enabled)
                     {
                         var retentionTimeDays = sdCameras[i].Recording.Storage.RetentionTimeDays;
@@ -135,8 +134,8 @@ namespace GarlaLio.Options.SiteDesigner.Services
         /// For a multi camera this value corresponds to each sensor and needs to match the index  in the camera/channel list.</param>
         private void SetupStreamSettingsForCamera(List<ConfigurationItem> hardwareSubItems, SdCamera sdCamera, int itemIndex)
         {
-            // Throws if no enabled camera exists for the channel, for example when the design
-            // lists more sensors than the hardware has enabled.
+            // Throws if no camera exists for the channel, for example when the design lists more
+            // sensors than the hardware has.
             ConfigurationItem cameraItem = hardwareSubItems.Find(s => s.ItemType == "Camera" && int.Parse(s.Properties.FirstOrDefault(p => p.Key == DeviceProperties.Channel).Value) == itemIndex);
             if (cameraItem == null)
             {
